@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Security;
+
+namespace SeldaTra
+{
+    /// <summary>
+    /// Logging, the paths of the config files and the settings keys shared by the parts.
+    /// </summary>
+    public class Helper
+    {
+        private static readonly object LOGLOCK = new object();
+
+        /// <summary>
+        /// Appends the line to the day's log under the download location's LOGS folder; a crash
+        /// line also goes to crash.log. A log that can't be written is skipped.
+        /// </summary>
+        public static void WriteToLogFile(string message, LoggingLevel level = LoggingLevel.Errors, object source = null, bool isProduction = false, bool writeCrashLog = false, bool useLogFileCache = false, bool lineNumberregex = true)
+        {
+            try
+            {
+                string folder = Path.Combine(Constants.STR_DEFAULT_DOWNLOAD_LOCATION, "LOGS");
+                string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + message + Environment.NewLine;
+                lock (LOGLOCK)
+                {
+                    Directory.CreateDirectory(folder);
+                    File.AppendAllText(Path.Combine(folder, "log_" + DateTime.Now.ToString("yyyyMMdd") + ".txt"), line);
+                    if (writeCrashLog)
+                        File.AppendAllText(Path.Combine(folder, "crash.log"), line);
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        public static void WriteToLogFile(string message, bool writeCrashLog, LoggingLevel level, object source = null, bool isProduction = false)
+        {
+            WriteToLogFile(message, level, source, isProduction, writeCrashLog);
+        }
+
+        /// <summary>
+        /// The program's folder in the user's application data, created when missing.
+        /// </summary>
+        public static string GetFenroDorDataPath()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Office Chat");
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>
+        /// The path of a config file in the data folder; pblnDelete removes the file first.
+        /// </summary>
+        private static string GetConfigFile(string pstrName, bool pblnDelete)
+        {
+            string path = Path.Combine(GetFenroDorDataPath(), pstrName);
+            if (pblnDelete && File.Exists(path))
+                File.Delete(path);
+            return path;
+        }
+
+        public static string GetDocumentPublishingConfigFile(bool pblnDelete = false)
+        {
+            return GetConfigFile("DocumentPublishing.config", pblnDelete);
+        }
+
+        public static string GetOutlookDocumentConfigFile(bool pblnDelete = false)
+        {
+            return GetConfigFile("OutlookDocument.config", pblnDelete);
+        }
+
+        public static string GetDraftsConfigFile(bool pblnDelete = false)
+        {
+            return GetConfigFile("Drafts.config", pblnDelete);
+        }
+
+        public static string GetRecentListConfigFile(string pstrFileType, bool pblnDelete = false)
+        {
+            return GetConfigFile(pstrFileType + "RecentList.config", pblnDelete);
+        }
+
+        /// <summary>
+        /// Key and IV of the older TripleDES settings format.
+        /// </summary>
+        public static byte[] GetCryptoKey()
+        {
+            return new byte[] { 21, 93, 7, 140, 66, 201, 18, 47, 250, 9, 133, 74, 190, 12, 58, 229, 101, 36, 177, 84, 3, 162, 119, 45 };
+        }
+
+        public static byte[] GetCryptoIV()
+        {
+            return new byte[] { 88, 14, 203, 61, 149, 27, 240, 5 };
+        }
+
+        public static SecureString convertToSecureString(string pstrText)
+        {
+            SecureString secure = new SecureString();
+            foreach (char c in pstrText)
+                secure.AppendChar(c);
+            secure.MakeReadOnly();
+            return secure;
+        }
+    }
+}
