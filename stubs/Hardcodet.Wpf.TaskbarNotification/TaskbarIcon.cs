@@ -17,10 +17,12 @@ namespace Hardcodet.Wpf.TaskbarNotification
     {
         public static readonly RoutedEvent TrayLeftMouseDownEvent = EventManager.RegisterRoutedEvent("TrayLeftMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
         public static readonly RoutedEvent TrayMouseDoubleClickEvent = EventManager.RegisterRoutedEvent("TrayMouseDoubleClick", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+        public static readonly RoutedEvent BalloonShowingEvent = EventManager.RegisterRoutedEvent("BalloonShowing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
         public static readonly RoutedEvent BalloonClosingEvent = EventManager.RegisterRoutedEvent("BalloonClosing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
         public static readonly DependencyProperty ParentTaskbarIconProperty = DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
         private System.Windows.Forms.NotifyIcon notifyIcon;
+        private System.Windows.Threading.DispatcherTimer balloonCloseTimer;
 
         public TaskbarIcon()
         {
@@ -70,17 +72,29 @@ namespace Hardcodet.Wpf.TaskbarNotification
             CustomBalloon.HorizontalOffset = area.Right - balloon.DesiredSize.Width;
             CustomBalloon.VerticalOffset = area.Bottom - balloon.DesiredSize.Height;
             CustomBalloon.IsOpen = true;
+            balloon.RaiseEvent(new RoutedEventArgs(BalloonShowingEvent, this));
             if (timeout.HasValue)
-            {
-                Popup shown = CustomBalloon;
-                var timer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMilliseconds(timeout.Value) };
-                timer.Tick += (s, e) => { timer.Stop(); if (CustomBalloon == shown) CloseBalloon(); };
-                timer.Start();
-            }
+                RestartBalloonCloseTimer(timeout.Value);
+        }
+
+        public void ResetBalloonCloseTimer()
+        {
+            balloonCloseTimer?.Stop();
+        }
+
+        public void RestartBalloonCloseTimer(int timeout)
+        {
+            ResetBalloonCloseTimer();
+            if (CustomBalloon == null)
+                return;
+            balloonCloseTimer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromMilliseconds(timeout) };
+            balloonCloseTimer.Tick += (s, e) => CloseBalloon();
+            balloonCloseTimer.Start();
         }
 
         public void CloseBalloon()
         {
+            ResetBalloonCloseTimer();
             if (CustomBalloon == null)
                 return;
             UIElement child = CustomBalloon.Child;
