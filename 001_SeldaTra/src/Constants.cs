@@ -19,5 +19,8 @@ namespace SeldaTra
         public static string STR_LAUNCH_APPLICATION_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Office Chat.exe");
         public static string STR_FENRODOR_APPLICATION_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenroDorSync.exe");
         public static string USERFOLDERPATH = Environment.ExpandEnvironmentVariables("%USERPROFILE%") + "\\";
+
+        // The server the sign-up wizard creates domains and accounts on.
+        public static string SIGNUP_URL_Selected = "https://ms.chatservice.example";
     }
 }

@@ -101,5 +101,30 @@ namespace SeldaTra
             secure.MakeReadOnly();
             return secure;
         }
+
+        /// <summary>
+        /// Readies a window to be shown as a dialog centred on the program's visible main window,
+        /// or on the screen when there is none. It does not show the window.
+        /// </summary>
+        public static void CreateModalDialog(System.Windows.Window pobjWindow)
+        {
+            try
+            {
+                System.Windows.Window owner = System.Windows.Application.Current?.MainWindow;
+                if (owner != null && owner != pobjWindow && owner.IsVisible && owner.WindowState != System.Windows.WindowState.Minimized)
+                {
+                    pobjWindow.Owner = owner;
+                    pobjWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                }
+                else
+                {
+                    pobjWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteToLogFile("Helper CreateModalDialog Ex_" + ex.Message, LoggingLevel.Error);
+            }
+        }
     }
 }

@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace DrareTo.Views {
+    public partial class CreateMyAccount : Window {
+        public CreateMyAccount() {
+            InitializeComponent();
+            SignupWindow.Attach(this);
+        }
+    }
+}
