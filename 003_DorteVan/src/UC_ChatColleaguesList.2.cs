@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using CefSharp;
 using System.Web;
 using System.Windows.Forms;
 using System.Data.SQLite;
@@ -32,7 +31,7 @@ namespace DorteVan
                 UpdaterDelegate updaterDelegate = null;
                 // After logout nothing is rebound. The logout UI update is queued on the
                 // dispatcher and the method returns at once.
-                if(Constants.loggedInState == LoginStep.LOGGED_OUT)
+                if(Constants.loggedInState == (int)Enums.LoginState.LoggedOut)
                 {
                     this.Dispatcher.BeginInvoke(updaterDelegate ?? (updaterDelegate = () =>
                     {
@@ -142,9 +141,9 @@ namespace DorteVan
 
                     // Raised only when something has subscribed. It gets this control as sender
                     // and null as its argument.
-                    if (this.aot != null)
+                    if (this.CustomChatTeamCompleted != null)
                     {
-                        this.aot(this, null);
+                        this.CustomChatTeamCompleted(this, null);
                     }
 
                     //For Guest user, NoTeamers to return. 

@@ -17,7 +17,7 @@ using System.Windows.Threading;
 
 namespace DorteVan
 {
-	public partial class UC_ChatColleaguesList : UserControl, IDisposable, IComponentConnector, IStyleConnector
+	public partial class UC_ChatColleaguesList : UserControl, IDisposable
 	{
 		/// <summary>
 		/// Rows are written on the UI thread; a null or empty array does nothing. Null rows are
@@ -235,10 +235,10 @@ namespace DorteVan
 							dataRow["chatColleagueID"] = outlookContacts.Email1Address;
 							dataRow["chatWebURL"] = "false";
 							dataRow["chatEmailID"] = outlookContacts.Email1Address;
-							string contactName = this.GetContactName(outlookContacts);
+							string contactName = UC_ChatColleaguesList.GetContactName(outlookContacts);
 							if (outlookContacts.HasPicture)
 							{
-								dataRow["chatPhoto"] = this.GetContactPicturePath(outlookContacts, string.Concat(SeldaTra.Helper.GetFenroDorDataPath(), "\\Temp\\"));
+								dataRow["chatPhoto"] = UC_ChatColleaguesList.GetContactPicturePath(outlookContacts, string.Concat(SeldaTra.Helper.GetFenroDorDataPath(), "\\Temp\\"));
 								dataRow["gridProfileImageVisibility"] = "Visible";
 								dataRow["gridProfilePlaceHolderVisibility"] = "Collapsed";
 							}

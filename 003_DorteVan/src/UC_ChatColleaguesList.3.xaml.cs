@@ -124,7 +124,7 @@ namespace DorteVan
                                 Name = Helper.GetSpecialCharactersFromString(System.Uri.UnescapeDataString(Convert.ToString(userDT.Rows[i]["name"])));
                                 ldrDataRow["chatScreenname"] = Name;
                             }
-                            setImageOrProfilePlaceHolderRow(userDT, ldrDataRow, i, Name, conversationType: "chat");
+                            setImageOrProfilePlaceHolderRow(userDT, ldrDataRow, i, Name, type: "chat");
 
                             string presence_string = userDT.Rows[i]["presence_string"].ToString();
                             // An empty presence from the server is shown as "Offline".
@@ -352,7 +352,7 @@ namespace DorteVan
                                 chatScreenname = Helper.GetSpecialCharactersFromString(System.Uri.UnescapeDataString(Convert.ToString(teamDT.Rows[i]["name"])));
                                 ldrDataRow["chatScreenname"] = chatScreenname;
                             }
-                            setImageOrProfilePlaceHolderRow(teamDT, ldrDataRow, i, chatScreenname, conversationType: "groupchat");
+                            setImageOrProfilePlaceHolderRow(teamDT, ldrDataRow, i, chatScreenname, type: "groupchat");
 
                             ldrDataRow["chatPhoto"] = "pack://application:,,,/Resources/UserControl/chat_defaultuser.png";
                             dr["chatPhoto"] = teamDT.Rows[i]["image_url"];
@@ -543,7 +543,7 @@ namespace DorteVan
                     {
                         try
                         {
-                            MainFrameControl.UpdateLogoutUI();
+                            MainFrameControl.UpdateLogoutUI(string.Empty);
                         }
                         catch (Exception ex)
                         {
@@ -660,8 +660,8 @@ namespace DorteVan
                     MainFrameControl.showAnimationTimer.Stop();
                     MainFrameControl.chatColleaguesListControl.IsEnabled = true;
 
-                    if (aot != null)
-                        aot(this, null);
+                    if (CustomChatTeamCompleted != null)
+                        CustomChatTeamCompleted(this, null);
 
                     // Guest users ("G") never get the no-colleague or invite panel.
                     if (MainFrameControl.CurrentSite.userType == "G")
@@ -714,7 +714,7 @@ namespace DorteVan
                     {
                         try
                         {
-                            MainFrameControl.UpdateLogoutUI();
+                            MainFrameControl.UpdateLogoutUI(string.Empty);
                         }
                         catch (Exception ex)
                         {
@@ -811,8 +811,8 @@ namespace DorteVan
                     MainFrameControl.showAnimationTimer.Stop();
                     MainFrameControl.chatColleaguesListControl.IsEnabled = true;
 
-                    if (aot != null)
-                        aot(this, null);
+                    if (CustomChatTeamCompleted != null)
+                        CustomChatTeamCompleted(this, null);
 
                     if (MainFrameControl.CurrentSite.userType == "G")
                     {

@@ -1,8 +1,5 @@
-using CefSharp;
 using DorteVan.Data;
-using DorteVan.Popups;
 using SeldaTra;
-using SeldaTra.Popups;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -26,7 +23,6 @@ namespace DorteVan
         #region Properties
 
         public event ColleaguesListFetched ColleaguesFetched;
-        public delegate void ColleaguesListFetched(bool isFetched);
         #endregion
 
         #region Event Handlers

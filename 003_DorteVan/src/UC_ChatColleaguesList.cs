@@ -1,23 +1,13 @@
-using CefSharp;
-using CefSharp.Wpf;
 using Hardcodet.Wpf.TaskbarNotification;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using MangoAppsCreateGroupLib;
-using MangoAppsNotesLibrary;
-using MangoAppsCommons;
-using MangoAppsFeedsCommons;
-using MangoAppsFileManagement;
 using DrareTo;
 using SeldaTra;
-using MangoAppsKeyboardListener;
 
-using NotesTagLib;
 using Polenter.Serialization;
-using Polenter.Serialization.Serializing;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -34,11 +24,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Video_Calling;
-using WPFDragNDrop;
-using WPFDragNDrop.DragNDropLogic;
-using SelectRecentlyCreated;
-using RithmAppsCalling;
 
 using System.Drawing;
 using System.Media;
@@ -48,7 +33,6 @@ using System.Speech.Recognition;
 using System.Speech.Synthesis;
 using System.Windows.Media;
 using GalaSoft.MvvmLight;
-using MangoAppsCommons.Authentication;
 namespace DorteVan
 {
     /// <summary>
@@ -273,7 +257,7 @@ namespace DorteVan
                                 {
                                     ldrDataRow["chatPresenceImage"] = "pack://application:,,,/Resources/UserControl/chat_online.png";
                                     ldrDataRow["chatType"] = 1;
-                                    ldrDataRow["chatPresenceType"] = (int)Enums.PresenceType.ONLINE;
+                                    ldrDataRow["chatPresenceType"] = (int)Constants.chatPresenceType.ONLINE;
                                     ldrDataRow["chatPresenceImageVisibility"] = Visibility.Visible.ToString();
                                     ldrDataRow["chatPresenceImageMobileVisibility"] = Visibility.Collapsed.ToString();
                                     ldrDataRow["chatPresenceImageTeamVisibility"] = Visibility.Collapsed.ToString();
@@ -283,7 +267,7 @@ namespace DorteVan
                                 {
                                     ldrDataRow["chatPresenceImage"] = "pack://application:,,,/Resources/UserControl/chat_mobile.png";
                                     ldrDataRow["chatType"] = 1;
-                                    ldrDataRow["chatPresenceType"] = (int)Enums.PresenceType.ONLINE_On_Mobile;
+                                    ldrDataRow["chatPresenceType"] = (int)Constants.chatPresenceType.ONLINE_ON_MOBILE;
                                     // For mobile presence, the regular presence image is hidden
                                     // and the mobile one is shown instead.
                                     ldrDataRow["chatPresenceImageVisibility"] = Visibility.Collapsed.ToString();
@@ -295,7 +279,7 @@ namespace DorteVan
                                 {
                                     ldrDataRow["chatPresenceImage"] = "pack://application:,,,/Resources/UserControl/chat_busy.png";
                                     ldrDataRow["chatType"] = 1;
-                                    ldrDataRow["chatPresenceType"] = (int)Enums.PresenceType.BUSY;
+                                    ldrDataRow["chatPresenceType"] = (int)Constants.chatPresenceType.BUSY;
                                     ldrDataRow["chatPresenceImageVisibility"] = Visibility.Visible.ToString();
                                     ldrDataRow["chatPresenceImageMobileVisibility"] = Visibility.Collapsed.ToString();
                                     ldrDataRow["chatPresenceImageTeamVisibility"] = Visibility.Collapsed.ToString();
@@ -305,7 +289,7 @@ namespace DorteVan
                                 {
                                     ldrDataRow["chatPresenceImage"] = "pack://application:,,,/Resources/UserControl/chat_idle.png";
                                     ldrDataRow["chatType"] = 1;
-                                    ldrDataRow["chatPresenceType"] = (int)Enums.PresenceType.IDLE;
+                                    ldrDataRow["chatPresenceType"] = (int)Constants.chatPresenceType.IDLE;
                                     ldrDataRow["chatPresenceImageVisibility"] = Visibility.Visible.ToString();
                                     ldrDataRow["chatPresenceImageMobileVisibility"] = Visibility.Collapsed.ToString();
                                     ldrDataRow["chatPresenceImageTeamVisibility"] = Visibility.Collapsed.ToString();
@@ -315,7 +299,7 @@ namespace DorteVan
                                 {
                                     ldrDataRow["chatPresenceImage"] = "pack://application:,,,/Resources/UserControl/chat_offline.png";
                                     ldrDataRow["chatType"] = 0;
-                                    ldrDataRow["chatPresenceType"] = (int)Enums.PresenceType.OFFLINE;
+                                    ldrDataRow["chatPresenceType"] = (int)Constants.chatPresenceType.OFFLINE;
                                     ldrDataRow["chatPresenceImageVisibility"] = Visibility.Visible.ToString();
                                     ldrDataRow["chatPresenceImageMobileVisibility"] = Visibility.Collapsed.ToString();
                                     ldrDataRow["chatPresenceImageTeamVisibility"] = Visibility.Collapsed.ToString();
@@ -445,7 +429,7 @@ namespace DorteVan
                                 ldrDataRow["chatType"] = 2;
 
                                 ldrDataRow["chatPresenceImage"] = "pack://application:,,,/Resources/UserControl/chat_team.png";
-                                ldrDataRow["chatPresenceType"] = (int)Enums.PresenceType.TEAMS;
+                                ldrDataRow["chatPresenceType"] = (int)Constants.chatPresenceType.TEAM;
                                 ldrDataRow["chatPresenceImageVisibility"] = Visibility.Collapsed.ToString();
                                 ldrDataRow["chatPresenceImageMobileVisibility"] = Visibility.Collapsed.ToString();
                                 ldrDataRow["chatPresenceImageTeamVisibility"] = Visibility.Visible.ToString();
@@ -620,7 +604,7 @@ namespace DorteVan
                 // Removing the handler before adding it keeps at most one subscription to
                 // OutlookContactsCompleted. A new delegate with the same target and method
                 // compares equal to the stored one, so -= removes any earlier copy.
-                if (aou == null || aou.GetInvocationList().Contains(contactsHandler) == false) // check if already added this will ensure the same call back is not added twice
+                if (OutlookContactsCompleted == null || OutlookContactsCompleted.GetInvocationList().Contains(contactsHandler) == false) // check if already added this will ensure the same call back is not added twice
                 {
                     OutlookContactsCompleted -= contactsHandler;
                     OutlookContactsCompleted += contactsHandler;
@@ -679,7 +663,7 @@ namespace DorteVan
 
                 OutlookContactsCompletedHandler contactsHandler = new OutlookContactsCompletedHandler(UC_ChatColleaguesList_OutlookContactsCompleted);
 
-                if (aou == null || aou.GetInvocationList().Contains(contactsHandler) == false) // check if already added this will ensure the same call back is not added twice
+                if (OutlookContactsCompleted == null || OutlookContactsCompleted.GetInvocationList().Contains(contactsHandler) == false) // check if already added this will ensure the same call back is not added twice
                 {
                     OutlookContactsCompleted -= contactsHandler;
                     OutlookContactsCompleted += contactsHandler;

@@ -1,4 +1,3 @@
-using CefSharp.Wpf;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -604,10 +603,8 @@ namespace DorteVan
             userData.nullifySoldaFenDataObject(userData);
         }
 
-        public delegate void CustomChatTeamCompletedHandler();
         public event CustomChatTeamCompletedHandler CustomChatTeamCompleted;
 
-        public delegate void OutlookContactsCompletedHandler();
         public event OutlookContactsCompletedHandler OutlookContactsCompleted;
 
     }
