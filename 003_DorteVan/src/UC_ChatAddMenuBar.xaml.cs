@@ -20,6 +20,8 @@ namespace DorteVan
       public bool fetchOutlookContactsFromInviteScreen = false;
       public InviteColleagues invitecall;
       public ResourceBundle resBundle = ResourceBundle.GetInstance();
+      // Order of the team list kept in DocUserConfig.document.chatSortOrderTeam (default 1, descending).
+      enum SortTypeTeam { TEAM_ASCENDING = 0, TEAM_DESCENDING = 1 }
       #endregion Variables
 
       #region Constructor

@@ -302,12 +302,12 @@ namespace DorteVan
                         chatScreenObj.btnTeamList.lbMemberList.SelectedIndex = -1;
                     
                 }
-                else if (this.DataContext is TeamOrFollowerMember
+                else if (this.DataContext is ChatScreen.TeamOrFollowersList
                     && TeamMemberItemClickedEvent != null)
                 {
-                    // For TeamOrFollowerMember data the member is passed as the event source, so
+                    // For ChatScreen.TeamOrFollowersList data the member is passed as the event source, so
                     // bubbling handlers can read it.
-                    this.RaiseEvent(new RoutedEventArgs(TeamMemberItemClickedEvent, this.DataContext as TeamOrFollowerMember));
+                    this.RaiseEvent(new RoutedEventArgs(TeamMemberItemClickedEvent, this.DataContext as ChatScreen.TeamOrFollowersList));
                 }
                     }
             }
