@@ -19,5 +19,6 @@ namespace SeldaTra
         public static string STR_LAUNCH_APPLICATION_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Office Chat.exe");
         public static string STR_FENRODOR_APPLICATION_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenroDorSync.exe");
         public static string USERFOLDERPATH = Environment.ExpandEnvironmentVariables("%USERPROFILE%") + "\\";
+        public static string FENRODORSYNCFOLDERPATH = USERFOLDERPATH + "Office Chat Sync";
     }
 }

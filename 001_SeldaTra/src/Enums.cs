@@ -9,7 +9,8 @@ namespace SeldaTra
     public enum SoundNotificationOption { Default }
 
     public enum Feeds_Tab { All_OF_US }
-}
+
+    public enum ApplicationType { Word, Excel, PowerPoint }
 
     /// <summary>
     /// How important a log line is. The parts name many levels; every line is written.
@@ -22,3 +23,4 @@ namespace SeldaTra
         Informational, Comment, CONTENT, FileAndNotification, Detailed, DEBUG, DEBUG_LOG, Debug, DebugLevel4,
         Level_Debugging, FinerDebugging, Verbose, Trace, COMPLETE, Exhaustive, ALL, TEST_ONLY_EVENTS
     }
+}

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Security;
 
@@ -100,6 +101,54 @@ namespace SeldaTra
                 secure.AppendChar(c);
             secure.MakeReadOnly();
             return secure;
+        }
+
+        /// <summary>Set while the ribbon's "overwrite local version" runs.</summary>
+        public static bool mblnIsOverwriteLocalVersionRibbonClick = false;
+
+        public static string GetSettingsConfigFile(bool pblnDelete = false)
+        {
+            return GetConfigFile("Settings.config", pblnDelete);
+        }
+
+        /// <summary>
+        /// The local folder of a site's folder (or file) id in the data folder, created when missing.
+        /// </summary>
+        public static string GetDirectoryPath(string pstrSiteName, string pstrFolderID)
+        {
+            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), pstrSiteName, pstrFolderID)).FullName;
+        }
+
+        /// <summary>
+        /// The folder where the desktop program puts a file it hands to the Office add-in.
+        /// </summary>
+        public static string GetOfficePluginDirectoryPath(string pstrSiteName, string pstrFileID)
+        {
+            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), "OfficePlugin", pstrSiteName, pstrFileID)).FullName;
+        }
+
+        /// <summary>
+        /// Opens a file, folder or program through the shell.
+        /// </summary>
+        public static void StartProcess(string pstrFileName, string pstrArguments, bool pblnWaitForExit, bool pblnHidden)
+        {
+            ProcessStartInfo lobjInfo = new ProcessStartInfo(pstrFileName, pstrArguments) { UseShellExecute = true };
+            if (pblnHidden)
+                lobjInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            using (Process lobjProcess = Process.Start(lobjInfo))
+            {
+                if (pblnWaitForExit && lobjProcess != null)
+                    lobjProcess.WaitForExit();
+            }
+        }
+
+        /// <summary>
+        /// Starts the desktop program when it is not running.
+        /// </summary>
+        public static void ShowFenroDorfromOffice()
+        {
+            if (Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Constants.STR_LAUNCH_APPLICATION_PATH)).Length == 0 && File.Exists(Constants.STR_LAUNCH_APPLICATION_PATH))
+                StartProcess(Constants.STR_LAUNCH_APPLICATION_PATH, string.Empty, false, false);
         }
     }
 }

@@ -82,5 +82,16 @@ namespace SeldaTra
                 }
             }
         }
+
+        /// <summary>Default settings when the file is missing, null when it can't be read.</summary>
+        public SettingsConfig ReadSettingsConfig(string pstrFileName)
+        {
+            return File.Exists(pstrFileName) ? Read<SettingsConfig>(pstrFileName) : new SettingsConfig();
+        }
+
+        public bool SaveSettingsConfig(SettingsConfig config, string pstrFileName)
+        {
+            return Save(config, pstrFileName);
+        }
     }
 }

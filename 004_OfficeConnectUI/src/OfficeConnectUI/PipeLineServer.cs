@@ -29,7 +29,7 @@ namespace OfficeConnectUI
 
             try
             {
-                pipeServer = new NamedPipeServerStream(Constants.FENRODORSERVERPLUGINPIPE + Process.GetCurrentProcess().SessionId, PipeDirection.In, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+                pipeServer = new NamedPipeServerStream(Constants.FENRODORSERVERPLUGINPIPE + Process.GetCurrentProcess().SessionId, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
 
                 while (true)
                 {
@@ -47,9 +47,9 @@ namespace OfficeConnectUI
                                 decoder.GetChars(buffer, 0, bytesRead, chars, 0, false);
                                 messageBuilder.Append(chars, 0, count);
                             }
-                        } while (bytesRead > 0 && !pipeServer.IsMessageComplete);
+                        } while (bytesRead > 0);
                         decoder.Reset();
-                        if (bytesRead > 0)
+                        if (messageBuilder.Length > 0)
                             Invoke(messageBuilder.ToString());
                     } while (bytesRead != 0);
                     pipeServer.Disconnect();

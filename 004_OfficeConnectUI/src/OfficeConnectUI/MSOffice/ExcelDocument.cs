@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Threading;
 using SeldaTra;
 using Microsoft.Office.Interop.Excel;
-using OfficeConnectUI.ConnectorFrame;
 
 namespace OfficeConnectUI.MSOffice
 {

@@ -19,8 +19,6 @@ using System.Linq;
 using System.Threading;
 using System.Text.RegularExpressions;
 using SeldaTra;
-using OfficeConnectUI.MSOffice.Proxy;
-using OfficeConnectUI.OfficeUtilityClass;
 
 #endregion
 
@@ -595,11 +593,10 @@ namespace OfficeConnectUI.MSOffice
                 return false;
             }
 
-            // The key is put back on so the session id can be sent as a query string and passed by
-            // ref to GetResponse.
+            // The key is put back on so the session id can be sent as a query string.
             method = "_felix_session_id=" + method;
             SoldaFenWrapper req = new SoldaFenWrapper(false, site.URL, site.URL + "/api/files/references/" + attachmentRefId + ".json?" + method);
-            responseString = req.GetResponse("GET", string.Empty, ref method, false);
+            responseString = req.GetResponse("GET", string.Empty, out method, false);
             if (responseString != string.Empty)
             {
                 DataTable response = Connector.GetDataFromJSON(responseString, "ms_response");

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Microsoft.Office.Core;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using SeldaTra.Contract;
 using System.Management;
 
 namespace OfficeConnectUI.MSOffice

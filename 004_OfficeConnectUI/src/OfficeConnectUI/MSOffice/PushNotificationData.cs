@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Microsoft.Office.Interop.PowerPoint;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
-using SeldaTra.Contract;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security.Cryptography;
 using System.Windows.Interop;

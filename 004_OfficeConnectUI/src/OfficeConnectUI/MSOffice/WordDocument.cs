@@ -39,7 +39,7 @@ namespace OfficeConnectUI.MSOffice
         /// focus, its tracked entry is unlocked when needed, its co-authoring session or timer is
         /// stopped, and it is removed.
         /// </summary>
-        public void RemoveDocumentAfterSaveAsEvent(Document pobjWordDocument)
+        public void RemoveDocumentAfterSaveAsEvent(Microsoft.Office.Interop.Word.Document pobjWordDocument)
         {
             try
             {
