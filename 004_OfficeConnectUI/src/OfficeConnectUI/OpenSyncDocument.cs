@@ -327,7 +327,7 @@ namespace OfficeConnectUI
         private static string CombineWithinFolder(string folder, string fileName)
         {
             string combinedPath = folder + "\\" + fileName;
-            string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + "\\";
+            string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             string fullPath = Path.GetFullPath(combinedPath);
             if (!fullPath.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase))
                 throw new InvalidDataException("File name resolves outside of the document folder: " + fileName);
