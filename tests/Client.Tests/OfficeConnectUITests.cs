@@ -116,6 +116,7 @@ namespace Client.Tests
             PipeLineServer.NotifyPipeLineDataReceivedEvent handler = data => { received = data; arrived.Set(); };
             PipeLineServer._pipeLineDataReceivedEvent += handler;
             string name = Constants.FENRODORSERVERPLUGINPIPE + Process.GetCurrentProcess().SessionId;
+            using (new TempAppData())
             try
             {
                 new ThisAddIn().OnConnection(new Microsoft.Office.Interop.Word.Application());
@@ -139,7 +140,8 @@ namespace Client.Tests
         {
             string[] last = new string[2];
             string prefix = Serve(r => "oauth_token_secret=ts&oauth_token=tk", last);
-            new DropBoxAuthentication("appkey", "appsecret") { serverUrl = prefix }.GetToken(null);
+            using (new TempAppData())
+                new DropBoxAuthentication("appkey", "appsecret") { serverUrl = prefix }.GetToken(null);
 
             var query = System.Web.HttpUtility.ParseQueryString(new Uri(last[0]).Query);
             Assert.Equal("appkey", query["oauth_consumer_key"]);
