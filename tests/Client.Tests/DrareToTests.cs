@@ -6,7 +6,7 @@ namespace Client.Tests
 {
     public class DrareToTests
     {
-        [WpfFact]
+        [Fact]
         public void SignupDomainUrl_JoinsDomain_WithSuffixOfSignupUrl()
         {
             using (var temp = new TempAppData())
@@ -20,19 +20,6 @@ namespace Client.Tests
                     Assert.Equal(expected, controller.SignupDomainUrl);
                 }
             }
-        }
-    }
-
-    /// <summary>
-    /// A fact about a class with a WPF-typed field: Mono cannot load such a class (it has no
-    /// PresentationFramework), so there the test is skipped; it runs on Windows.
-    /// </summary>
-    public sealed class WpfFactAttribute : FactAttribute
-    {
-        public WpfFactAttribute()
-        {
-            if (Type.GetType("Mono.Runtime") != null)
-                Skip = "PresentationFramework does not load under Mono";
         }
     }
 }
