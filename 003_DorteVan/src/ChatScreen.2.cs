@@ -1,4 +1,3 @@
-using CefSharp;
 using GalaSoft.MvvmLight.Messaging;
 using DorteVan.Acknowledgement;
 using DorteVan.Data;

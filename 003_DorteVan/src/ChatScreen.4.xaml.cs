@@ -18,14 +18,8 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Hardcodet.Wpf.TaskbarNotification;
-using DorteVan.Controls;
 using DorteVan.Data;
 using SeldaTra;
-using SeldaTra.Box;
-using SeldaTra.Controls;
-using SeldaTra.Data;
-using SeldaTra.Enums;
-using SeldaTra.NativeMethods;
 using Application = System.Windows.Application;
 using Cursors = System.Windows.Input.Cursors;
 using DataObject = System.Windows.DataObject;
@@ -39,7 +33,6 @@ namespace DorteVan
 {
     public partial class ChatScreen : UserControl, INotifyPropertyChanged
     {
-        public delegate void DoWorkDelegateforAcknowledgedData(string pmsgID, string pinitials, UC_ChatReceiveMessageControl ucReceiveControl);
 
          /// <summary>
          /// The timer elapses on a worker thread, so the change is passed to the dispatcher.

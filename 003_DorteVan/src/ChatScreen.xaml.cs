@@ -19,27 +19,16 @@ namespace DorteVan
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
-    using Utility;
     using DorteVan.Data;
-    using DorteVan.Util;
-    using FenroDor.Engine;
     using System.Runtime.Remoting.Messaging;
     using System.Data;
-    using Hardcodet.Wpf.TaskbarNotification.Interop;
     using DorteVan.WPFWindow;
     using SeldaTra;
-    using CefSharp.Internals;
-    using CefSharp.Structs;
     using DorteVan.WPFWindow.ChatScreen_SubHelper;
     using System.Windows.Controls.Primitives;
-    using DorteVan.ViewModels;
 
     public partial class ChatScreen : UserControl, INotifyPropertyChanged, IDisposable
     {
-        /// <summary>
-        /// Subscribers of _AutoDestructiveStripStrip receive a width and a height.
-        /// </summary>
-        public delegate void AutoDestructiveStripStrip(double width, double Height);
 
         #region Properties & Variable Declaration for Fetch Messages
         private bool firstTimeFetch = true;
@@ -329,131 +318,6 @@ namespace DorteVan
         BackgroundWorker mobjBackgroundWorker = null;
         #endregion
 
-        #region Controls
-        internal Image imgarrow;
-        internal Border gridDelete;
-        internal CheckBox chkSelectAll;
-        internal Button btnDeleteSelction;
-        internal Button btnCancelSelection;
-        internal CircularProgressBar ProgressBarDelete;
-        internal Border gridSearch;
-        internal Image btnSearch;
-        internal TextBox txtSearch;
-        internal StackPanel gridSearchButtons;
-        internal Grid imgCancelSearch;
-        internal Button btnSearchOnWeb;
-        internal Border gridNewHeader;
-        internal ListBox colleagueListBox;
-        internal AutoCompleteBox ColleagueSearch;
-        internal Popup TeamChatTooltipPopup;
-        internal Grid newHeadercloseGrid;
-        internal Image imgnewHeaderClose;
-        internal Grid addColleagueTickGrid;
-        internal Image imgaddColleagueTick;
-        internal Grid addColleaguecloseGrid;
-        internal Image imgaddColleagueClose;
-        internal Border gridHeader;
-        internal Grid gridSearchButton;
-        internal Grid gridMemberMenu;
-        internal UC_TeamMemberList btnTeamList;
-        internal Grid gridAddMemberToTeam;
-        internal Image imgAddMemberToTeamMenu;
-        internal CircularProgressBar ProgressBarHuddle;
-        internal Grid gridUserEditInfo;
-        internal TextBox txtbxRename;
-        internal Grid renameConvGrid;
-        internal Image imgrenameConvTick;
-        internal Grid renameConvCloseGrid;
-        internal Image imgRenameConvClose;
-        internal Grid gridUserInfo;
-        internal Image imgStatus;
-        internal TextBlock txtChatUserName;
-        internal TextBlock txtChatUserActiveAt;
-        internal Grid gridMuteConvo;
-        internal Menu imageMute;
-        internal MenuItem unmuteConvo;
-        internal Grid gridUpdate;
-        internal Image imgUpdate;
-        internal Grid gridMoreMenuchat;
-        internal Menu moreMenuChat;
-        internal MenuItem _mnuHuddle;
-        internal MenuItem _mnuinfo;
-        internal MenuItem _mnuViewFiles;
-        internal Separator mnuFirstSeparator;
-        internal MenuItem _mnuRefreshChat;
-        internal MenuItem _mnuCopyChat;
-        internal MenuItem _mnuDeleteMessage;
-        internal MenuItem _mnuCreateGroupConversation;
-        internal Image _mnuHuddleImg;
-        internal MenuItem mnuFollow;
-        internal CircularProgressBar ProgressBarUpload;
-        internal Grid gridMoreMenu;
-        internal Menu moreMenu;
-        internal MenuItem mnuAddMembers;
-        internal Image mnuAddMembersImg;
-        internal Separator _mnuSeparator;
-        internal MenuItem mnuSetGroupSetting;
-        internal Image mnuSetGroupSettingImg;
-        internal MenuItem mnuViewFiles;
-        internal MenuItem mnuViewMembers;
-        internal Image mnuViewMembersImg;
-        internal Separator _mnuSecondSeparator;
-        internal MenuItem mnuMuteConvo;
-        internal Image mnuMuteConvoImg;
-        internal Separator mnuSecondSeparator;
-        internal MenuItem mnuRefreshChat;
-        internal MenuItem mnuCopyChat;
-        internal MenuItem mnuDeleteMessage;
-        internal Separator mnuThirdSeparator;
-        internal MenuItem mnuHuddle;
-        internal Image mnuHuddleImg;
-        internal MenuItem mnuConfigureIntegrations;
-        internal Separator mnuFourthSeparator;
-        internal MenuItem mnuLeaveChat;
-        internal MenuItem mnuDeleteConv;
-        internal Grid closeGrid;
-        internal Image imgClose;
-        internal Grid gridAutoDeleteMessage;
-        internal TextBlock txtAutoDelete;
-        internal Image imgCloseAutodestructGrid;
-        internal ListBox ChatListBox;
-        internal Grid TypingGrid;
-        internal StackPanel TypingListBox;
-        internal Grid ProgressBarGrid;
-        internal Border brdProgressBar;
-        internal ProgressBar totalFilesProgressBar;
-        internal TextBlock UploadFileCountBlock;
-        internal TextBlock UploadTimeBlock;
-        internal Border gridUnreadMessage;
-        internal TextBlock NewMessageCount;
-        internal Grid gridChatMessage;
-        internal Border MessagePanel;
-        internal TextBlock txtChatMessage;
-        internal Grid gridPleaseWait;
-        internal TextBlock txtPleaseWaitMessage;
-        internal Border gridStatusMessage;
-        internal Image imgstausgridMessage;
-        internal TextBlock txtStatusMessage;
-        internal Image imgstausgridclose;
-        internal ScrollViewer Singleuplodscroll;
-        internal WrapPanel stkAttach;
-        internal Border gridSend;
-        internal Grid gridSendBox;
-        internal Grid gridChatOptions;
-        internal Grid gridChatAcknowledgement;
-        internal Grid gridAttachment;
-        internal Image imgAttachment;
-        internal Image ImgAcknowledgementRequired;
-        internal Grid gridChatAttachment;
-        internal Grid btnInsertEmojis;
-        internal StackPanel searchPanel;
-        internal Label lblEnterText;
-        internal TextBox ChatTextBox;
-        internal Button btnSendMessage;
-        internal Grid gridNoSend;
-        internal Run txtHelpSendBox;
-        internal Grid gridGroupCreate;
-        #endregion
 
         #region Constructor
         /// <summary>
