@@ -532,6 +532,212 @@ namespace DorteVan
             gridGroupCreate = new Grid();
             Grid groupCreateCloseGrid = new Grid();
             groupCreateCloseGrid.MouseLeftButtonDown += imgCloseNoIM_MouseLeftButtonDown;
+
+            // Placement, in the plainest layout: header rows on top, the message list in the
+            // middle, typing, progress, notices and the send box below. Images get a drawn glyph
+            // so the grids around them can be clicked.
+            Func<string, ImageSource> glyph = path => new DrawingImage(new GeometryDrawing(null, new Pen(Brushes.Gray, 1.5), Geometry.Parse(path)));
+            const string close = "M0,0 L10,10 M10,0 L0,10", tick = "M0,5 L4,9 L10,1";
+            Func<Grid, string, Image, Grid> hit = (grid, path, image) =>
+            {
+                image = image ?? new Image();
+                image.Width = image.Height = 12;
+                image.Margin = new Thickness(4);
+                image.Source = glyph(path);
+                grid.Background = Brushes.Transparent;
+                grid.Children.Add(image);
+                return grid;
+            };
+            Func<Orientation, UIElement[], StackPanel> stack = (orientation, children) =>
+            {
+                StackPanel panel = new StackPanel { Orientation = orientation };
+                foreach (UIElement child in children) panel.Children.Add(child);
+                return panel;
+            };
+            Func<UIElement, UIElement, DockPanel> dockRight = (right, fill) =>
+            {
+                DockPanel dock = new DockPanel();
+                DockPanel.SetDock(right, Dock.Right);
+                dock.Children.Add(right);
+                dock.Children.Add(fill);
+                return dock;
+            };
+            Func<string, MenuItem[], MenuItem> menuRoot = (header, items) =>
+            {
+                MenuItem root = new MenuItem { Header = header };
+                foreach (MenuItem item in items) root.Items.Add(item);
+                return root;
+            };
+
+            imgarrow.Source = glyph("M0,6 L6,0 L12,6");
+            imgarrow.Width = 12;
+            imgarrow.HorizontalAlignment = HorizontalAlignment.Left;
+
+            chkSelectAll.Content = "Select All";
+            btnDeleteSelction.Content = "Delete Selected";
+            btnDeleteSelction.IsEnabled = false;
+            btnCancelSelection.Content = "Cancel";
+            ProgressBarDelete.Visibility = Visibility.Collapsed;
+            gridDelete.Child = stack(Orientation.Horizontal, new UIElement[] { chkSelectAll, btnDeleteSelction, btnCancelSelection, ProgressBarDelete });
+            gridDelete.Visibility = Visibility.Collapsed;
+
+            btnSearch.Source = glyph("M7,7 L11,11 M0,4 A4,4 0 1 1 8,4 A4,4 0 1 1 0,4");
+            btnSearch.Width = 12;
+            DockPanel.SetDock(btnSearch, Dock.Left);
+            gridSearchButtons.Orientation = Orientation.Horizontal;
+            gridSearchButtons.Children.Add(hit(imgCancelSearch, close, null));
+            btnSearchOnWeb.Content = "Search on web";
+            gridSearchButtons.Children.Add(btnSearchOnWeb);
+            DockPanel searchRow = dockRight(gridSearchButtons, txtSearch);
+            searchRow.Children.Insert(0, btnSearch);
+            gridSearch.Child = searchRow;
+            gridSearch.Visibility = Visibility.Collapsed;
+
+            colleagueListBox.ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(WrapPanel)));
+            ScrollViewer.SetHorizontalScrollBarVisibility(colleagueListBox, ScrollBarVisibility.Disabled);
+            colleagueListBox.MaxHeight = 110;
+            ColleagueSearch.MinWidth = 250;
+            colleagueListBox.Items.Add(ColleagueSearch);
+            TeamChatTooltipPopup.Child = new Border { Background = Brushes.LightYellow, Padding = new Thickness(6), Child = new TextBlock { Text = "Add one more co-worker to start a group conversation" } };
+            newHeadercloseGrid.Visibility = addColleagueTickGrid.Visibility = addColleaguecloseGrid.Visibility = Visibility.Collapsed;
+            gridNewHeader.Child = dockRight(stack(Orientation.Horizontal, new UIElement[] { hit(newHeadercloseGrid, close, imgnewHeaderClose), hit(addColleagueTickGrid, tick, imgaddColleagueTick), hit(addColleaguecloseGrid, close, imgaddColleagueClose) }), colleagueListBox);
+            gridNewHeader.Visibility = Visibility.Collapsed;
+
+            imgStatus.Width = 16;
+            imgStatus.HorizontalAlignment = HorizontalAlignment.Left;
+            imgStatus.VerticalAlignment = VerticalAlignment.Center;
+            StackPanel userTexts = stack(Orientation.Vertical, new UIElement[] { txtChatUserName, txtChatUserActiveAt });
+            userTexts.Margin = new Thickness(20, 0, 0, 0);
+            gridUserInfo.Children.Add(imgStatus);
+            gridUserInfo.Children.Add(userTexts);
+            gridUserEditInfo.Children.Add(dockRight(stack(Orientation.Horizontal, new UIElement[] { hit(renameConvGrid, tick, imgrenameConvTick), hit(renameConvCloseGrid, close, imgRenameConvClose) }), txtbxRename));
+            gridUserEditInfo.Visibility = Visibility.Collapsed;
+            Grid userArea = new Grid();
+            userArea.Children.Add(gridUserInfo);
+            userArea.Children.Add(gridUserEditInfo);
+
+            unmuteConvo.Header = "UNMUTE";
+            imageMute.Items.Add(menuRoot("MUTED", new[] { unmuteConvo }));
+            gridMuteConvo.Children.Add(imageMute);
+            gridMuteConvo.Visibility = Visibility.Collapsed;
+            gridMemberMenu.Children.Add(btnTeamList);
+            _mnuHuddle.Header = mnuHuddle.Header = "HUDDLE";
+            _mnuinfo.Header = "INFO";
+            _mnuViewFiles.Header = "FILES";
+            _mnuRefreshChat.Header = mnuRefreshChat.Header = "REFRESH";
+            _mnuCopyChat.Header = mnuCopyChat.Header = "COPY CHAT";
+            _mnuDeleteMessage.Header = mnuDeleteMessage.Header = "DELETE MESSAGES";
+            _mnuCreateGroupConversation.Header = "CREATE GROUP";
+            mnuAddMembers.Header = "ADD MEMBERS";
+            mnuMuteConvo.Header = "MUTE GROUP";
+            mnuConfigureIntegrations.Header = "INTEGRATIONS";
+            _mnuHuddle.Icon = _mnuHuddleImg;
+            mnuAddMembers.Icon = mnuAddMembersImg;
+            mnuSetGroupSetting.Icon = mnuSetGroupSettingImg;
+            mnuViewMembers.Icon = mnuViewMembersImg;
+            mnuMuteConvo.Icon = mnuMuteConvoImg;
+            mnuHuddle.Icon = mnuHuddleImg;
+            MenuItem chatMenuRoot = menuRoot("MORE", new[] { _mnuHuddle, _mnuinfo, _mnuViewFiles });
+            chatMenuRoot.Items.Add(mnuFirstSeparator);
+            foreach (MenuItem item in new[] { _mnuRefreshChat, _mnuCopyChat, _mnuDeleteMessage, _mnuCreateGroupConversation, mnuFollow }) chatMenuRoot.Items.Add(item);
+            moreMenuChat.Items.Add(chatMenuRoot);
+            gridMoreMenuchat.Children.Add(moreMenuChat);
+            MenuItem groupMenuRoot = new MenuItem { Header = "MORE" };
+            foreach (Control item in new Control[] { mnuAddMembers, _mnuSeparator, mnuSetGroupSetting, mnuViewFiles, mnuViewMembers, _mnuSecondSeparator, mnuMuteConvo, mnuSecondSeparator, mnuRefreshChat, mnuCopyChat, mnuDeleteMessage, mnuThirdSeparator, mnuHuddle, mnuConfigureIntegrations, mnuFourthSeparator, mnuLeaveChat, mnuDeleteConv }) groupMenuRoot.Items.Add(item);
+            moreMenu.Items.Add(groupMenuRoot);
+            gridMoreMenu.Children.Add(moreMenu);
+            ProgressBarHuddle.Visibility = ProgressBarUpload.Visibility = Visibility.Collapsed;
+            StackPanel headerButtons = stack(Orientation.Horizontal, new UIElement[] { gridMuteConvo, hit(gridUpdate, "M9,5 A4,4 0 1 1 5,1 L8,1", imgUpdate), hit(gridSearchButton, "M7,7 L11,11 M0,4 A4,4 0 1 1 8,4 A4,4 0 1 1 0,4", null), gridMemberMenu, hit(gridAddMemberToTeam, "M5,0 L5,10 M0,5 L10,5", imgAddMemberToTeamMenu), ProgressBarHuddle, ProgressBarUpload, gridMoreMenuchat, gridMoreMenu, hit(closeGrid, close, imgClose) });
+            gridHeader.Child = dockRight(headerButtons, userArea);
+
+            gridAutoDeleteMessage.Children.Add(txtAutoDelete);
+            hit(autoDeleteCloseGrid, close, imgCloseAutodestructGrid).HorizontalAlignment = HorizontalAlignment.Right;
+            gridAutoDeleteMessage.Children.Add(autoDeleteCloseGrid);
+            gridAutoDeleteMessage.Visibility = Visibility.Collapsed;
+
+            FrameworkElementFactory chatScroll = new FrameworkElementFactory(typeof(ScrollViewer), "ChatScrollViewer");
+            chatScroll.SetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty, ScrollBarVisibility.Disabled);
+            chatScroll.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+            ChatListBox.Template = new ControlTemplate(typeof(ListBox)) { VisualTree = chatScroll };
+            ChatListBox.HorizontalContentAlignment = HorizontalAlignment.Stretch;
+            txtPleaseWaitMessage.HorizontalAlignment = HorizontalAlignment.Center;
+            txtPleaseWaitMessage.VerticalAlignment = VerticalAlignment.Center;
+            gridPleaseWait.Children.Add(txtPleaseWaitMessage);
+            gridPleaseWait.Visibility = Visibility.Collapsed;
+            Grid messageArea = new Grid();
+            messageArea.Children.Add(ChatListBox);
+            messageArea.Children.Add(gridPleaseWait);
+
+            TypingGrid.Children.Add(TypingListBox);
+            TypingGrid.Visibility = Visibility.Hidden;
+            progressCloseImage.Width = progressCloseImage.Height = 12;
+            progressCloseImage.Source = glyph(close);
+            totalFilesProgressBar.Height = 6;
+            brdProgressBar.Child = dockRight(progressCloseImage, stack(Orientation.Vertical, new UIElement[] { totalFilesProgressBar, stack(Orientation.Horizontal, new UIElement[] { UploadFileCountBlock, UploadTimeBlock }) }));
+            ProgressBarGrid.Children.Add(brdProgressBar);
+            ProgressBarGrid.Visibility = Visibility.Hidden;
+            gridUnreadMessage.Child = NewMessageCount;
+            gridUnreadMessage.Visibility = Visibility.Collapsed;
+            MessagePanel.Child = txtChatMessage;
+            gridChatMessage.Children.Add(MessagePanel);
+            gridChatMessage.Visibility = Visibility.Collapsed;
+            DockPanel statusRow = dockRight(hit(statusCloseGrid, close, imgstausgridclose), txtStatusMessage);
+            statusRow.Children.Insert(0, imgstausgridMessage);
+            DockPanel.SetDock(imgstausgridMessage, Dock.Left);
+            gridStatusMessage.Child = statusRow;
+            gridStatusMessage.Visibility = Visibility.Collapsed;
+            Singleuplodscroll.MaxHeight = 120;
+            Singleuplodscroll.Content = stkAttach;
+            stkAttach.Visibility = Visibility.Collapsed;
+
+            gridChatAcknowledgement.Visibility = Visibility.Collapsed;
+            hit(gridChatAcknowledgement, "M5,0 L5,6 M5,8 L5,10", null);
+            gridAttachment.Visibility = Visibility.Collapsed;
+            hit(gridChatAttachment, "M3,9 L3,3 A2,2 0 0 1 7,3 L7,8", imgAttachment);
+            ImgAcknowledgementRequired.Width = ImgAcknowledgementRequired.Height = 12;
+            ImgAcknowledgementRequired.Source = glyph(tick);
+            ImgAcknowledgementRequired.Visibility = Visibility.Collapsed;
+            hit(btnInsertEmojis, "M0,5 A5,5 0 1 1 10,5 A5,5 0 1 1 0,5 M3,6 A2,2 0 0 0 7,6", null);
+            gridChatOptions.Children.Add(stack(Orientation.Horizontal, new UIElement[] { gridChatAcknowledgement, gridAttachment, ImgAcknowledgementRequired, gridChatAttachment, btnInsertEmojis }));
+            DockPanel.SetDock(gridChatOptions, Dock.Left);
+            ChatTextBox.AcceptsReturn = true;
+            ChatTextBox.TextWrapping = TextWrapping.Wrap;
+            ChatTextBox.MaxHeight = 100;
+            lblEnterText.Content = "Type message here...";
+            lblEnterText.Foreground = Brushes.Gray;
+            searchPanel.IsHitTestVisible = false;
+            searchPanel.Children.Add(lblEnterText);
+            Grid textArea = new Grid();
+            textArea.Children.Add(ChatTextBox);
+            textArea.Children.Add(searchPanel);
+            btnSendMessage.Content = "SEND";
+            DockPanel sendRow = dockRight(btnSendMessage, textArea);
+            sendRow.Children.Insert(0, gridChatOptions);
+            gridSendBox.Children.Add(sendRow);
+            helpLink.Inlines.Add("Learn more");
+            TextBlock noSendText = new TextBlock { TextWrapping = TextWrapping.Wrap };
+            noSendText.Inlines.Add(txtHelpSendBox);
+            noSendText.Inlines.Add(" ");
+            noSendText.Inlines.Add(helpLink);
+            gridNoSend.Children.Add(dockRight(hit(noSendCloseGrid, close, null), noSendText));
+            gridNoSend.Visibility = Visibility.Collapsed;
+            gridGroupCreate.Children.Add(dockRight(hit(groupCreateCloseGrid, close, null), new TextBlock { Text = "Only admins can start a conversation with more members.", TextWrapping = TextWrapping.Wrap }));
+            gridGroupCreate.Visibility = Visibility.Collapsed;
+            Grid sendArea = new Grid();
+            sendArea.Children.Add(gridSendBox);
+            sendArea.Children.Add(gridNoSend);
+            sendArea.Children.Add(gridGroupCreate);
+            gridSend.Child = sendArea;
+
+            DockPanel root = new DockPanel();
+            StackPanel top = stack(Orientation.Vertical, new UIElement[] { imgarrow, gridDelete, gridSearch, gridNewHeader, gridHeader, gridAutoDeleteMessage });
+            StackPanel bottom = stack(Orientation.Vertical, new UIElement[] { TypingGrid, ProgressBarGrid, gridUnreadMessage, gridChatMessage, gridStatusMessage, Singleuplodscroll, gridSend });
+            DockPanel.SetDock(top, Dock.Top);
+            DockPanel.SetDock(bottom, Dock.Bottom);
+            root.Children.Add(top);
+            root.Children.Add(bottom);
+            root.Children.Add(messageArea);
+            Content = root;
         }
 
         /// <summary>
