@@ -610,7 +610,7 @@ namespace DorteVan
         /// exactly two items (Count - 1 equals 1), it is not already open, and the conversation is
         /// not a group chat.
         /// </summary>
-        public void ShowTeamChatTooltipPopup(ComposeTeamControl teamControl)
+        public void ShowTeamChatTooltipPopup(ComposeTeamControl teamControl = null)
         {
             if (teamControl == null)
             {
