@@ -69,9 +69,9 @@ namespace DorteVan
         /// This is fetched from GetInstance on every access rather than cached, so each use sees
         /// whatever instance that call returns.
         /// </summary>
-        static private FenroDor.Engine.SocketEngine MySocketEngine
+        static private SocketEngine MySocketEngine
         {
-            get { return FenroDor.Engine.SocketEngine.GetInstance(); }
+            get { return SocketEngine.GetInstance(); }
         }
 
         public static void StartEngine()
@@ -184,7 +184,7 @@ namespace DorteVan
             bool retValue = false;
             if (MySocketEngine != null)
             {
-                retValue = MySocketEngine.Send(sendMessageText);
+                retValue = MySocketEngine.SendMessage(sendMessageText);
             }
 
             return retValue;

@@ -622,9 +622,9 @@ namespace DorteVan
         /// <summary>
         /// Each read returns the engine's shared instance rather than a field of this control.
         /// </summary>
-        public static FenroDor.Engine.SocketEngine MySocketEngine
+        public static SocketEngine MySocketEngine
         {
-            get { return FenroDor.Engine.SocketEngine.GetInstance(); }
+            get { return SocketEngine.GetInstance(); }
         }
 
         public string SocketConnectionStatus

@@ -1,4 +1,3 @@
-using CefSharp;
 using DorteVan.PushHandling;
 using SeldaTra;
 using Newtonsoft.Json.Linq;
@@ -9,7 +8,6 @@ using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using FenroDor.Engine;
 
 namespace DorteVan
 {

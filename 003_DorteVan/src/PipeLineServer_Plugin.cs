@@ -227,10 +227,8 @@ namespace DorteVan
 
                     int dataLen = 0;
 
-                    // Scans the whole buffer up to the first 0xCC byte, not only the bytes read. A
-                    // 3-byte read yields dataLen 256 when no 0xCC is present, and the decoded text
-                    // then ends in 253 NUL characters.
-                    for (int i = 0; i < PipeLineServer_Plugin.BufferSize; i++)
+                    // Scans the bytes read up to the first 0xCC byte.
+                    for (int i = 0; i < bytesRead; i++)
                     {
                         string bt = buffer[i].ToString("x2");
 
@@ -263,6 +261,9 @@ namespace DorteVan
                         }
                     }
                 }
+
+                // The client closing its end completes a message sent without a NUL.
+                Invoke(sb.ToString());
 
                 clientse.stream.Close();
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Security;
-using FenroDor.Engine;
 using SeldaTra;
 using System.Timers;
 using System.Net.Sockets;
@@ -291,7 +290,7 @@ namespace DorteVan
                     Helper.WriteToLogFile("sendHeartBeatJob_DoWork COOKIE----", LoggingLevel.Debug);
                     string strHearBeat = Constants.HEARTBEAT_MESSAGE_FORMAT;
                     strHearBeat = String.Format(strHearBeat, _pushData.strUserID, _pushData.strSessionID);
-                    var result = MySocketEngine.Send(strHearBeat);
+                    var result = MySocketEngine.SendMessage(strHearBeat);
                     if (!result)
                     {
                         EventSocketSuccessfulltDISConnected();
@@ -358,14 +357,14 @@ namespace DorteVan
             try
             {
                 Helper.WriteToLogFile("PushEngine OnConnect---1: " + updateInformation.NotificationMessage + "::" + MySocketEngine.currentSocketType.ToString(), LoggingLevel.Error);
-                if (MySocketEngine.ConnectionStatus == SocketEngine.SocketStatus.Connected)
+                if (MySocketEngine.ConnectionStatus == System.Net.WebSockets.WebSocketState.Open)
                 {
                     // The user name and image path go into XML attributes, so they are escaped
                     // with SecurityElement.Escape; quotes or angle brackets in them would
                     // otherwise break the subscribe stanza.
                     string subMessage = "<iq type=\"set\" from=\"{0}\" to=\"-1\"><pubsub xmlns=\"http://jabber.org/protocol/pubsub\"><subscribe platform=\"13\" jid=\"{1}\" userName=\"{2}\" userImage=\"{3}\" device_id=\"{4}\" chat_file_upload_push=\"false\"></subscribe></pubsub></iq>";
                     subMessage = string.Format(subMessage, _pushData.strUserID, _pushData.strSessionID, SecurityElement.Escape(_pushData.strUserName), SecurityElement.Escape(_pushData.strUserImgSourceFile), Constants.SYNC_COMPUTER_UNIQUE_ID);
-                    bool subscribeSendStatus = MySocketEngine.Send(subMessage);
+                    bool subscribeSendStatus = MySocketEngine.SendMessage(subMessage);
                     if (subscribeSendStatus)
                     {
                         Helper.WriteToLogFile("PushEngine OnConnect---2 Subscribe Request Send Successfully: " + updateInformation.NotificationMessage + "::" + MySocketEngine.currentSocketType.ToString(), LoggingLevel.Error);

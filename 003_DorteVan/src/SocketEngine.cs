@@ -7,7 +7,7 @@ namespace DorteVan
     /// Delivers strings to the sync process or plugin over PipeClient. Anything not delivered waits
     /// in a queue in Constants until a later delivery succeeds.
     /// </summary>
-    public static class SocketEngine
+    public partial class SocketEngine
     {
         /// <summary>
         /// Sends the specified data.

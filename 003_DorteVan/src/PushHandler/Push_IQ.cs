@@ -9,9 +9,7 @@ using SeldaTra;
 using FenroDorTransferObject;
 using System.Data.SQLite;
 using System.Windows;
-using FenroDorPushHandler;
-using FenroDorCommons.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace DorteVan.PushHandler
 {

@@ -3,10 +3,9 @@ using System.Data;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows.Threading;
-using FenroDorCommons.Model;
 using FenroDorTransferObject;
 using SeldaTra;
-using Microsoft.Practices.Unity;
+using Unity;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace DorteVan.PushHandler

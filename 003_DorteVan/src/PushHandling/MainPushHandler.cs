@@ -5,9 +5,7 @@ using System.Xml;
 using System.Data;
 using System.IO;
 using System.Threading.Tasks;
-using FenroDor.Engine;
 using System.Threading;
-using Utility;
 using SeldaTra;
 
 #endregion
