@@ -89,7 +89,7 @@ namespace DorteVan
             try
             {
                 bool is_Enable = DocUserConfig.document.Reminder_Enable_Sound;
-                string sound = DocUserConfig.document.Reminder_Sound;
+                int sound = DocUserConfig.document.Reminder_Sound;
 
                 if (is_Enable)
                 {
