@@ -1237,7 +1237,7 @@ namespace DorteVan
                             {
                                 pMessageString = PulseRequestEncoder.CreateACKRequest(conversationUserid,
                                                   string.Empty, conversationId,
-                                                   string.Empty, "0", Constants.SESSION_ID);
+                                                   string.Empty, Constants.SESSION_ID, "0");
                             }
                         }
 
