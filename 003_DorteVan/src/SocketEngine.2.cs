@@ -58,14 +58,22 @@ namespace DorteVan
         /// </summary>
         public static SocketEngine GetInstance(SupportedSocketTypes socketType)
         {
+            SocketEngine replaced = null;
+            SocketEngine engine;
             lock (instanceLock)
             {
                 if (instance != null && instance.currentSocketType != socketType)
-                    instance.Dispose();
+                {
+                    replaced = instance;
+                    instance = null;
+                }
                 if (instance == null)
                     instance = new SocketEngine(socketType);
-                return instance;
+                engine = instance;
             }
+            if (replaced != null)
+                replaced.Dispose();
+            return engine;
         }
 
         public void Connect(string url)
@@ -179,7 +187,7 @@ namespace DorteVan
         /// </summary>
         private void OnDisconnected(string reason)
         {
-            lock (instanceLock)
+            lock (this)
             {
                 if (ConnectionStatus == WebSocketState.Closed)
                     return;
@@ -194,10 +202,13 @@ namespace DorteVan
         /// </summary>
         public void Dispose()
         {
-            lock (instanceLock)
+            lock (this)
             {
                 disposed = true;
                 ConnectionStatus = WebSocketState.Closed;
+            }
+            lock (instanceLock)
+            {
                 if (instance == this)
                     instance = null;
             }
