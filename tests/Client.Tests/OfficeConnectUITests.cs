@@ -64,7 +64,7 @@ namespace Client.Tests
                 string dated = Path.GetDirectoryName(local) + "\\" + DateTime.Now.ToString("dd-MMM-yyyy") + "_report.docx";
                 BackgroundWorker worker = null;
                 Task<bool> save = Task.Run(() => app.CurrentDocument.Save("", "", site, ref worker));
-                Assert.True(SpinWait.SpinUntil(() => File.Exists(dated), 5000));
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(dated) && new FileInfo(dated).Length > 0, 5000));
                 Assert.Equal("quarterly figures", File.ReadAllText(dated));
                 // The plug-in's pipe of the desktop program (003), which the save waits for.
                 using (var server = new NamedPipeServerStream("fenrodorserverplugin9192pipe" + Process.GetCurrentProcess().SessionId, PipeDirection.In))
