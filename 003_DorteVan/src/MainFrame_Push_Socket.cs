@@ -1,4 +1,3 @@
-using CefSharp;
 using DorteVan.PushHandling;
 using SeldaTra;
 using Newtonsoft.Json.Linq;
@@ -9,7 +8,6 @@ using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using FenroDor.Engine;
 
 namespace DorteVan
 {
@@ -1239,7 +1237,7 @@ namespace DorteVan
                             {
                                 pMessageString = PulseRequestEncoder.CreateACKRequest(conversationUserid,
                                                   string.Empty, conversationId,
-                                                   string.Empty, "0", Constants.SESSION_ID);
+                                                   string.Empty, Constants.SESSION_ID, "0");
                             }
                         }
 
