@@ -1,6 +1,4 @@
-using CefSharp;
 using GalaSoft.MvvmLight.Messaging;
-using DorteVan.Acknowledgement;
 using DorteVan.Data;
 using SeldaTra;
 using Newtonsoft.Json;

@@ -14,18 +14,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using DorteVan.Controls;
 using DorteVan.Data;
-using FenroDorPresence;
 using SeldaTra;
-using ChatEngine = FenroDorService.ChatEngine;
-using MemberData = FenroDorPresence.MemberData;
 using UserStatus = SeldaTra.UserStatus;
 using static SeldaTra.Helper;
 using static SeldaTra.ThreadManager;
 using System.Resources;
-using DorteVan.Modules.Nudge;
-using DorteVan.UserControl.Message;
 
 namespace DorteVan
 {

@@ -1,10 +1,6 @@
 using Hardcodet.Wpf.TaskbarNotification;
 using FenroDorCommons;
-using FenroDorCommons.JSONConnectors;
-using DorteVan.Controls;
-using DorteVan.Converters;
 using DorteVan.Data;
-using DorteVan.HoverControls;
 using SeldaTra;
 using System;
 using System.Collections.Generic;

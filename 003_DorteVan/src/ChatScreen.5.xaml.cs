@@ -1,12 +1,6 @@
-using CefSharp;
-using CefSharp.Wpf;
 using Hardcodet.Wpf.TaskbarNotification;
 using FenroDorCommons;
-using DorteVan.Application;
-using DorteVan.CustomControl;
 using DorteVan.Data;
-using DorteVan.MServices;
-using DorteVan.Resource.ChatSearch;
 using SeldaTra;
 using Microsoft.Win32;
 using System;
@@ -19,13 +13,9 @@ using System.Windows.Input;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Windows.Shell;
 using System.Windows.Media.Animation;
-using DorteVan.WpfSlick;
-using DorteVan.Resource.WpfLocalization;
 using System.Windows.Navigation;
-using DorteVan.ViewModel;
 using System.Windows.Interop;
 using Newtonsoft.Json;
-using CustomControl;
 using System.Data.SQLite;
 
 namespace DorteVan

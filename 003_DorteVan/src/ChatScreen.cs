@@ -1,7 +1,3 @@
-using CefSharp;
-using CefSharp.Wpf;
-using DorteVan.Common;
-using DorteVan.Common.Chat;
 using DorteVan.Data;
 using DorteVan.WPFWindow.ChatScreen_SubHelper;
 using SeldaTra;
@@ -24,17 +20,14 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using windowsNotification;
 using static DorteVan.Data.ConversationData;
 using Color = System.Drawing.Color;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using System.Windows.Interop;
 using static DorteVan.InboxHelper;
-using DorteVan.Utility;
 using System.Security.Cryptography;
 using System.Windows.Resources;
-using DorteVan.Common.Chat.Enums;
 
 // ReSharper disable once CheckNamespace
 namespace DorteVan

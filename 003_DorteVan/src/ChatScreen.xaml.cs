@@ -19,20 +19,14 @@ namespace DorteVan
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
-    using Utility;
     using DorteVan.Data;
-    using DorteVan.Util;
     using FenroDor.Engine;
     using System.Runtime.Remoting.Messaging;
     using System.Data;
-    using Hardcodet.Wpf.TaskbarNotification.Interop;
     using DorteVan.WPFWindow;
     using SeldaTra;
-    using CefSharp.Internals;
-    using CefSharp.Structs;
     using DorteVan.WPFWindow.ChatScreen_SubHelper;
     using System.Windows.Controls.Primitives;
-    using DorteVan.ViewModels;
 
     public partial class ChatScreen : UserControl, INotifyPropertyChanged, IDisposable
     {

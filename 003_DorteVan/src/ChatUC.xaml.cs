@@ -1,8 +1,5 @@
-using CefSharp;
-using CefSharp.Wpf;
 using Hardcodet.Wpf.TaskbarNotification;
 using FenroDorCommons;
-using DorteVan.CommonClasses;
 using DorteVan.Data;
 using SeldaTra;
 using System;
@@ -15,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using Office_Chat.Common;
 
 namespace DorteVan
 {

@@ -1,6 +1,5 @@
 #region NameSpace
 
-using FenroDorComponentsUtility;
 using SeldaTra;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;

@@ -1,5 +1,3 @@
-using CefSharp;
-using CefSharp.Wpf;
 using Microsoft.Win32;
 using FenroDorCommons;
 using SeldaTra;

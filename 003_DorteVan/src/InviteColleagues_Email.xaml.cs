@@ -15,8 +15,6 @@ using System.Runtime.Serialization.Json;
 using System.Text.RegularExpressions;
 using System.Drawing;
 using System.Web.UI;
-using FenroDorEmailSignup;
-using DorteVan.InviteColleagues;
 using SeldaTra;
 using WinForms = System.Windows.Forms;
 #endregion

@@ -1,8 +1,4 @@
-using MangoAppsCommons;
 using SeldaTra;
-using MangoMsgLib.GlobalContentClasses;
-using MangoMsgLib.ModelClasses;
-using MangoMsgLib.RequestResponseClasses;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -10,8 +10,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using FenroDorCommons.Model.Inbox;
-using FenroDorCommons.WebSockets;
 using SeldaTra;
 using Microsoft.Win32;
 using Polenter.Serialization;

@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml;
-using DorteVan.Administration;
 using DorteVan.WPFWindow;
 using SeldaTra;
 using Application = System.Windows.Application;

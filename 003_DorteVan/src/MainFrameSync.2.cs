@@ -1,7 +1,4 @@
-using MangoAppsJson;
 using SeldaTra;
-using MangoAppsCommons;
-using DorteVan.Controls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,3 @@
-using CefSharp;
-using FenroDor.Notification.Infrastructure;
-using DorteVan.Log;
 using DorteVan.Properties;
 using SeldaTra;
 using System;

@@ -1,6 +1,5 @@
 using DorteVan.Data;
 using DorteVan.Properties;
-using DorteVan.UserControllers;
 using DrareTo;
 using SeldaTra;
 using System;

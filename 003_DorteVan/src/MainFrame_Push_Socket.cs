@@ -1,4 +1,3 @@
-using CefSharp;
 using DorteVan.PushHandling;
 using SeldaTra;
 using Newtonsoft.Json.Linq;

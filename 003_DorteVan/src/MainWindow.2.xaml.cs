@@ -1,7 +1,5 @@
 using DorteVan.Data;
 using DorteVan.HelperClasses;
-using DorteVan.HelperClasses.IdleHandler;
-using DorteVan.Model;
 using DorteVan.WPFWindow;
 using DrareTo;
 using SeldaTra;

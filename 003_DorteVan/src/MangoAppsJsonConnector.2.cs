@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Web;
-using MangoAppsApplication;
 
 
 using System.Net.Security;
@@ -14,7 +13,6 @@ using Newtonsoft.Json;
 
 using System.IO.Compression;
 using MangoAppsCommons.Interfaces;
-using MangoAppsCommons.Models;
 using Point = System.Windows.Point;
 
 namespace DorteVan

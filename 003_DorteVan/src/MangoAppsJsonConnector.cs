@@ -1,16 +1,9 @@
 using System;
 using System.Web;
 using System.Windows;
-using MangoAppsCommons.Client;
-using MangoAppsCommons.ClientRequests;
-using MangoAppsCommons.Compiler;
 using MangoAppsCommons.Interfaces;
-using MangoAppsCommons.Service.Requests;
-using MangoAppsCommons.Server.Responses;
 using System.Windows.Controls;
 using DorteVan;
-using DorteVan.UserControls;
-using MangoAppsCommons.Server.ServerResponeJSonWrappers;
 
 namespace DorteVan
 {

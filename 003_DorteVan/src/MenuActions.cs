@@ -17,7 +17,6 @@ using System.Windows.Media;
 using System.Windows.Input;
 using DorteVan.WPFWindow;
 using System.Text;
-using DorteVan.UserControls;
 
 namespace DorteVan
 {

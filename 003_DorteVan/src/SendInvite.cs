@@ -1,16 +1,10 @@
 using System;
 using System.Linq;
 using System.Windows;
-using MangoAppsCommons;
 using SeldaTra;
 using System.Runtime.Serialization.Json;
-using MangoAppsCommons.View;
-using MangoAppsCommons.Widgets.Discover.Model;
 using System.Windows.Threading;
-using MangoAppsCommons.Model;
 using System.Data;
-using MangoAppsCommons.Utility;
-using MangoAppsCommons.Constants;
 
 
 namespace DorteVan

@@ -5,13 +5,11 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 
-using CefSharp;
 
 using System.Windows.Ink;
 using DorteVan.Data;
 using System.Runtime.ConstrainedExecution;
 using System.Windows.Threading;
-using CefSharp.Wpf;
 using Newtonsoft.Json;
 using SeldaTra;
 using System.Security.Cryptography;

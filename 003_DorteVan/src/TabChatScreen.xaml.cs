@@ -1,10 +1,7 @@
 #region Namespaces
 
-using EmojiPickerControls;
 using FenroDorCommons;
 using DorteVan.Data;
-using DorteVan.Data.Constants;
-using DorteVan.Data.Providers;
 using DorteVan.WPFWindow;
 using SeldaTra;
 using System;
@@ -19,14 +16,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using static EmojiPickerControls.EmojiBoard_GIF;
 using static SeldaTra.ConnectorHelper;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using System.Linq;
-using Office_Chat.Connector;
 using static DorteVan.MainFrame;
-using FenroDor.WPFWindow;
 #endregion
 
 namespace DorteVan

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using CefSharp;
 using System.Web;
 using System.Windows.Forms;
 using System.Data.SQLite;

@@ -1,8 +1,5 @@
-using CefSharp;
 using DorteVan.Data;
-using DorteVan.Popups;
 using SeldaTra;
-using SeldaTra.Popups;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

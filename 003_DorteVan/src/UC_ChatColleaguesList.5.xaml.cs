@@ -1,6 +1,4 @@
 using DorteVan.HelperClasses;
-using DorteVan.RDPClasses;
-using DorteVan.Windows;
 using SeldaTra;
 using System;
 using System.Collections.Concurrent;

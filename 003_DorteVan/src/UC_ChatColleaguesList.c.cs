@@ -1,10 +1,5 @@
-using DorteVan.Commons.Utilities;
 using DorteVan.Data;
-using DorteVan.DataBase;
-using DorteVan.View;
-using DorteVan.ViewModel;
 using SeldaTra;
-using SeldaTra.Web;
 using Newtonsoft.Json;
 using Polenter.Serialization;
 using System;

@@ -1,23 +1,13 @@
-using CefSharp;
-using CefSharp.Wpf;
 using Hardcodet.Wpf.TaskbarNotification;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using MangoAppsCreateGroupLib;
-using MangoAppsNotesLibrary;
-using MangoAppsCommons;
-using MangoAppsFeedsCommons;
-using MangoAppsFileManagement;
 using DrareTo;
 using SeldaTra;
-using MangoAppsKeyboardListener;
 
-using NotesTagLib;
 using Polenter.Serialization;
-using Polenter.Serialization.Serializing;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -34,11 +24,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Video_Calling;
-using WPFDragNDrop;
-using WPFDragNDrop.DragNDropLogic;
-using SelectRecentlyCreated;
-using RithmAppsCalling;
 
 using System.Drawing;
 using System.Media;
@@ -48,7 +33,6 @@ using System.Speech.Recognition;
 using System.Speech.Synthesis;
 using System.Windows.Media;
 using GalaSoft.MvvmLight;
-using MangoAppsCommons.Authentication;
 namespace DorteVan
 {
     /// <summary>

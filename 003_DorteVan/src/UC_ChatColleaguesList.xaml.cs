@@ -1,4 +1,3 @@
-using CefSharp.Wpf;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,10 +1,6 @@
 using Hardcodet.Wpf.TaskbarNotification;
-using FenroDorClient;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
-using DorteVan.SetChatActions;
-using FenroDorPipeManager;
-using FenroDorTokenHelper;
 using SeldaTra;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -29,7 +25,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using DrareTo;
-using DorteVan.Landing_Page;
 
 
 namespace DorteVan

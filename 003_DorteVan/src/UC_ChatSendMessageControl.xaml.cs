@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Hardcodet.Wpf.TaskbarNotification;
-using DorteVan.Classes.Update;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
 using SeldaTra;

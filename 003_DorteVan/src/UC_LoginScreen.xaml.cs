@@ -1,11 +1,10 @@
 using GalaSoft.MvvmLight.Messaging;
 using MangoAppsCommons.Interfaces;
-using MangoAppsCommons.Model;
-using MangoAppsConnector.Usercontrol.Templates;
-using DorteVan.OctaAuthentication.usercontrol;
 using DrareTo;
 using SeldaTra;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 using System;
 using System.Data;
 using System.Diagnostics;
@@ -20,7 +19,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Utility;
 
 namespace DorteVan
 {

@@ -1,4 +1,3 @@
-using DorteVan.ContactListHelper;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
 using DorteVan.WPFWindow;

@@ -1,8 +1,4 @@
-using CefSharp;
-using CefSharp.Wpf;
 using SeldaTra;
-using FenroDorWindows;
-using dorteVan;
 using System;
 using System.Windows;
 using System.Windows.Controls;

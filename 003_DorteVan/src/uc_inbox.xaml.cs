@@ -9,9 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using DorteVan.Data;
-using DorteVan.Enums;
 using SeldaTra;
-using SeldaTra.DataStructures;
 
 namespace DorteVan
 {

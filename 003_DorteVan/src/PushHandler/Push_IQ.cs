@@ -6,12 +6,10 @@ using System.IO;
 using Polenter.Serialization;
 using System.Threading;
 using SeldaTra;
-using FenroDorTransferObject;
 using System.Data.SQLite;
 using System.Windows;
-using FenroDorPushHandler;
 using FenroDorCommons.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace DorteVan.PushHandler
 {

@@ -4,9 +4,8 @@ using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows.Threading;
 using FenroDorCommons.Model;
-using FenroDorTransferObject;
 using SeldaTra;
-using Microsoft.Practices.Unity;
+using Unity;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace DorteVan.PushHandler

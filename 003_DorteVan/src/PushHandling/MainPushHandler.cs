@@ -7,7 +7,6 @@ using System.IO;
 using System.Threading.Tasks;
 using FenroDor.Engine;
 using System.Threading;
-using Utility;
 using SeldaTra;
 
 #endregion

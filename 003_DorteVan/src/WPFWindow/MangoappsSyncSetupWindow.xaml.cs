@@ -10,7 +10,6 @@ using System.Windows.Media;
 using SeldaTra;
 using System.Collections;
 using System.Threading;
-using MangoAppsXml;
 using System.Windows.Threading;
 using System.Data;
 using System.Xml;
