@@ -16,9 +16,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using DorteVan.Data;
 using SeldaTra;
-using UserStatus = SeldaTra.UserStatus;
 using static SeldaTra.Helper;
-using static SeldaTra.ThreadManager;
 using System.Resources;
 
 namespace DorteVan

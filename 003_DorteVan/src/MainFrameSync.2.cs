@@ -519,7 +519,7 @@ namespace DorteVan
                 }
                 else
                 {
-                    if (SeldaTra.CurrentSite.userType.ToUpper() == "S" && !istrial)
+                    if (CurrentSite.userType.ToUpper() == "S" && !istrial)
                     {                     
                             headertabUserControl.mnuUpgradeNow.Header = " Change Plan";
                             mainApplicationWindowObject.mnuUpgradeNow.Header = "Change Plan";
