@@ -1363,7 +1363,7 @@ namespace DorteVan
 
                 // After the resize, the window is registered again as an app bar on the right
                 // edge.
-                AppBarFunctions.SetAppBar(this, ABEdge.Right);
+                AppBarFunctions.SetAppBar(this, ABEdge.ABE_RIGHT);
             }
         }
 

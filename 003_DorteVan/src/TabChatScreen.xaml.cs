@@ -1274,7 +1274,7 @@ namespace DorteVan
                     FrameLeftBorder.ReleaseMouseCapture();
                     // The app bar is registered again on release so the reserved strip on the
                     // right matches the new width.
-                    AppBarFunctions.SetAppBar(this, ABEdge.RIGHT);
+                    AppBarFunctions.SetAppBar(this, ABEdge.ABE_RIGHT);
                 }
             }
             catch (Exception ex)
@@ -2024,7 +2024,7 @@ namespace DorteVan
                 // The width is set before SetAppBar so the app bar reserves 350, which is the
                 // window's MinWidth.
                 this.Width = 350;
-                AppBarFunctions.SetAppBar(this, ABEdge.RIGHT);
+                AppBarFunctions.SetAppBar(this, ABEdge.ABE_RIGHT);
 
                 mnuDock.Visibility = Visibility.Collapsed;
                 mnuUnDock.Visibility = Visibility.Visible;
@@ -2046,7 +2046,7 @@ namespace DorteVan
             try
             {
                 // The app bar is removed before the width is restored to 475.
-                AppBarFunctions.SetAppBar(this, ABEdge.NONE);
+                AppBarFunctions.SetAppBar(this, ABEdge.ABE_NONE);
                 mnuDock.Visibility = Visibility.Visible;
                 mnuUnDock.Visibility = Visibility.Collapsed;
 
