@@ -356,13 +356,13 @@ namespace SeldaTra
             return System.Text.RegularExpressions.Regex.IsMatch(pstrEmail ?? string.Empty, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
         }
 
-        /// <summary>Compares dotted versions; true when the first is lower than the second.</summary>
+        /// <summary>Compares dotted versions; true when the first (none counts as lowest) is lower than the second.</summary>
         public static bool GetCompareVerionNumber(string pstrCurrent, string pstrOther)
         {
             Version current, other;
-            if (!Version.TryParse(pstrCurrent, out current) || !Version.TryParse(pstrOther, out other))
+            if (!Version.TryParse(pstrOther, out other))
                 return false;
-            return current < other;
+            return !Version.TryParse(pstrCurrent, out current) || current < other;
         }
 
         /// <summary>Major file version of a program, 0 when it can't be read.</summary>
