@@ -21,7 +21,7 @@ namespace SeldaTra
         public static string STR_LAUNCH_APPLICATION_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Office Chat.exe");
         public static string STR_FENRODOR_APPLICATION_PATH = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenroDorSync.exe");
         public static string USERFOLDERPATH = Environment.ExpandEnvironmentVariables("%USERPROFILE%") + "\\";
-            // Shared state and texts of the desktop program.
+        // Shared state and texts of the desktop program.
         public enum LoggedInStatus { LoggedOut = 0 }
         public enum FenroDorState { LoggedOut = 0 }
         public static class LoggedState { public static int LOGGEDIN_OFFLINE = 2; }
@@ -88,7 +88,6 @@ namespace SeldaTra
         public static bool FenroDorSync_Socket_Connected = false;
 
         public static string FENRODOR_APPDATA_PATH = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        public static string FENRODORSYNCFOLDERPATH = USERFOLDERPATH + "FenroDorSync\\";
         public static string MANGOAPPSSYNCFOLDERPATH = USERFOLDERPATH + "MangoAppsSync\\";
         public static string FENRODORSYNC_CONFIG_FOLDER_PATH = Path.Combine(FENRODOR_APPDATA_PATH, "FenroDorSync");
         public static string MANGOAPPSSYNC_CONFIG_FOLDER_PATH = Path.Combine(FENRODOR_APPDATA_PATH, "MangoAppsSync");
@@ -148,5 +147,9 @@ namespace SeldaTra
         public static string STR_UNKNOWNUSER = "Unknown User";
         public static string STR_MESSAGEDELETE_R = "Messages are deleted once read";
         public static string STR_MESSAGEDELETE_TIME = "Messages are deleted after {0} {1}";
+        public static string FENRODORSYNCFOLDERPATH = USERFOLDERPATH + "Office Chat Sync";
+
+        // The server the sign-up wizard creates domains and accounts on.
+        public static string SIGNUP_URL_Selected = "https://ms.chatservice.example";
     }
 }

@@ -29,11 +29,6 @@ namespace DorteVan
         #region Fields
 
         private bool interruptedFlag = false;
-        private int Unreadchatcount;
-        private DispatcherTimer ChatMessageGridHideTimer;
-        private DispatcherTimer ChatStatusMessageGridHideTimer;
-        private DispatcherTimer showPleaseWaitAnimationTimer = new DispatcherTimer();
-        private bool tempFlagIsNewChat = false;
 
         #endregion Fields
 

@@ -33,7 +33,6 @@ namespace DorteVan
 {
     public partial class ChatScreen : UserControl, INotifyPropertyChanged
     {
-        public delegate void DoWorkDelegateforAcknowledgedData(string pmsgID, string pinitials, UC_ChatReceiveMessageControl ucReceiveControl);
 
          /// <summary>
          /// The timer elapses on a worker thread, so the change is passed to the dispatcher.
@@ -611,7 +610,7 @@ namespace DorteVan
         /// exactly two items (Count - 1 equals 1), it is not already open, and the conversation is
         /// not a group chat.
         /// </summary>
-        public void ShowTeamChatTooltipPopup(ComposeTeamControl teamControl)
+        public void ShowTeamChatTooltipPopup(ComposeTeamControl teamControl = null)
         {
             if (teamControl == null)
             {

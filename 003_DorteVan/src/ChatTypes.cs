@@ -31,9 +31,10 @@ namespace DorteVan
         }
     }
 
-    /// <summary>What a chat acknowledgement (read receipt) push message carries.</summary>
-    public class AckData
-    {
-        public string conversation_id = string.Empty;
-    }
+    /// <summary>
+    /// Conversation kinds the chat screen compares conversation.type with, by name.
+    /// </summary>
+    public enum MessageType { outlookchat }
+
+    public enum EnumChatType { groupchat }
 }

@@ -8,7 +8,6 @@ using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using FenroDor.Engine;
 
 namespace DorteVan
 {
@@ -1238,7 +1237,7 @@ namespace DorteVan
                             {
                                 pMessageString = PulseRequestEncoder.CreateACKRequest(conversationUserid,
                                                   string.Empty, conversationId,
-                                                   string.Empty, "0", Constants.SESSION_ID);
+                                                   string.Empty, Constants.SESSION_ID, "0");
                             }
                         }
 

@@ -6,9 +6,9 @@ using System.IO;
 using Polenter.Serialization;
 using System.Threading;
 using SeldaTra;
+using FenroDorTransferObject;
 using System.Data.SQLite;
 using System.Windows;
-using FenroDorCommons.Model;
 using Unity;
 
 namespace DorteVan.PushHandler

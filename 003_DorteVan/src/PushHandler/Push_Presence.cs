@@ -3,7 +3,7 @@ using System.Data;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows.Threading;
-using FenroDorCommons.Model;
+using FenroDorTransferObject;
 using SeldaTra;
 using Unity;
 using GalaSoft.MvvmLight.Messaging;

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Data;
 using System.IO;
 using System.Threading.Tasks;
-using FenroDor.Engine;
 using System.Threading;
 using SeldaTra;
 
