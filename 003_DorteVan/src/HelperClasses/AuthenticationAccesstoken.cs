@@ -1,4 +1,5 @@
 using System.IO;
+using SeldaTra;
 
 namespace DorteVan.HelperClasses
 {
@@ -16,7 +17,7 @@ namespace DorteVan.HelperClasses
         /// <summary>The access token for a sign-in code or refresh token; empty: no access granted.</summary>
         public string GetAccessToken(string pstrCode, string pstrService)
         {
-            SeldaTra.Helper.WriteToLogFile("GetAccessToken " + pstrService + ": sign-in service not available", LoggingLevel.Info);
+            Helper.WriteToLogFile("GetAccessToken " + pstrService + ": sign-in service not available", LoggingLevel.Info);
             return string.Empty;
         }
 
