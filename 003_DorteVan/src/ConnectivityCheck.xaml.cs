@@ -1,5 +1,4 @@
 using Hardcodet.Wpf.TaskbarNotification;
-using DorteVan.WPFUserControl;
 using SeldaTra;
 using System;
 using System.Net.Sockets;

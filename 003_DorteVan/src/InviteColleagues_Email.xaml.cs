@@ -15,8 +15,6 @@ using System.Runtime.Serialization.Json;
 using System.Text.RegularExpressions;
 using System.Drawing;
 using System.Web.UI;
-using FenroDorEmailSignup;
-using DorteVan.InviteColleagues;
 using SeldaTra;
 using WinForms = System.Windows.Forms;
 #endregion
@@ -485,6 +483,25 @@ namespace DorteVan
             return true;
         }
         #endregion
+
+        /// <summary>
+        /// Puts a contact picked in the Google or Outlook dialog into the first unused row, adding
+        /// a row when all are in use.
+        /// </summary>
+        internal void AddContact(string name, string email)
+        {
+            StackPanel row = staAllEmails.Children.Cast<StackPanel>().FirstOrDefault(r => ((TextBox)r.Children[2]).Foreground == System.Windows.Media.Brushes.Gray);
+            if (row == null)
+            {
+                AddMore(1);
+                row = (StackPanel)staAllEmails.Children[staAllEmails.Children.Count - 1];
+            }
+            TextBox txtBoxName = (TextBox)row.Children[1];
+            TextBox txtBoxEmail = (TextBox)row.Children[2];
+            txtBoxName.Text = name;
+            txtBoxEmail.Text = email;
+            txtBoxName.Foreground = txtBoxEmail.Foreground = (SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom("#FF343434");
+        }
 
         private void AddMore_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {            

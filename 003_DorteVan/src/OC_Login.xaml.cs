@@ -913,7 +913,6 @@ namespace DorteVan
             try
             {
                 //To store data into the constant class
-                Constants.CURRENT_URL = purl;
                 string old_url = Constants.CURRENT_URL;
                 old_url = old_url.Contains("https://") ? old_url.Replace("https://", string.Empty) : old_url;
 

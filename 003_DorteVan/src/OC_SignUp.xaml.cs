@@ -1,4 +1,3 @@
-using DorteVan.Connector;
 using SeldaTra;
 using System;
 using System.Collections.Generic;

@@ -4,10 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using SeldaTra;
-using DalveTec;
-using MangoMsgLib.GlobalContentClasses;
-using MangoMsgLib.RequestResponseClasses;
-using MangoAppsCommons;
 
 namespace DorteVan
 {

@@ -1,8 +1,7 @@
-using CefSharp;
 using DorteVan.Properties;
 using DorteVan.WPFWindow;
 using SeldaTra;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;

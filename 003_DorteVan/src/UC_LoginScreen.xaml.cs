@@ -1,11 +1,11 @@
 using GalaSoft.MvvmLight.Messaging;
-using MangoAppsCommons.Interfaces;
-using MangoAppsCommons.Model;
-using MangoAppsConnector.Usercontrol.Templates;
-using DorteVan.OctaAuthentication.usercontrol;
+using FenroDorCommons.Interfaces;
+using FenroDorCommons.Model;
 using DrareTo;
 using SeldaTra;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 using System;
 using System.Data;
 using System.Diagnostics;
@@ -20,7 +20,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Utility;
 
 namespace DorteVan
 {
@@ -104,7 +103,7 @@ namespace DorteVan
             {
 
                 UnityContainer container = new UnityContainer();
-                container.RegisterType<IMangoDataService, MangoAppsJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
+                container.RegisterType<IMangoDataService, FenroDorJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
 
                 _loginAfterSignupHandled = false;
                 Messenger.Default.Register<LoginDataModel>(this, new Action<LoginDataModel>(CallLogin));
@@ -130,7 +129,7 @@ namespace DorteVan
             {
                 UnityContainer container = new UnityContainer();
 
-                container.RegisterType<IMangoDataService, MangoAppsJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
+                container.RegisterType<IMangoDataService, FenroDorJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
 
                 _loginAfterSignupHandled = false;
                 Messenger.Default.Register<LoginDataModel>(this, new Action<LoginDataModel>(CallLogin));
@@ -300,7 +299,7 @@ namespace DorteVan
                 try
                 {
                     SoldaFen request = (SoldaFen)sender;
-                    request.mobjConnector.LoginResponseEvent -= new MangoAppsJsonConnector.NotifyLoginResponseEvent(OnLoggedIn);
+                    request.mobjConnector.LoginResponseEvent -= new FenroDorJsonConnector.NotifyLoginResponseEvent(OnLoggedIn);
                     string purl = request.requestData.domainURL;
                     string pusername = request.requestData.userID;
                     string ppassword = request.requestData.password;
@@ -351,7 +350,7 @@ namespace DorteVan
                             bool pblnemployeeModeratorFlag = false;
                             string has_default_photo = "false";
                             bool blnLogin = false;
-                            DataSet myDataSet = MangoAppsJsonConnector.GetDataSetFromJSON(strResponse, DataTableName.CONFIGURATIONS);
+                            DataSet myDataSet = FenroDorJsonConnector.GetDataSetFromJSON(strResponse, DataTableName.CONFIGURATIONS);
                             if (myDataSet != null)
                             {
                                 if (myDataSet.Tables.Contains(DataTableName.MS_ERRORS) && myDataSet.Tables.Contains(DataTableName.ERROR))
@@ -365,7 +364,7 @@ namespace DorteVan
                                 {
                                     try
                                     {
-                                        if (myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUIForLoginAndLogout.Status.DP) || myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUIForLoginAndLogout.Status.WP))
+                                        if (myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUI_Login_Logout.Status.DP) || myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUI_Login_Logout.Status.WP))
                                         {
                                             MainFrameControl.updateUI_Login_Logout.DeviceWipeOut(myDataSet.Tables[DataTableName.ACCESS].Rows[0]["message"].ToString(), myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString(), request.requestData.domainURL, request.requestData.userID);
                                         }
@@ -787,7 +786,7 @@ namespace DorteVan
                 if (bln)
                 {
                     string strResponse = string.Empty;
-                    MangoAppsJsonConnector mangoAppsJsonConnector = new MangoAppsJsonConnector(purl);
+                    FenroDorJsonConnector mangoAppsJsonConnector = new FenroDorJsonConnector(purl);
                     mangoAppsJsonConnector.FormName = "AddAccount";
                     mangoAppsJsonConnector.LoginResponseEvent += OnLoggedIn;
                     mangoAppsJsonConnector.Authenticate(purl + ServiceAPIs.LoginAPI.URL, pusername, ppassword, MangoAppsJSONFields.LoginFields.LOGIN_METHOD_NORMALLOGIN, false, null, true);
@@ -1046,7 +1045,7 @@ namespace DorteVan
             string pDomainEndtrial = string.Empty;
 
             SoldaFen request = (SoldaFen)sender;
-            request.mobjConnector.GoogleAuthLoginResponseEvent -= new MangoAppsJsonConnector.NotifyGoogleAuthLoginResponseEvent(OnGoogleAuthLoggedIn);
+            request.mobjConnector.GoogleAuthLoginResponseEvent -= new FenroDorJsonConnector.NotifyGoogleAuthLoginResponseEvent(OnGoogleAuthLoggedIn);
             string purl = request.requestData.domainURL;
             MainFrameControl.checkJSONResponseAndSetNetworkUnavailableGrid();
             string strResponse = request.requestData.strResponse;
@@ -1255,7 +1254,7 @@ namespace DorteVan
             if (bln)
             {
                 String strResponse = string.Empty;
-                MangoAppsJsonConnector mangoAppsJsonConnector = new MangoAppsJsonConnector(purl);
+                FenroDorJsonConnector mangoAppsJsonConnector = new FenroDorJsonConnector(purl);
                 mangoAppsJsonConnector.FormName = "AddAccount" + strResponse;
                 mangoAppsJsonConnector.GoogleAuthLoginResponseEvent += OnGoogleAuthLoggedIn;
                 mangoAppsJsonConnector.AuthenticateUsingCookie(purl + ServiceAPIs.LoginAPI.URL, true);

@@ -5,16 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Net.Sockets;
-using MangoAppsCommons;
-using MangoMsgLib.RequestResponseClasses;
-using MangoMsgLib.GlobalContentClasses;
-using MangoMsgLib.ModelClasses;
 using System.IO;
-using MangoMsgLib.RequestResponseClasses.AdminRequestResponseClasses;
-using DalveTec.HelperFunctions.OfficeChat;
 using System.Windows.Media.Animation;
 using SeldaTra;
-using DalveTec;
 
 namespace DorteVan
 {

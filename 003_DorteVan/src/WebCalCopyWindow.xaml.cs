@@ -1,4 +1,3 @@
-using CefSharp;
 using FenroDorCommons;
 using System;
 using System.Windows;
