@@ -8,15 +8,25 @@ using System.Windows.Controls;
 namespace DorteVan
 {
     /// <summary>
-    /// Shares a synced file with colleagues in a role read from the server, and shows the file's
-    /// link for copying.
+    /// Shares a file with colleagues in a role read from the server, and shows its link for
+    /// copying. The file search and the Office plugin open it.
     /// </summary>
-    public partial class ShareFileWindow : Window
+    public partial class ComposeWindowTeamColleagues : Window
     {
         private MainFrame MainFrameControl;
         private string fileId;
 
-        public ShareFileWindow(MainFrame mainFrame, string FileId, string FileName, string ShareLink, bool fileExists, string relativePath, bool isFolder = false)
+        public ComposeWindowTeamColleagues(MainFrame mainFrame, string FileId, string FileName, string ShareLink, string relativePath)
+            : this(mainFrame, FileId, FileName, ShareLink, false)
+        {
+        }
+
+        public ComposeWindowTeamColleagues(MainFrame mainFrame, DataTable fileInfo, bool IsSharePublic, bool IsFromOfficePlugin, bool IsShare, string ShareLink)
+            : this(mainFrame, fileInfo.Rows[0]["id"].ToString(), fileInfo.Rows[0]["filename"].ToString(), ShareLink, bool.Parse(fileInfo.Rows[0]["is_folder"].ToString()))
+        {
+        }
+
+        private ComposeWindowTeamColleagues(MainFrame mainFrame, string FileId, string FileName, string ShareLink, bool isFolder)
         {
             InitializeComponent();
             MainFrameControl = mainFrame;
