@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using System.Windows;
@@ -45,6 +46,27 @@ namespace DorteVan
         {
             FetchContacts();
             LoadContacts();
+        }
+
+        /// <summary>
+        /// Shows a contact photo the colleague list has just downloaded.
+        /// </summary>
+        public void RefreshGoogleDownloadImages(string userId, string filepath)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                DataView contacts = lstContacts.ItemsSource as DataView;
+                if (contacts != null)
+                {
+                    foreach (DataRowView contact in contacts)
+                    {
+                        if (contact["chatEmailID"].ToString() == userId || contact["chatColleagueID"].ToString() == userId)
+                        {
+                            contact.Row["chatPhoto"] = filepath;
+                        }
+                    }
+                }
+            }));
         }
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
