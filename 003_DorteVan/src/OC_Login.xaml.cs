@@ -1901,7 +1901,7 @@ namespace DorteVan
                           try
                           {
                               SoldaFen objSoldaFen = (SoldaFen)sender;
-                              objSoldaFen.mobjConnector.LoginResponseEvent -= OnLoggedIn;
+                              objSoldaFen.mobjConnector.GoogleAuthLoginResponseEvent -= OnGoogleAuthLoggedIn;
 
                               //Checking the response from the server and making the newtwork unavailable grid visible or collapsed
                               oC_UC_Login.uC_LoginScreen.MainFrameControl.checkJSONResponseAndSetNetworkUnavailableGrid();
