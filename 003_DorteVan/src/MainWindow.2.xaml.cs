@@ -1,7 +1,5 @@
 using DorteVan.Data;
 using DorteVan.HelperClasses;
-using DorteVan.HelperClasses.IdleHandler;
-using DorteVan.Model;
 using DorteVan.WPFWindow;
 using DrareTo;
 using SeldaTra;
@@ -1365,7 +1363,7 @@ namespace DorteVan
 
                 // After the resize, the window is registered again as an app bar on the right
                 // edge.
-                AppBarFunctions.SetAppBar(this, ABEdge.Right);
+                AppBarFunctions.SetAppBar(this, ABEdge.ABE_RIGHT);
             }
         }
 
