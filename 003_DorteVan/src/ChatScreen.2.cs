@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using DorteVan.Acknowledgement;
 using DorteVan.Data;
 using SeldaTra;
 using Newtonsoft.Json;
