@@ -21,6 +21,16 @@ namespace SeldaTra
                 return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(cipher, 0, cipher.Length));
             }
         }
+
+        public static string TripleDESEncrypt(string pstrPlainText, byte[] key, byte[] iv)
+        {
+            using (TripleDES des = TripleDES.Create())
+            using (ICryptoTransform encryptor = des.CreateEncryptor(key, iv))
+            {
+                byte[] plain = Encoding.UTF8.GetBytes(pstrPlainText ?? string.Empty);
+                return Convert.ToBase64String(encryptor.TransformFinalBlock(plain, 0, plain.Length));
+            }
+        }
     }
 
     /// <summary>

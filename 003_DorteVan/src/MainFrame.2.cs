@@ -10,8 +10,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using FenroDorCommons.Model.Inbox;
-using FenroDorCommons.WebSockets;
 using SeldaTra;
 using Microsoft.Win32;
 using Polenter.Serialization;
@@ -664,7 +662,7 @@ namespace DorteVan
 
         }
 
-        public void updateLastSuccessFullPort(int lastSuccessfulPort)
+        public void saveLastSuccessFullPort(int lastSuccessfulPort)
         {
             AccountConfiguration objAccountConfiguration = new AccountConfiguration(false);
             AccountDocument oldAccountDoc = objAccountConfiguration.GetDocumentDetails();

@@ -1,13 +1,6 @@
-using CefSharp;
-using CefSharp.Wpf;
-using DorteVan.APIErrorCodes;
 using DorteVan.Data;
-using DorteVan.Downloads;
 using DorteVan.HelperClasses;
-using DorteVan.HTMLRendering;
 using DorteVan.Properties;
-using DorteVan.Resources;
-using DorteVan.Uploads;
 using DorteVan.WPFWindow;
 using SeldaTra;
 using Microsoft.Office.Core;
@@ -30,7 +23,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using WebSocketSharp;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace DorteVan
 {
@@ -456,7 +449,7 @@ namespace DorteVan
 				mailItem = (Microsoft.Office.Interop.Outlook.MailItem)application.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
 				mailItem.To = Constants.SupportEmail;
 				string str = "Office Chat";
-				str += MainFrame.getEnvironmentVariableValue(pstrDomain, pstrUserID);
+				str += this.getEnvironmentVariableValue(pstrDomain, pstrUserID);
 				str += "\r\nLog files attached.";
 				mailItem.Body = str;
 				string zipFilePath = Helper.createLogFolderAsZIP(str);

@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml;
-using DorteVan.Administration;
 using DorteVan.WPFWindow;
 using SeldaTra;
 using Application = System.Windows.Application;
@@ -639,13 +638,13 @@ namespace DorteVan {
                         }
                        
                         {
-                            // Only full loads notify anw listeners and rebuild the compose menus.
+                            // Only full loads notify ALLTeamCompleted listeners and rebuild the compose menus.
                             // Search calls only change the list and thumbnails.
                             if (!ISSearchCall)
                             {
-                                if (anw != null)
+                                if (ALLTeamCompleted != null)
                                 {
-                                    anw.Invoke(this, null);
+                                    ALLTeamCompleted.Invoke(this, null);
                                 }
                                 addTeamToHeaderMenu(); 
                             }

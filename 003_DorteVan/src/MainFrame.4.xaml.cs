@@ -11,23 +11,17 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using DorteVan.Model;
-using DorteVan.Resources;
 using SeldaTra;
 using DorteVan.HelperClasses;
 using DorteVan.Data;
-using DorteVan.ViewModel;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Controls.Primitives;
-using DorteVan.UserControls;
 using Microsoft.Win32;
 using System.IO.Compression;
-using DorteVan.Interface;
 using System.Timers;
-using BasicProxy;
 namespace DorteVan
 {
     /// <summary>

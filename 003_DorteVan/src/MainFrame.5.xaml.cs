@@ -1,4 +1,3 @@
-using CefSharp;
 using Hardcodet.Wpf.TaskbarNotification;
 using FenroDorCommons;
 using DrareTo;

@@ -1,11 +1,4 @@
-using CefSharp;
-using LanguagePack;
 using DorteVan.Data;
-using DorteVan.FileTransfer.wcf;
-using DorteVan.OfflineMode;
-using DorteVan.Office;
-using DorteVan.UI;
-using DrareTo.Data;
 using SeldaTra;
 using Microsoft.Win32;
 using Polenter.Serialization;

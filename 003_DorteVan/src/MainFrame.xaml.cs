@@ -20,16 +20,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using CefSharp;
-using CefSharp.Wpf;
 using DorteVan.WPFWindow;
 using FenroDor.Engine;
-using FenroDorMessage;
-using DrareTo.Engine;
-using DrareTo.WPFWindow;
 using SeldaTra;
-using FenroDorWebCall;
-using FenroDorCustomControl;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
 using Polenter.Serialization;
@@ -231,10 +224,13 @@ namespace DorteVan
         /// </summary>
         public MainFrame()
         {
-
+            // ReceiveChatMessageControl reads this brush from Resources directly, which does not
+            // search the application's resources.
+            Resources["DefaultMSForegroundColor"] = Application.Current.FindResource("DefaultMSForegroundColor");
             InitializeComponent();
             Initialize();
             Init_Subclasses();
+            StartPipeServer();
             InitPaths();
             InitUI_AsPerApplication();
             this.headertabUserControl.mnuEmailSyncLogs.Header = "Email Problem Report to OfficeChat Team";

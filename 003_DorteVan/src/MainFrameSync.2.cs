@@ -1,7 +1,4 @@
-using MangoAppsJson;
 using SeldaTra;
-using MangoAppsCommons;
-using DorteVan.Controls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -36,7 +33,7 @@ namespace DorteVan
         /// <summary>
         /// Loads the mango apps date and time format.
         /// </summary>
-        private void loadMangoAppsDateAndTimeFormat()
+        private void loadFenroDorDateAndTimeFormat()
         {
             try
             {
@@ -966,7 +963,59 @@ namespace DorteVan
             untrustNetwork.Children.Add(gridUntrust);
             LayoutRoot.Children.Add(untrustNetwork);
 
+            // Header, content and footer rows; the tabs and the login screen share the content
+            // row, the busy and error overlays cover all three, and what the code shows on demand
+            // starts hidden.
+            AddRows(LayoutRoot, GridLength.Auto, new GridLength(1, GridUnitType.Star), GridLength.Auto);
+            InRow(1, gridLoginControl, gridNotificationmessage, gridNotification, gridFileSync, GridInboxTab, gridChatTab, gridMessage, gridUpgradeMessage, gridInviteCollMessage, gridImportContatsMessage, gridComposeMessage,
+                gridStatusBar, griduploadStatusBar, griddownloadStatusBar, gridDeleteStatusBar, gridUploadNewVersionStatusBar);
+            InRow(2, gridFooter);
+            foreach (FrameworkElement overlay in new FrameworkElement[] { gridLogOutAnimation, gridNetworkUnavailable, gridReconnectSession, gridPleaseWait, gridDim, untrustNetwork })
+            {
+                Grid.SetRowSpan(overlay, 3);
+            }
+            foreach (FrameworkElement strip in new FrameworkElement[] { gridMessage, gridUpgradeMessage, gridInviteCollMessage, gridImportContatsMessage, gridComposeMessage })
+            {
+                strip.VerticalAlignment = VerticalAlignment.Top;
+            }
+            foreach (FrameworkElement bar in new FrameworkElement[] { gridStatusBar, griduploadStatusBar, griddownloadStatusBar, gridDeleteStatusBar, gridUploadNewVersionStatusBar })
+            {
+                bar.VerticalAlignment = VerticalAlignment.Bottom;
+            }
+            AddRows(gridNotification, GridLength.Auto, new GridLength(1, GridUnitType.Star));
+            InRow(1, NotificationControl, gridFetchWaitingAnimation, emptyNotificationPanel);
+            AddRows(gridFileSync, GridLength.Auto, GridLength.Auto, new GridLength(1, GridUnitType.Star), GridLength.Auto);
+            InRow(1, FileSyncStatusActivity);
+            InRow(2, fileSyncControl);
+            InRow(3, fileSyncFooterControl);
+            AddRows(gridChatTab, GridLength.Auto, GridLength.Auto, new GridLength(1, GridUnitType.Star));
+            InRow(1, inviteColleaguesListControl);
+            InRow(2, chatColleaguesListControl, gridChatFetchWaitingAnimation, emptyColleaguesPanel);
+            retryingGrid.VerticalAlignment = VerticalAlignment.Center;
+            foreach (UIElement hidden in new UIElement[] { gridHeaderTabs, gridFooter, gridNotificationmessage, gridNotification, gridFetchWaitingAnimation, emptyNotificationPanel, gridFileSync, GridInboxTab, gridChatTab,
+                gridChatFetchWaitingAnimation, emptyColleaguesPanel, gridNetworkUnavailable, gridReconnectSession, gridMessage, gridUpgradeMessage, gridInviteCollMessage, gridImportContatsMessage,
+                gridUploadNewVersionStatusBar, gridPleaseWait, gridDim, untrustNetwork })
+            {
+                hidden.Visibility = Visibility.Collapsed;
+            }
+
             Content = LayoutRoot;
+        }
+
+        private static void AddRows(Grid grid, params GridLength[] heights)
+        {
+            foreach (GridLength height in heights)
+            {
+                grid.RowDefinitions.Add(new RowDefinition() { Height = height });
+            }
+        }
+
+        private static void InRow(int row, params UIElement[] elements)
+        {
+            foreach (UIElement element in elements)
+            {
+                Grid.SetRow(element, row);
+            }
         }
 
         private delegate void DoLogWork();

@@ -1,7 +1,5 @@
 using DorteVan.Data;
 using DorteVan.HelperClasses;
-using DorteVan.HelperClasses.IdleHandler;
-using DorteVan.Model;
 using DorteVan.WPFWindow;
 using DrareTo;
 using SeldaTra;
@@ -1014,6 +1012,7 @@ namespace DorteVan
             // hook, the WM_COPYDATA requests handled in WndProc would never arrive.
             source.AddHook(new HwndSourceHook(WndProc));
 
+            FenroDorSettings();
             OfficeChatSettings();
         }
 
@@ -1218,7 +1217,7 @@ namespace DorteVan
                             }
 
                             //create chat window if not open.
-                            if (MainFrameControl.ChatScreenAutoOpenOnMessage)
+                            if (DocUserConfig.document.ChatScreenAutoOpenOnMessage)
                             {
                                 if (MainFrameControl.tabchatscreen == null || (MainFrameControl.tabchatscreen).IsChatScreenOpenForMessageId(conversationData.id) == false)
                                 {
@@ -1365,7 +1364,7 @@ namespace DorteVan
 
                 // After the resize, the window is registered again as an app bar on the right
                 // edge.
-                AppBarFunctions.SetAppBar(this, ABEdge.Right);
+                AppBarFunctions.SetAppBar(this, ABEdge.ABE_RIGHT);
             }
         }
 

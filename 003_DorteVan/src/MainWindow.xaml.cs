@@ -1,5 +1,3 @@
-using Controls.ExtendedWrapPanel;
-using MangoAppsJson;
 using SeldaTra;
 using System;
 using System.Collections.Generic;
@@ -8,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using MangoAppsCommons;
 using System.Runtime.Serialization.Json;
 using System.Windows.Interop;
 using System.Net.Cache;
@@ -24,10 +21,8 @@ using System.Security.Cryptography;
 using System.Windows.Media.TextFormatting;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
-using Polenter.SharpSerializerModule;
 using System.Management;
 using System.Xml.XPath;
-using Utility;
 using GalaSoft.MvvmLight.Threading;
 using Microsoft.Win32.SafeHandles;
 namespace DorteVan

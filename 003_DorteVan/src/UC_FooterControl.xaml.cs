@@ -16,8 +16,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
-using CefSharp;
-using CefSharp.Wpf;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;

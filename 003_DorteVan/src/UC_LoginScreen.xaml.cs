@@ -429,11 +429,11 @@ namespace DorteVan
                                             if (!strCurrentUrlWithoutHttps.Trim().ToLower().Equals(strpurlWithoutHttps.Trim().ToLower()) || !Constants.CURRENT_USERID.Trim().ToLower().Equals(pusername.Trim().ToLower()))
                                             {
                                                 // Clear the already saved folder mapping data and all
-                                                if (MainFrame.isMangoAppsSyncConfigured)
+                                                if (MainFrame.isFenroDorSyncConfigured)
                                                 {
                                                     MainFrameControl.saveUserNameAndSyncFlagToDocumentConfig();
                                                 }
-                                                MainFrame.isMangoAppsSyncConfigured = false;
+                                                MainFrame.isFenroDorSyncConfigured = false;
                                                 Helper.WriteToLogFile("Calling clearAccountRelatedData-----");
                                                 Constants.CURRENT_USER_PRIMARY_ID = strUserID;
                                                 Constants.CURRENT_URL = purl;

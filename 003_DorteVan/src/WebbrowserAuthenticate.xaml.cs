@@ -61,7 +61,7 @@ namespace DorteVan
                 this.Width = 450;
                 this.WebbrowserID = "Linkedin";
                 this.Title = "Connect with LinkedIn";
-                this.AuthBrowser.Navigate(new Uri("https://www.linkedin.com/uas/oauth2/authorization?response_type=code&client_id=YOUR_LINKEDIN_CLIENT_ID&scope=r_network w_messages&redirect_uri=" + Helper.GetLinedinRedirectURI(MainFrameControl.Getdomainname()) + "&state=STATE"));
+                this.AuthBrowser.Navigate(new Uri("https://www.linkedin.com/uas/oauth2/authorization?response_type=code&client_id=YOUR_LINKEDIN_CLIENT_ID&scope=r_network w_messages&redirect_uri=" + Helper.GetLinedinRedirectURI(MainFrameControl.getDomainNameFromSelectedSite()) + "&state=STATE"));
             }
             catch (Exception ex)
             {
@@ -295,7 +295,7 @@ namespace DorteVan
                         }
                     }
                 }
-                else if (AuthorizeURI.AbsoluteUri.StartsWith(Helper.GetLinedinRedirectURI_WithoutCookie(MainFrameControl.Getdomainname())))
+                else if (AuthorizeURI.AbsoluteUri.StartsWith(Helper.GetLinedinRedirectURI_WithoutCookie(MainFrameControl.getDomainNameFromSelectedSite())))
                 {
                     System.Uri urlApp = new System.Uri(AuthorizeURI.AbsoluteUri);
                     string urlQueryPart = urlApp.Query;

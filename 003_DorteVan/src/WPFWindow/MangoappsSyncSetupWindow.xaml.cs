@@ -925,7 +925,7 @@ namespace DorteVan.WPFWindow
                         showModificationPopupOnChange = true;
 
                         //check whether directories are already synced
-                        bool directoryExists = MainFrameControl.checkFolderPresentInMangoAppsSync("/" + tempPath);
+                        bool directoryExists = MainFrameControl.checkFolderPresentInFenroDorSync("/" + tempPath);
 
                         if (directoryExists)
                         {
@@ -1037,7 +1037,7 @@ namespace DorteVan.WPFWindow
                     // syncedDirList holds newly selected folders whose local copies already exist.
                     // The prompt returns -1 to cancel, 0 to move them to the recycle bin, or 1 to
                     // keep and replace them. The list is cleared after any choice.
-                    if (MainFrame.isMangoAppsSyncConfigured && MainFrame.syncedDirList != null && MainFrame.syncedDirList.Count > 0)
+                    if (MainFrame.isFenroDorSyncConfigured && MainFrame.syncedDirList != null && MainFrame.syncedDirList.Count > 0)
                     {
                         StringBuilder existingSyncedDirList = new StringBuilder();
                         int folderCount = 1;
@@ -1231,7 +1231,7 @@ namespace DorteVan.WPFWindow
                 if (!MainFrameControl.isDisableSyncCheckBoxSelected)
                 {
                     MainFrameControl.fileSyncControl.UpdateSyncSummaryUI();
-                    MainFrameControl.SetMangoAppsConfigured();
+                    MainFrameControl.SetFenroDorConfigured();
                     MainFrameControl.refreshAfterSyncOpration(false);
                     MainFrameControl.SetSyncTaskBarIconVisible(true);
                 }
@@ -1337,7 +1337,7 @@ namespace DorteVan.WPFWindow
                         //delete the database
                         MainFrameControl.DeleteDatabase(strSyncFolder + "‡" + str);
 
-                        if (MainFrame.isMangoAppsSyncConfigured)
+                        if (MainFrame.isFenroDorSyncConfigured)
                         {
                             if (Directory.Exists(strSyncFolder))
                             {
@@ -1428,7 +1428,7 @@ namespace DorteVan.WPFWindow
                     // preferences window.
                     if (FileUtilities.MangoappsSyncedFolderList.Count == 0)
                     {
-                        MainFrame.isMangoAppsSyncConfigured = false;
+                        MainFrame.isFenroDorSyncConfigured = false;
                         startupdateSuccess = false;
                     }
                     else
@@ -1452,13 +1452,13 @@ namespace DorteVan.WPFWindow
 
             // The flag is read again inside the dispatched action, because it is only read when
             // that action runs on the UI thread.
-            if (!MainFrame.isMangoAppsSyncConfigured)
+            if (!MainFrame.isFenroDorSyncConfigured)
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        if (!MainFrame.isMangoAppsSyncConfigured)
+                        if (!MainFrame.isFenroDorSyncConfigured)
                         {
                             if (startupdateSuccess)
                             {
@@ -1738,7 +1738,7 @@ namespace DorteVan.WPFWindow
             MainFrameControl.gridMessage.Visibility = Visibility.Hidden;
             FileUtilities.saveMangoAppsSyncFolderList();
             MainFrameControl.ResetSyncMenuProcess();
-            MainFrameControl.SetMangoAppsConfigured();
+            MainFrameControl.SetFenroDorConfigured();
             MainFrameControl.StartSync();
             MainFrameControl.refreshAfterSyncOpration(false);
             MainFrameControl.syncSetupWindow = null;

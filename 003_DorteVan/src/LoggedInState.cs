@@ -1,0 +1,10 @@
+namespace DorteVan
+{
+    /// <summary>
+    /// Values of Constants.loggedInState.
+    /// </summary>
+    public static class LoggedInState
+    {
+        public const int ONLINE_USER = 1;
+    }
+}
