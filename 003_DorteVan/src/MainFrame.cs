@@ -402,8 +402,8 @@ namespace DorteVan
                 isshowCheckBoxInFileView = DocUserConfig.document.showCheckBoxInFileView;
 
                 // download sort type and default download path
-                sortOrder = DocUserConfig.document.sortType;
-                sortType = DocUserConfig.document.sortOrder;
+                sortOrder = DocUserConfig.document.sortOrder;
+                sortType = DocUserConfig.document.sortType;
 
                 //search sort settings
                 SearchsortType = 1;
