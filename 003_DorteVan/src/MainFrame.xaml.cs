@@ -21,7 +21,6 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using DorteVan.WPFWindow;
-using FenroDor.Engine;
 using SeldaTra;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
