@@ -913,7 +913,6 @@ namespace DorteVan
             try
             {
                 //To store data into the constant class
-                Constants.CURRENT_URL = purl;
                 string old_url = Constants.CURRENT_URL;
                 old_url = old_url.Contains("https://") ? old_url.Replace("https://", string.Empty) : old_url;
 
@@ -1902,7 +1901,7 @@ namespace DorteVan
                           try
                           {
                               SoldaFen objSoldaFen = (SoldaFen)sender;
-                              objSoldaFen.mobjConnector.LoginResponseEvent -= OnLoggedIn;
+                              objSoldaFen.mobjConnector.GoogleAuthLoginResponseEvent -= OnGoogleAuthLoggedIn;
 
                               //Checking the response from the server and making the newtwork unavailable grid visible or collapsed
                               oC_UC_Login.uC_LoginScreen.MainFrameControl.checkJSONResponseAndSetNetworkUnavailableGrid();
