@@ -10,6 +10,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using FenroDorCommons.Model.Inbox;
 using SeldaTra;
 using Microsoft.Win32;
 using Polenter.Serialization;
