@@ -952,7 +952,7 @@ namespace DorteVan {
                 // The handler is attached before the request is sent so that a fast response is
                 // not missed. It is detached inside the handler itself.
                 responseParser.GetProfileLevelsAndPointsDataResponseEvent += new FenroDorJsonConnector.NotifyGetProfileLevelsAndPointsDataResponseEvent(OnGetProfileLevelsAndPointsDataResponse);
-                responseParser.GetProfileLevelsAndPointsData(MainFrameControl.CurrentSite.UserPrimaryID);
+                responseParser.GetProfileLevelsAndPointsData(MainFrameControl.CurrentSite.UserPrimaryID, false);
             }
         }
 

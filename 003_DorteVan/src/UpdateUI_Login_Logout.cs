@@ -29,6 +29,15 @@ namespace DorteVan
         #endregion
 
         #region Global Variables
+        /// <summary>
+        /// Access status codes of a server reply that order a device disable (DP) or wipe (WP).
+        /// </summary>
+        public static class Status
+        {
+            public const string DP = "DP";
+            public const string WP = "WP";
+        }
+
         public MainFrame mainFrame;
         DateTime suspendTime;
         #endregion 
