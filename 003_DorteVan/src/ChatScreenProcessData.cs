@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Fenrodor.DorteVan.Chat;
 using SeldaTra;
 
 namespace DorteVan

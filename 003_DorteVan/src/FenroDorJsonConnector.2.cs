@@ -8,7 +8,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using SeldaTra;
 using FenroDorCommons;
-using FenroDorCommons.Entities;
 using System.Windows;
 using FenroDorCommons.Interfaces;
 using System.Net;

@@ -8,7 +8,6 @@ namespace DorteVan
     using System.Text;
 
     using FenroDorCommons.Interfaces;
-    using DorteVan.SoldaFenObjects;
     using SeldaTra;
 
     #endregion

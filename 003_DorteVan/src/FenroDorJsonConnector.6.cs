@@ -5,8 +5,6 @@ namespace DorteVan
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
     using FenroDorCommons.Interfaces;
-    using FenroDorCommons.Models;
-    using CefSharp.Internals;
 
     public partial class FenroDorJsonConnector : IMangoDataService, IDisposable
     {

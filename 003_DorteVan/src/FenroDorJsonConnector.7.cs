@@ -7,11 +7,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using FenroDorCommons;
 using System.Windows.Controls;
-using DrareTo.Models;
-using FenroDorCommons.Models;
 using DorteVan;
 using FenroDorCommons.Interfaces;
-using DorteVan.Libraries;
 
 namespace DorteVan
 {

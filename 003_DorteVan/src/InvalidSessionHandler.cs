@@ -1,9 +1,4 @@
-using MangoAppsCommons.Constants;
-using DorteVan.Widgets.Browser;
 using SeldaTra;
-using MangoAppsCommons;
-using MangoAppsCommons.Utility;
-using MangoAppsCommons.Connector;
 namespace DorteVan
 {
     /// <summary>

@@ -1,8 +1,4 @@
-using MangoAppsCommons;
 using SeldaTra;
-using MangoMsgLib.GlobalContentClasses;
-using MangoMsgLib.ModelClasses;
-using MangoMsgLib.RequestResponseClasses;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -361,13 +357,13 @@ namespace DorteVan
             try
             {
             UC_ChatColleaguesList.IsFetchStarted = true;
-            MangoAppsJsonConnector oMangoAppsJsonConnector;
+            FenroDorJsonConnector oMangoAppsJsonConnector;
 
             // The request is sent only when the logged-in state is 1.
             if (Constants.loggedInState == 1)
             {
                 oMangoAppsJsonConnector = null;
-                oMangoAppsJsonConnector = new MangoAppsJsonConnector((uC_ChatColleaguesList.MainFrameControl.CurrentSite.URL));
+                oMangoAppsJsonConnector = new FenroDorJsonConnector((uC_ChatColleaguesList.MainFrameControl.CurrentSite.URL));
                 // The handler is attached before the request is sent, so the response event has a
                 // subscriber when it fires.
                 oMangoAppsJsonConnector.AdhocListResponseEvent += uC_ChatColleaguesList.onAdhocListFetched;

@@ -293,7 +293,7 @@ namespace DorteVan
 
                 if (isReqForGetSyncDetails)
                 {
-                    MangoAppsJsonConnector mangoAppsSyncFolderList = new MangoAppsJsonConnector(CurrentSite.URL);
+                    FenroDorJsonConnector mangoAppsSyncFolderList = new FenroDorJsonConnector(CurrentSite.URL);
                     string syncFolderList = mangoAppsSyncFolderList.GetFolderSyncList("CreateSyncFolderListForExplorerOperation", string.Empty);
 
                     // On an empty, null or "ERROR" reply the file is not rewritten, so its old
@@ -304,7 +304,7 @@ namespace DorteVan
 
                         // to deserialize JSON response
                         XmlDocument doc = JsonConvert.DeserializeXmlNode(syncFolderList, "root");
-                        syncDataSet.ReadXml(MangoAppsJsonConnector.GetXmlString(doc));
+                        syncDataSet.ReadXml(FenroDorJsonConnector.GetXmlString(doc));
 
                         CreateSyncFolderListForExplorerOperationUsingDataSet(syncDataSet);
                     }

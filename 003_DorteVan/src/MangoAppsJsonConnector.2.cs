@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Web;
-using MangoAppsApplication;
 
 
 using System.Net.Security;
@@ -13,8 +12,7 @@ using System.Net.Sockets;
 using Newtonsoft.Json;
 
 using System.IO.Compression;
-using MangoAppsCommons.Interfaces;
-using MangoAppsCommons.Models;
+using FenroDorCommons.Interfaces;
 using Point = System.Windows.Point;
 
 namespace DorteVan
@@ -24,7 +22,7 @@ namespace DorteVan
     /// <summary>
     /// This class implements the MangoConnector Class methods in Json format
     /// </summary>
-    public partial class MangoAppsJsonConnector:IMangoDataService, IDisposable
+    public partial class FenroDorJsonConnector:IMangoDataService, IDisposable
     {
         public static string strOutputType = "DATASET";
 
@@ -57,76 +55,37 @@ namespace DorteVan
 
         #region Response Delegates
 
-        public delegate void NotifyAdhocListResponseEvent(object sender);
         public delegate void NotifyCallLinkSyncApiResponseEvent(object sender);
         public delegate void NotifyCallLinkSyncApiSyncSetupResponseEvent(object sender);
         public delegate void NotifyCallLinkSyncApiSyncSummaryResponseEvent(object sender);
         public delegate void NotifyCallUnLinkSyncApiReLinkResponseEvent(object sender);
         public delegate void NotifyCallUnLinkSyncApiResponseEvent(object sender);
         public delegate void NotifyChangePasswordResponseEvent(object sender);
-        public delegate void NotifyClientUpgradeResponseEvent(object sender);
         public delegate void NotifyDeleteChatMessageResponseEvent(object sender);
-        public delegate void NotifyDeleteConversationResponseEvent(object sender);
-        public delegate void NotifyFollowChatScreenResponseEvent(object sender);
-        public delegate void NotifyFollowNotificationScreenResponseEvent(object sender);
-        public delegate void NotifyFollowProfileScreenResponseEvent(object sender);
-        public delegate void NotifyFollowerListResponseEvent(object sender);
-        public delegate void NotifyGetAcknowledgedMessageForInitialsResponseEvent(object sender);
-        public delegate void NotifyGetAcknowledgedMessageResponseEvent(object sender);
-        public delegate void NotifyGetConversationDataResponseEvent(object sender);
-        public delegate void NotifyGetConversationMessagesResponseEvent(object sender);
-        public delegate void NotifyGetDocumentInfoResponseEvent(object sender);
-        public delegate void NotifyGetDomainInformationResponseEvent(object sender);
         public delegate void NotifyGetFolderSyncListIfZeroResponseEvent(object sender);
         public delegate void NotifyGetFolderSyncListRefreshResponseEvent(object sender);
         public delegate void NotifyGetFolderSyncListSelectiveResponseEvent(object sender);
         public delegate void NotifyGetFolderSyncListSetupResponseEvent(object sender);
-        public delegate void NotifyGetMLinkResponseEvent(object sender);
         public delegate void NotifyGetMemberInviteSettingResponseEvent(object sender);
         public delegate void NotifyGetProfileDatePSResponseEvent(object sender);
         public delegate void NotifyGetProfileDateResponseEvent(object sender);
         public delegate void NotifyGetProfileInfoResponseEvent(object sender);
-        public delegate void NotifyGetProfileLevelsAndPointsDataResponseEvent(object sender);
-        public delegate void NotifyGetReceiveAckReportResponseEvent(object sender);
-        public delegate void NotifyGetSendAckReportResponseEvent(object sender);
         public delegate void NotifyGetTeamAllResponseEvent(object sender);
         public delegate void NotifyGetTeamGroupResponseEvent(object sender);
-        public delegate void NotifyGetTeamMemberListResponseEvent(object sender);
         public delegate void NotifyGetUserInfoCSResponseEvent(object sender);
         public delegate void NotifyGetUserInfoResponseEvent(object sender);
-        public delegate void NotifyGoogleAuthLoginResponseEvent(object sender);
         public delegate void NotifyLeaveConversationResponseEvent(object sender);
-        public delegate void NotifyLogoutResponseEvent(object sender);
-        public delegate void NotifyMakePublicResponseEvent(object sender);
-        public delegate void NotifyNotificationFeedListResponseEvent(object sender);
-        public delegate void NotifyNotificationUnReadFeedListResponseEvent(object sender);
-        public delegate void NotifyPostPrivateMessageResponseEvent(object sender);
         public delegate void NotifyRemoveMembersResponseEvent(object sender);
         public delegate void NotifyRenameConversationResponseEvent(object sender);
-        public delegate void NotifyRestoreDocumentVerResponseEvent(object sender);
-        public delegate void NotifySearchColleaguesListChatScreenResponseEvent(object sender);
-        public delegate void NotifySearchColleaguesListComposeTeamWindowScreenResponseEvent(object sender);
-        public delegate void NotifySearchColleaguesListComposeWindowScreenResponseEvent(object sender);
-        public delegate void NotifySearchColleaguesListShareFileScreenResponseEvent(object sender);
-        public delegate void NotifySendMangoAppsInvitationResponseEvent(object sender);
         public delegate void NotifySetMemberSettingEvent(object sender);
         public delegate void NotifySetMuteConvResponseEvent(object sender);
         public delegate void NotifySetProfileResponseEvent(object sender);
         public delegate void NotifySetUnMuteConvResponseEvent(object sender);
         public delegate void NotifySetUserStateResponseEvent(object sender);
-        public delegate void NotifyShareFile1ResponseEvent(object sender);
-        public delegate void NotifyShareFileResponseEvent(object sender);
-        public delegate void NotifySharePermissionRelativePathResponseEvent(object sender);
-        public delegate void NotifySharePermissionResponseEvent(object sender);
         public delegate void NotifyShareRoleResponseEvent(object sender);
         public delegate void NotifyStartNewAdhocConversationResponseEvent(object sender);
         public delegate void NotifyStartNewConversationResponseEvent(object sender);
-        public delegate void NotifyTeamGroupListResponseEvent(object sender);
-        public delegate void NotifyWhtsNewChatResponseEvent(object sender);
         public delegate void NotifycallUpgradeToEnterpriseAPIResponseEvent(object sender);
-        public delegate void NotifygetMLinkResponseEvent(object sender);
-        public delegate void NotifymarkFeedAsReadFromPopupResponseEvent(object sender);
-        public delegate void NotifymarkFeedAsReadResponseEvent(object sender);
         /// <summary>
         /// Unlike the response delegates above, this one carries two flags instead of a sender.
         /// </summary>
@@ -197,20 +156,10 @@ namespace DorteVan
 
         #region SearchColleaguesList Event
 
-        /// <summary>
-        /// Delegate required for the event
-        /// </summary>
-        /// <param name="sender"></param>
-        public delegate void NotifySearchColleaguesListResponseEvent(object sender);
 
         #endregion
         #region Login Event
 
-       /// <summary>
-       /// Delegate required for the event
-       /// </summary>
-       /// <param name="sender"></param>
-       public delegate void NotifyLoginResponseEvent(object sender);
 
         #endregion
         #region Relogin Event
@@ -621,7 +570,6 @@ namespace DorteVan
             return strResponse;
         }
 
-        public delegate void NotifyMarkAllFeedsAsReadResponseEvent(object sender);
 
         /// <summary>
         /// Delegate required for the event

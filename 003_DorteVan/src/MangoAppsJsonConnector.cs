@@ -1,20 +1,13 @@
 using System;
 using System.Web;
 using System.Windows;
-using MangoAppsCommons.Client;
-using MangoAppsCommons.ClientRequests;
-using MangoAppsCommons.Compiler;
-using MangoAppsCommons.Interfaces;
-using MangoAppsCommons.Service.Requests;
-using MangoAppsCommons.Server.Responses;
+using FenroDorCommons.Interfaces;
 using System.Windows.Controls;
 using DorteVan;
-using DorteVan.UserControls;
-using MangoAppsCommons.Server.ServerResponeJSonWrappers;
 
 namespace DorteVan
 {
-    public partial class MangoAppsJsonConnector : IMangoDataService, IDisposable
+    public partial class FenroDorJsonConnector : IMangoDataService, IDisposable
     {
         #region NotifyDeleteConversationResponseEvent
         /// <summary>
@@ -268,26 +261,26 @@ namespace DorteVan
         }
         #endregion
 
-        #region NotifySendMangoAppsInvitationResponseEvent
-        public delegate void NotifySendMangoAppsInvitationResponseEvent(object sender);
-        private event NotifySendMangoAppsInvitationResponseEvent _SendMangoAppsInvitationResponseEvent;
-        public event NotifySendMangoAppsInvitationResponseEvent SendMangoAppsInvitationResponseEvent
+        #region NotifySendFenroDorInvitationResponseEvent
+        public delegate void NotifySendFenroDorInvitationResponseEvent(object sender);
+        private event NotifySendFenroDorInvitationResponseEvent _SendFenroDorInvitationResponseEvent;
+        public event NotifySendFenroDorInvitationResponseEvent SendFenroDorInvitationResponseEvent
         {
             add
             {
                 // Remove-then-add keeps each handler to a single call per raise.
-                _SendMangoAppsInvitationResponseEvent -= value;
-                _SendMangoAppsInvitationResponseEvent += value;
+                _SendFenroDorInvitationResponseEvent -= value;
+                _SendFenroDorInvitationResponseEvent += value;
             }
             remove
             {
-                _SendMangoAppsInvitationResponseEvent -= value;
+                _SendFenroDorInvitationResponseEvent -= value;
             }
         }
-        public void RaiseSendMangoAppsInvitationResponseEvent(object sender)
+        public void RaiseSendFenroDorInvitationResponseEvent(object sender)
         {
-            if (null != _SendMangoAppsInvitationResponseEvent)
-                _SendMangoAppsInvitationResponseEvent(sender);
+            if (null != _SendFenroDorInvitationResponseEvent)
+                _SendFenroDorInvitationResponseEvent(sender);
         }
         #endregion
 

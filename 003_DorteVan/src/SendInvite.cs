@@ -1,16 +1,10 @@
 using System;
 using System.Linq;
 using System.Windows;
-using MangoAppsCommons;
 using SeldaTra;
 using System.Runtime.Serialization.Json;
-using MangoAppsCommons.View;
-using MangoAppsCommons.Widgets.Discover.Model;
 using System.Windows.Threading;
-using MangoAppsCommons.Model;
 using System.Data;
-using MangoAppsCommons.Utility;
-using MangoAppsCommons.Constants;
 
 
 namespace DorteVan
@@ -38,13 +32,13 @@ namespace DorteVan
         {
             try
             {
-                MangoAppsJsonConnector mangoService = new MangoAppsJsonConnector(Convert.ToString(MainFrameControl.CurrentSite.URL));
+                FenroDorJsonConnector mangoService = new FenroDorJsonConnector(Convert.ToString(MainFrameControl.CurrentSite.URL));
                 mangoService.FormName = "AddAccount";
                 lstrInviteUserJSON = string.Empty;
                 // The handler is attached before the request is sent, and it detaches itself when
                 // the reply arrives.
-                mangoService.SendMangoAppsInvitationResponseEvent += OnSendMangoAppsInvitationResponseResponse;
-                lstrInviteUserJSON = mangoService.sendMangoAppsInvitation(MainFrameControl.CurrentSite.URL + "/api/users.json", EmailIDs, "", false);
+                mangoService.SendFenroDorInvitationResponseEvent += OnSendMangoAppsInvitationResponseResponse;
+                lstrInviteUserJSON = mangoService.sendFenroDorInvitation(MainFrameControl.CurrentSite.URL + "/api/users.json", EmailIDs, "", false);
             }
             catch (Exception ex)
             {
@@ -65,7 +59,7 @@ namespace DorteVan
                     SoldaFen objMangoAppsRequest = (SoldaFen)sender;
                     // Detaching first lets each subscription handle exactly one reply, and the
                     // connector no longer holds this instance.
-                    objMangoAppsRequest.mobjConnector.SendMangoAppsInvitationResponseEvent -= OnSendMangoAppsInvitationResponseResponse;
+                    objMangoAppsRequest.mobjConnector.SendFenroDorInvitationResponseEvent -= OnSendMangoAppsInvitationResponseResponse;
                     lstrInviteUserJSON = objMangoAppsRequest.requestData.strResponse;
 
                     // An empty response skips the suspended-domain check.

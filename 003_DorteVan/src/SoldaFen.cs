@@ -6,16 +6,13 @@ using System.Text;
 using System.Net;
 using System.IO;
 using System.IO.Compression;
-using LorviTo.Utilities;
 using SeldaTra;
 using System.Configuration;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
-using LorviTo.AppRegistration;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using FenroDorLogger;
 using FenroDorCommons;
 
 #endregion

@@ -63,9 +63,9 @@ namespace DorteVan
             SoldaFen soldaFen = (SoldaFen)sender;
             // The handler removes itself first, so this response is processed only once even if
             // the connector raises the event again.
-            soldaFen.mobjConnector.AdhocListResponseEvent -= new MangoAppsJsonConnector.NotifyAdhocListResponseEvent(onAdhocListFetched);
+            soldaFen.mobjConnector.AdhocListResponseEvent -= new FenroDorJsonConnector.NotifyAdhocListResponseEvent(onAdhocListFetched);
             // This separate connector is used here only to turn the JSON text into a DataSet.
-            MangoAppsJsonConnector jsonConnector = new MangoAppsJsonConnector(MainFrameControl.CurrentSite.URL);
+            FenroDorJsonConnector jsonConnector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
          
             String jsonResponse = soldaFen.requestData.strResponse;
 
@@ -630,11 +630,11 @@ namespace DorteVan
                 // finally block still runs.
                 if (SeldaTra.Constants.loggedInState == (int)Enums.LoginState.LoggedIn)
                 {
-                    MangoAppsJsonConnector tcpcon = null;
-                    tcpcon = new MangoAppsJsonConnector(MainFrameControl.CurrentSite.URL);
+                    FenroDorJsonConnector tcpcon = null;
+                    tcpcon = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
                     // onAdhocListFetched detaches itself from this connector when the response
                     // arrives.
-                    tcpcon.AdhocListResponseEvent += new MangoAppsJsonConnector.NotifyAdhocListResponseEvent(onAdhocListFetched);
+                    tcpcon.AdhocListResponseEvent += new FenroDorJsonConnector.NotifyAdhocListResponseEvent(onAdhocListFetched);
                     tcpcon.getOnlineColleaguesListForOfficeChat();
                 }
             }
@@ -687,9 +687,9 @@ namespace DorteVan
 
                 if (SeldaTra.Constants.loggedInState == (int)Enums.LoginState.LoggedIn)
                 {
-                    MangoAppsJsonConnector tcpcon = null;
-                    tcpcon = new MangoAppsJsonConnector(MainFrameControl.CurrentSite.URL);
-                    tcpcon.AdhocListResponseEvent += new MangoAppsJsonConnector.NotifyAdhocListResponseEvent(onAdhocListFetched);
+                    FenroDorJsonConnector tcpcon = null;
+                    tcpcon = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
+                    tcpcon.AdhocListResponseEvent += new FenroDorJsonConnector.NotifyAdhocListResponseEvent(onAdhocListFetched);
                     tcpcon.getOnlineColleaguesListForOfficeChat();
                 }
             }

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
-using MangoAppsCommons.Interfaces;
+using FenroDorCommons.Interfaces;
 using MangoAppsCommons.Model;
 using MangoAppsConnector.Usercontrol.Templates;
 using DorteVan.OctaAuthentication.usercontrol;
@@ -104,7 +104,7 @@ namespace DorteVan
             {
 
                 UnityContainer container = new UnityContainer();
-                container.RegisterType<IMangoDataService, MangoAppsJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
+                container.RegisterType<IMangoDataService, FenroDorJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
 
                 _loginAfterSignupHandled = false;
                 Messenger.Default.Register<LoginDataModel>(this, new Action<LoginDataModel>(CallLogin));
@@ -130,7 +130,7 @@ namespace DorteVan
             {
                 UnityContainer container = new UnityContainer();
 
-                container.RegisterType<IMangoDataService, MangoAppsJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
+                container.RegisterType<IMangoDataService, FenroDorJsonConnector>(new ContainerControlledLifetimeManager(), new InjectionConstructor("https://ms.teamtalk.example"));
 
                 _loginAfterSignupHandled = false;
                 Messenger.Default.Register<LoginDataModel>(this, new Action<LoginDataModel>(CallLogin));
@@ -300,7 +300,7 @@ namespace DorteVan
                 try
                 {
                     SoldaFen request = (SoldaFen)sender;
-                    request.mobjConnector.LoginResponseEvent -= new MangoAppsJsonConnector.NotifyLoginResponseEvent(OnLoggedIn);
+                    request.mobjConnector.LoginResponseEvent -= new FenroDorJsonConnector.NotifyLoginResponseEvent(OnLoggedIn);
                     string purl = request.requestData.domainURL;
                     string pusername = request.requestData.userID;
                     string ppassword = request.requestData.password;
@@ -351,7 +351,7 @@ namespace DorteVan
                             bool pblnemployeeModeratorFlag = false;
                             string has_default_photo = "false";
                             bool blnLogin = false;
-                            DataSet myDataSet = MangoAppsJsonConnector.GetDataSetFromJSON(strResponse, DataTableName.CONFIGURATIONS);
+                            DataSet myDataSet = FenroDorJsonConnector.GetDataSetFromJSON(strResponse, DataTableName.CONFIGURATIONS);
                             if (myDataSet != null)
                             {
                                 if (myDataSet.Tables.Contains(DataTableName.MS_ERRORS) && myDataSet.Tables.Contains(DataTableName.ERROR))
@@ -787,7 +787,7 @@ namespace DorteVan
                 if (bln)
                 {
                     string strResponse = string.Empty;
-                    MangoAppsJsonConnector mangoAppsJsonConnector = new MangoAppsJsonConnector(purl);
+                    FenroDorJsonConnector mangoAppsJsonConnector = new FenroDorJsonConnector(purl);
                     mangoAppsJsonConnector.FormName = "AddAccount";
                     mangoAppsJsonConnector.LoginResponseEvent += OnLoggedIn;
                     mangoAppsJsonConnector.Authenticate(purl + ServiceAPIs.LoginAPI.URL, pusername, ppassword, MangoAppsJSONFields.LoginFields.LOGIN_METHOD_NORMALLOGIN, false, null, true);
@@ -1046,7 +1046,7 @@ namespace DorteVan
             string pDomainEndtrial = string.Empty;
 
             SoldaFen request = (SoldaFen)sender;
-            request.mobjConnector.GoogleAuthLoginResponseEvent -= new MangoAppsJsonConnector.NotifyGoogleAuthLoginResponseEvent(OnGoogleAuthLoggedIn);
+            request.mobjConnector.GoogleAuthLoginResponseEvent -= new FenroDorJsonConnector.NotifyGoogleAuthLoginResponseEvent(OnGoogleAuthLoggedIn);
             string purl = request.requestData.domainURL;
             MainFrameControl.checkJSONResponseAndSetNetworkUnavailableGrid();
             string strResponse = request.requestData.strResponse;
@@ -1255,7 +1255,7 @@ namespace DorteVan
             if (bln)
             {
                 String strResponse = string.Empty;
-                MangoAppsJsonConnector mangoAppsJsonConnector = new MangoAppsJsonConnector(purl);
+                FenroDorJsonConnector mangoAppsJsonConnector = new FenroDorJsonConnector(purl);
                 mangoAppsJsonConnector.FormName = "AddAccount" + strResponse;
                 mangoAppsJsonConnector.GoogleAuthLoginResponseEvent += OnGoogleAuthLoggedIn;
                 mangoAppsJsonConnector.AuthenticateUsingCookie(purl + ServiceAPIs.LoginAPI.URL, true);

@@ -148,7 +148,7 @@ namespace DorteVan.WPFWindow
         {
             try
             {
-                MangoAppsJsonConnector connector = new MangoAppsJsonConnector(MainFrameControl.CurrentSite.URL);
+                FenroDorJsonConnector connector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
                 connector.GetFolderSyncListSetupResponseEvent += OnGetFolderSyncListSetupResponse;
                 connector.GetFolderSyncList("setupwindow", "");
                 GetFolderSyncTimer.Start();
@@ -174,7 +174,7 @@ namespace DorteVan.WPFWindow
         {
             try
             {
-                MangoAppsJsonConnector connector = new MangoAppsJsonConnector(MainFrameControl.CurrentSite.URL);
+                FenroDorJsonConnector connector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
                 string responseStr = connector.GetFolderSyncList("PROPFINDRequest", FolderPath);
                 return responseStr;
             }
@@ -228,7 +228,7 @@ namespace DorteVan.WPFWindow
                     {
                         ldsListData = new DataSet();                        
                         XmlDocument xmldoc = JsonConvert.DeserializeXmlNode(strResponse, "root");
-                        ldsListData.ReadXml(MangoAppsJsonConnector.GetXmlString(xmldoc));
+                        ldsListData.ReadXml(FenroDorJsonConnector.GetXmlString(xmldoc));
 
                         MainFrameControl.CreateSyncFolderListForExplorerOperationUsingDataSet(ldsListData);
 
