@@ -4,7 +4,6 @@ using FenroDorCommons.Interfaces;
 using FenroDorCommons.Model;
 using FenroDorCommons.Model.SignUp.CreateAccount;
 using FenroDorCommons.Model.SignUp.DomainAvailability;
-using FenroDorCommons.HelperClasses;
 using DorteVan;
 using Newtonsoft.Json;
 using System.Linq;
@@ -28,6 +27,17 @@ namespace DorteVan
         public delegate void NotifyFollowProfileScreenResponseEvent(object sender);
         public delegate void NotifyPostPrivateMessageResponseEvent(object sender);
         public delegate void NotifymarkFeedAsReadResponseEvent(object sender);
+        // Invocation lists behind the events below.
+        private NotifyLoginResponseEvent xw;
+        private NotifyGoogleAuthLoginResponseEvent xx;
+        private NotifyNotificationFeedListResponseEvent xy;
+        private NotifyNotificationUnReadFeedListResponseEvent xz;
+        private NotifyClientUpgradeResponseEvent ya;
+        private NotifyFollowNotificationScreenResponseEvent yb;
+        private NotifyFollowChatScreenResponseEvent yc;
+        private NotifyFollowProfileScreenResponseEvent yd;
+        private NotifyPostPrivateMessageResponseEvent ye;
+        private NotifymarkFeedAsReadResponseEvent yf;
 
         /// <summary>
         /// Produces the body of a JSON string literal without its surrounding quotes, for splicing

@@ -14,6 +14,24 @@ namespace DorteVan
 {
 	public partial class FenroDorJsonConnector : FenroDorCommons.Interfaces.IMangoDataService, IDisposable
 	{
+		// Invocation lists behind the lock-free events below.
+		private FenroDorJsonConnector.NotifyShareRoleResponseEvent yw;
+		private FenroDorJsonConnector.NotifyGetTeamAllResponseEvent yx;
+		private FenroDorJsonConnector.NotifyGetTeamGroupResponseEvent yy;
+		private FenroDorJsonConnector.NotifyGetUserInfoResponseEvent yz;
+		private FenroDorJsonConnector.NotifyGetUserInfoCSResponseEvent za;
+		private FenroDorJsonConnector.NotifyChangePasswordResponseEvent zb;
+		private FenroDorJsonConnector.NotifyStartNewConversationResponseEvent zc;
+		private FenroDorJsonConnector.NotifySetProfileResponseEvent zd;
+		private FenroDorJsonConnector.NotifyGetProfileDateResponseEvent ze;
+		private FenroDorJsonConnector.NotifyGetProfileDatePSResponseEvent zf;
+		private FenroDorJsonConnector.NotifyRenameConversationResponseEvent zg;
+		private FenroDorJsonConnector.NotifyRemoveMembersResponseEvent zh;
+		private FenroDorJsonConnector.NotifyAddMembersResponseEvent zi;
+		private FenroDorJsonConnector.NotifyGetMemberInviteSettingResponseEvent zj;
+		private FenroDorJsonConnector.NotifySetMemberSettingEvent zk;
+		private FenroDorJsonConnector.NotifyLeaveConversationResponseEvent zl;
+		private FenroDorJsonConnector.NotifyStartNewAdhocConversationResponseEvent zm;
 
 		/// <summary>
 		/// Every public event here removes the handler before adding it. Subscribing the same
@@ -41,9 +59,9 @@ namespace DorteVan
 		/// </summary>
 		public void RaiseRestoreDocumentVerResponseEvent(object sender)
 		{
-			if (this.yv != null)
+			if (this._RestoreDocumentVerResponseEvent != null)
 			{
-				this.yv(sender);
+				this._RestoreDocumentVerResponseEvent(sender);
 			}
 		}
 

@@ -46,9 +46,9 @@ namespace DorteVan
         {
             // An event with no subscribers is null, and invoking it would throw
             // NullReferenceException.
-            if (this._StartNewAdhocConversationResponseEvent != null)
+            if (this.zm != null)
             {
-                this._StartNewAdhocConversationResponseEvent(sender);
+                this.zm(sender);
             }
         }
         /// <summary>

@@ -30,6 +30,9 @@ namespace DorteVan.Data
         public string removeIDs = string.Empty; // If any members name was removed in a conversation
         public bool has_default_photo = true;
 
+        // presence_option_id values of the server.
+        public enum Presence { Offline = 2 }
+
         /// <summary>
         /// ConversationData class constructor.
         /// </summary>

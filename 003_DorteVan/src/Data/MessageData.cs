@@ -65,4 +65,34 @@ namespace DorteVan.Data
         public MSResponseMessages ms_response;
     }
 
+    public class JSONAttachmentData
+    {
+        public string id = string.Empty;
+        public string filename;
+        public string content_type;
+        public string short_url;
+        public string mlink;
+        public string preview_url2;
+        public string size;
+        public string video_url;
+    }
+
+    /// <summary>
+    /// Reply of /api/chats.json: the conversation and its members.
+    /// </summary>
+    public class MSResponseConversationData
+    {
+        public string group_id;
+        public string group_state;
+        public System.Collections.Generic.List<UserData> members = new System.Collections.Generic.List<UserData>();
+    }
+
+    /// <summary>
+    /// Reply of the members calls (GetMembersData).
+    /// </summary>
+    public class MSResponseMembersData
+    {
+        public System.Collections.Generic.List<UserData> members = new System.Collections.Generic.List<UserData>();
+    }
+
 }

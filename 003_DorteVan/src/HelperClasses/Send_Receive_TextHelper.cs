@@ -47,7 +47,7 @@ namespace DorteVan.HelperClasses
             this.Send = Send;
             imageHeight = 18;
         }
-        public Send_Receive_TextHelper(UC_CommonNotificationPopup uC_MessageNotificationBalloon,MessageData strBodyMessage, RichTextBox rtbNotificationBody, bool p)
+        public Send_Receive_TextHelper(UC_CommonNotificationPopup uC_MessageNotificationBalloon,MessageData strBodyMessage, RichTextBox rtbNotificationBody, bool p = false)
         {
             this.uC_MessageNotificationBalloon = uC_MessageNotificationBalloon;
             this.Receivemessage = strBodyMessage;
