@@ -65,8 +65,6 @@ namespace DorteVan
                 catch (Exception ex)
                 {
                     lobjData.strServerError = ServerError(ex, pblnIsRetry);
-                    if (mobjConnector != null)
-                        mobjConnector.serverError = lobjData.strServerError;
                 }
                 try
                 {
