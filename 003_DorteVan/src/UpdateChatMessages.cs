@@ -188,14 +188,14 @@ namespace DorteVan
                              {
                                  clonemessage.body = message.body;
                              }                             
-                             chatScreen.setSendChatMessageControl(clonemessage, objSendMessageControl);
+                             chatScreen.setSendChatMessageControl(clonemessage, objSendMessageControl, false);
 
                          }
                          else
                          {
                              UC_ChatSendMessageControl objSendMessageControl = new UC_ChatSendMessageControl(message);                             
                              chatScreen.SetAckedMsgReportStatus(message, objSendMessageControl);
-                             chatScreen.setSendChatMessageControl(message, objSendMessageControl);
+                             chatScreen.setSendChatMessageControl(message, objSendMessageControl, false);
                              
                              // SEEN in any letter case shows the full ack. Any other status, null
                              // included, shows the half ack.
@@ -230,7 +230,7 @@ namespace DorteVan
                              // below.
                              UC_ChatReceiveMessageControl objRecieveMessageControl = new UC_ChatReceiveMessageControl(message);
                              chatScreen.DisplayReceiveMessageAcknowledgementStatus(message, objRecieveMessageControl);
-                             chatScreen.setReceiveChatMessageControl(message, objRecieveMessageControl);
+                             chatScreen.setReceiveChatMessageControl(message, objRecieveMessageControl, false);
                              //insert the message
                              if (chatScreen.ChatListBox.Items.Count == 0)
                              {
@@ -262,7 +262,7 @@ namespace DorteVan
                                      clonemessage.body = message.body;
                                  }
 
-                                 chatScreen.setReceiveChatMessageControl(clonemessage, objRecieveMessageControl);
+                                 chatScreen.setReceiveChatMessageControl(clonemessage, objRecieveMessageControl, false);
                                  //insert message
                                  if (chatScreen.ChatListBox.Items.Count == 0)
                                  {
@@ -278,7 +278,7 @@ namespace DorteVan
                              {
                                  UC_ChatReceiveMessageControl objRecieveMessageControl1 = new UC_ChatReceiveMessageControl(message);
                                  chatScreen.SetAckedMsgReportStatus(message, objRecieveMessageControl1);
-                                 chatScreen.setReceiveChatMessageControl(message, objRecieveMessageControl1);
+                                 chatScreen.setReceiveChatMessageControl(message, objRecieveMessageControl1, false);
                                  if (chatScreen.ChatListBox.Items.Count == 0)
                                  {
                                      chatScreen.ChatListBox.Items.Insert(0, objRecieveMessageControl1);
