@@ -1,11 +1,11 @@
 using GalaSoft.MvvmLight.Messaging;
 using FenroDorCommons.Interfaces;
-using MangoAppsCommons.Model;
-using MangoAppsConnector.Usercontrol.Templates;
-using DorteVan.OctaAuthentication.usercontrol;
+using FenroDorCommons.Model;
 using DrareTo;
 using SeldaTra;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 using System;
 using System.Data;
 using System.Diagnostics;
@@ -20,7 +20,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Utility;
 
 namespace DorteVan
 {
@@ -365,7 +364,7 @@ namespace DorteVan
                                 {
                                     try
                                     {
-                                        if (myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUIForLoginAndLogout.Status.DP) || myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUIForLoginAndLogout.Status.WP))
+                                        if (myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUI_Login_Logout.Status.DP) || myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString().ToUpper().Equals(UpdateUI_Login_Logout.Status.WP))
                                         {
                                             MainFrameControl.updateUI_Login_Logout.DeviceWipeOut(myDataSet.Tables[DataTableName.ACCESS].Rows[0]["message"].ToString(), myDataSet.Tables[DataTableName.ACCESS].Rows[0]["status"].ToString(), request.requestData.domainURL, request.requestData.userID);
                                         }
