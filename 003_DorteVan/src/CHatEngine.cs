@@ -1,5 +1,4 @@
 using System;
-using FenroDor.Engine;
 using SeldaTra;
 using System.Windows.Forms;
 using DorteVan.Data;

@@ -51,6 +51,15 @@ namespace DorteVan
             return string.Empty;
         }
 
+        /// <summary>
+        /// SoldaFen.HttpUploadFile without the error text; failures reach the caller as exceptions.
+        /// </summary>
+        public string HttpUploadFile(string file, string pstrHeaderFileName, string paramName, string contentType, ref BackgroundWorker pobjBackgroundWorker)
+        {
+            string lstrResponse = string.Empty;
+            return HttpUploadFile(file, pstrHeaderFileName, paramName, contentType, ref lstrResponse, ref pobjBackgroundWorker);
+        }
+
         public void GetResponseUsingQueue(string pstrRequestMethod, string pstrRequestText, string pstrServerError, TransactionType ptransactionType, bool pblnIsRetry = false)
         {
             requestData = new RequestData { transactionType = ptransactionType, updateUI = updateUI, associateObject = associateObject, domainURL = ServerURL, userID = userID, password = password, strOffsetValue = strOffsetValue, strUpdated_at = strUpdated_at, strFollowName = FollowName, strFeedIDForMarkRead = strFeedIDForMarkRead };
