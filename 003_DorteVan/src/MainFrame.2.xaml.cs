@@ -449,7 +449,7 @@ namespace DorteVan
 				mailItem = (Microsoft.Office.Interop.Outlook.MailItem)application.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
 				mailItem.To = Constants.SupportEmail;
 				string str = "Office Chat";
-				str += MainFrame.getEnvironmentVariableValue(pstrDomain, pstrUserID);
+				str += this.getEnvironmentVariableValue(pstrDomain, pstrUserID);
 				str += "\r\nLog files attached.";
 				mailItem.Body = str;
 				string zipFilePath = Helper.createLogFolderAsZIP(str);

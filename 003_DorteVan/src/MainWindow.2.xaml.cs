@@ -1012,6 +1012,7 @@ namespace DorteVan
             // hook, the WM_COPYDATA requests handled in WndProc would never arrive.
             source.AddHook(new HwndSourceHook(WndProc));
 
+            FenroDorSettings();
             OfficeChatSettings();
         }
 
@@ -1216,7 +1217,7 @@ namespace DorteVan
                             }
 
                             //create chat window if not open.
-                            if (MainFrameControl.ChatScreenAutoOpenOnMessage)
+                            if (DocUserConfig.document.ChatScreenAutoOpenOnMessage)
                             {
                                 if (MainFrameControl.tabchatscreen == null || (MainFrameControl.tabchatscreen).IsChatScreenOpenForMessageId(conversationData.id) == false)
                                 {
