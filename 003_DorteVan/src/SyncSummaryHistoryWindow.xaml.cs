@@ -10,8 +10,6 @@ using SeldaTra;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using CefSharp;
-using CefSharp.Wpf;
 using FenroDorCommons;
 using System.Web;
 using System.Diagnostics;

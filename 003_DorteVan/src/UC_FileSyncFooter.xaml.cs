@@ -87,7 +87,7 @@ namespace DorteVan
             {
                 // CurrentSite is read only while a user is signed in. Otherwise the client
                 // application is launched instead.
-                if (Constants.loggedInState == (int)ApplicationLoggedInState.AN_USER_IS_LOGGED_IN)
+                if (Constants.loggedInState == (int)MangoUtilConstants.LoggedInState.Loggedin)
                 {
                     string siteUrl = this.MainFrameControl.CurrentSite.URL;
                     if (!siteUrl.StartsWith("http"))

@@ -134,7 +134,7 @@ namespace DorteVan.HelperClasses
                 {
                     string folderID = string.Empty;
                     SoldaFen soldaFen = (SoldaFen)sender;
-                    soldaFen.mobjConnector.DocumentInfoResponseEvent -= OnDocumentInfoResponse;
+                    soldaFen.mobjConnector.GetDocumentInfoResponseEvent -= OnDocumentInfoResponse;
                     string strResponse = soldaFen.requestData.strResponse;
                     DataSet mangoDataSet = null;
                     string serverPath = string.Empty;
@@ -167,7 +167,7 @@ namespace DorteVan.HelperClasses
                                 // Sync and the broadcast timer are stopped before any folder
                                 // moves. If StopSync returns false, nothing is renamed and both
                                 // are restarted.
-                                bool stopsyncflag = MainFrameControl.StopSync(stopSyncProcessControl: false, stopSyncProcessKill: false, stopSyncProcessKillwithMessage: false);
+                                bool stopsyncflag = MainFrameControl.StopSync(false, false, false);
                                 MainFrame.mBroadcastTimer.Stop();
                                 if (stopsyncflag)
                                 {

@@ -103,7 +103,7 @@ namespace DorteVan.HelperClasses
                 DocUserConfig.document.CRC = string.Empty;
                 DocUserConfig.SaveUserDocumentConfig();
                 Helper.WriteToLogFile("StartOCUpgrade= CRC fail CRC =" + Constants.CRC, LoggingLevel.Exhaustive);
-                string UpgradeLocation = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\" + "FenroDor for Windows" + "\\" + "upgrade";
+                string UpgradeLocation = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\" + "Office Chat" + "\\" + "upgrade";
                 if (System.IO.Directory.Exists(UpgradeLocation))
                     System.IO.Directory.Delete(UpgradeLocation, true);
             }

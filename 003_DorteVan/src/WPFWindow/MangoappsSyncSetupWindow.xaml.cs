@@ -10,7 +10,6 @@ using System.Windows.Media;
 using SeldaTra;
 using System.Collections;
 using System.Threading;
-using MangoAppsXml;
 using System.Windows.Threading;
 using System.Data;
 using System.Xml;
@@ -20,7 +19,7 @@ using System.Web;
 
 namespace DorteVan.WPFWindow
 {    
-    public partial class MangoAppsSyncSetupWindow : Window
+    public partial class FenroDorSyncSetupWindow : Window
     {
         public MainFrame MainFrameControl { get; set; }
         public ResourceBundle ResBundle = ResourceBundle.GetInstance();
@@ -39,7 +38,7 @@ namespace DorteVan.WPFWindow
         private DataTable selectedList;
 
 
-        public MangoAppsSyncSetupWindow(MainFrame mainFrameControl)
+        public FenroDorSyncSetupWindow(MainFrame mainFrameControl)
         {
             InitializeComponent();
             this.Cursor = Cursors.AppStarting;
@@ -47,9 +46,9 @@ namespace DorteVan.WPFWindow
             InitTimer();
             RefreshResourceBundleUi();
             MainFrameControl = mainFrameControl;
-            // The tree edits a copy, so MangoappsSyncedFolderList changes only when StartUpdate
+            // The tree edits a copy, so FenrodorSyncedFolderList changes only when StartUpdate
             // commits.
-            TreeViewModel.CurrentTempFolderList = new Dictionary<string, ArrayList>(FileUtilities.MangoappsSyncedFolderList);
+            TreeViewModel.CurrentTempFolderList = new Dictionary<string, ArrayList>(FileUtilities.FenrodorSyncedFolderList);
             ShowDispatcherMsg("Fetching Folders...");
         }
 
@@ -81,7 +80,7 @@ namespace DorteVan.WPFWindow
             try
             {
                 Helper.WriteToLogFile("Inside GetFolderSyncTimer_Tick ----", LoggingLevel.Level4, null, false);
-                if (Constants.loggedInState == LoggedInStates.LoggedInState)
+                if (Constants.loggedInState == (int)MangoUtilConstants.LoggedInState.Loggedin)
                 {
                     GetFolderSyncTimer.Stop();
                     GetFolderSyncTimer.IsEnabled = false;
@@ -148,7 +147,7 @@ namespace DorteVan.WPFWindow
         {
             try
             {
-                MangoAppsJsonConnector connector = new MangoAppsJsonConnector(MainFrameControl.CurrentSite.URL);
+                FenroDorJsonConnector connector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
                 connector.GetFolderSyncListSetupResponseEvent += OnGetFolderSyncListSetupResponse;
                 connector.GetFolderSyncList("setupwindow", "");
                 GetFolderSyncTimer.Start();
@@ -174,7 +173,7 @@ namespace DorteVan.WPFWindow
         {
             try
             {
-                MangoAppsJsonConnector connector = new MangoAppsJsonConnector(MainFrameControl.CurrentSite.URL);
+                FenroDorJsonConnector connector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
                 string responseStr = connector.GetFolderSyncList("PROPFINDRequest", FolderPath);
                 return responseStr;
             }
@@ -228,7 +227,7 @@ namespace DorteVan.WPFWindow
                     {
                         ldsListData = new DataSet();                        
                         XmlDocument xmldoc = JsonConvert.DeserializeXmlNode(strResponse, "root");
-                        ldsListData.ReadXml(MangoAppsJsonConnector.GetXmlString(xmldoc));
+                        ldsListData.ReadXml(FenroDorJsonConnector.GetXmlString(xmldoc));
 
                         MainFrameControl.CreateSyncFolderListForExplorerOperationUsingDataSet(ldsListData);
 
@@ -236,7 +235,7 @@ namespace DorteVan.WPFWindow
                         // The column must exist before CreateHierarchyForFolderPath marks rows.
                         tblchildren.Columns.Add("isExpanded", typeof(bool));
 
-                        foreach (string oPath in FileUtilities.MangoappsSyncedFolderList.Keys)
+                        foreach (string oPath in FileUtilities.FenrodorSyncedFolderList.Keys)
                         {
                             CreateHierarchyForFolderPath(oPath, tblchildren);
                         }
@@ -378,7 +377,7 @@ namespace DorteVan.WPFWindow
         private void ComboBox_Loaded(object sender, RoutedEventArgs e)
         {
             List<string> comboboxItemsList = new List<string>();
-            comboboxItemsList.Add(Constants.MANGOAPPSSYNCFOLDERPATH);
+            comboboxItemsList.Add(Constants.FENRODORSYNCFOLDERPATH);
             comboboxItemsList.Add("Other");
 
             var senderComboBox = sender as ComboBox;
@@ -400,7 +399,7 @@ namespace DorteVan.WPFWindow
                     System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
 
                     folderBrowserDialog.Description = "Choose a new place to put your MangoAppsSync folder. A folder named 'MangoAppsSync' will be created in the folder you select.";
-                    folderBrowserDialog.SelectedPath = Constants.MANGOAPPSSYNCFOLDERPATH;
+                    folderBrowserDialog.SelectedPath = Constants.FENRODORSYNCFOLDERPATH;
 
                     string result = folderBrowserDialog.ShowDialog().ToString();
                     if (result.Equals("OK"))
@@ -409,10 +408,10 @@ namespace DorteVan.WPFWindow
 
                         // The new location always has "\MangoAppsSync\" appended, so it never
                         // equals the chosen folder and existing sync data is always cleared.
-                        Constants.MANGOAPPSSYNCFOLDERPATH = strSelectedSyncFolderPath + @"\MangoAppsSync\";
+                        Constants.FENRODORSYNCFOLDERPATH = strSelectedSyncFolderPath + @"\MangoAppsSync\";
 
                         // If the sync folder path was changed, delete syncing data
-                        if (Constants.MANGOAPPSSYNCFOLDERPATH != strSelectedSyncFolderPath)
+                        if (Constants.FENRODORSYNCFOLDERPATH != strSelectedSyncFolderPath)
                         {                            
                             Helper.MangoAppsSyncData_Clear();
                             //clear all records from database also
@@ -442,7 +441,7 @@ namespace DorteVan.WPFWindow
                         Constants.USERFOLDERPATH = strSelectedSyncFolderPath;
 
                         var items = new List<string>();
-                        items.Add(Constants.MANGOAPPSSYNCFOLDERPATH);
+                        items.Add(Constants.FENRODORSYNCFOLDERPATH);
                         items.Add("Other");
                         box.ItemsSource = items;
 
@@ -451,8 +450,8 @@ namespace DorteVan.WPFWindow
                         // save this path locally 
                         DocUserConfig.document.syncDonwloadFolder = Constants.USERFOLDERPATH;
                         DocUserConfig.SaveUserDocumentConfig();
-                        foreach (var syncedFolderArray in from string strKey in FileUtilities.MangoappsSyncedFolderList.Keys
-                                                          select FileUtilities.MangoappsSyncedFolderList[strKey])
+                        foreach (var syncedFolderArray in from string strKey in FileUtilities.FenrodorSyncedFolderList.Keys
+                                                          select FileUtilities.FenrodorSyncedFolderList[strKey])
                         {
                             // Every synced folder's index 2 is reset to "0" after the location
                             // change.
@@ -584,7 +583,7 @@ namespace DorteVan.WPFWindow
 
                 //Below if conditon is True when the User has selected only "Select All(checkbox)". for this case we are adding one dummy folder entry to avid all folders fetching
                 bool bClearList = false;
-                if (TreeViewModel.CurrentTempFolderList.Count == 0 && FileUtilities.MangoappsSyncedFolderList.Count == 0)
+                if (TreeViewModel.CurrentTempFolderList.Count == 0 && FileUtilities.FenrodorSyncedFolderList.Count == 0)
                 {
                     TreeViewModel.CurrentTempFolderList.Add("Temp", new ArrayList());
                     bClearList = true;
@@ -860,7 +859,7 @@ namespace DorteVan.WPFWindow
         /// </summary>
         private void btnOpenMangoAppsSyncFolderAdvance_Click(object sender, RoutedEventArgs e)
         {
-            if (Constants.loggedInState == LoggedInStates.LoggedInState)
+            if (Constants.loggedInState == (int)MangoUtilConstants.LoggedInState.Loggedin)
             {
                 bool syncSetupCondition = MainFrameControl.checkAllSyncCondition(this);
                 // if there is memmory with user then only process 
@@ -895,7 +894,7 @@ namespace DorteVan.WPFWindow
                 }
 
                 //copy existing folder list in temp dictionary
-                foreach (var str in FileUtilities.MangoappsSyncedFolderList.Keys)
+                foreach (var str in FileUtilities.FenrodorSyncedFolderList.Keys)
                 {
                     // All currently synced keys are copied here. Removing every selected path
                     // leaves only the folders being dropped. Example: synced {/A, /B} with /A
@@ -909,7 +908,7 @@ namespace DorteVan.WPFWindow
                     string tempPath = dr["path"].ToString();
                     // The selected path is normalised and stripped of its leading slash. It is
                     // then re-prefixed with "/" so it matches the keys of
-                    // MangoappsSyncedFolderList, which start with "/".
+                    // FenrodorSyncedFolderList, which start with "/".
                     tempPath = Helper.GetSpecialCharactersFromString(tempPath);
                     tempPath = tempPath.TrimStart('/');
                     if (selectedList.Columns.Contains("children_Id"))
@@ -919,13 +918,13 @@ namespace DorteVan.WPFWindow
 
                     // A row with a children_Id that is not yet synced is a newly chosen folder. It
                     // is recorded in syncedDirList only if a local copy already exists.
-                    if (tempSynced != string.Empty && !FileUtilities.MangoappsSyncedFolderList.ContainsKey("/" + tempPath))
+                    if (tempSynced != string.Empty && !FileUtilities.FenrodorSyncedFolderList.ContainsKey("/" + tempPath))
                     {
                         //Enable synced modification popup on change flag
                         showModificationPopupOnChange = true;
 
                         //check whether directories are already synced
-                        bool directoryExists = MainFrameControl.checkFolderPresentInMangoAppsSync("/" + tempPath);
+                        bool directoryExists = MainFrameControl.checkFolderPresentInFenroDorSync("/" + tempPath);
 
                         if (directoryExists)
                         {
@@ -1037,7 +1036,7 @@ namespace DorteVan.WPFWindow
                     // syncedDirList holds newly selected folders whose local copies already exist.
                     // The prompt returns -1 to cancel, 0 to move them to the recycle bin, or 1 to
                     // keep and replace them. The list is cleared after any choice.
-                    if (MainFrame.isMangoAppsSyncConfigured && MainFrame.syncedDirList != null && MainFrame.syncedDirList.Count > 0)
+                    if (MainFrame.isFenroDorSyncConfigured && MainFrame.syncedDirList != null && MainFrame.syncedDirList.Count > 0)
                     {
                         StringBuilder existingSyncedDirList = new StringBuilder();
                         int folderCount = 1;
@@ -1203,8 +1202,8 @@ namespace DorteVan.WPFWindow
                     tempDirectory = tempDirectory + ";" + str;
                 }
 
-                foreach (var syncedFolderArray in from string strKey in FileUtilities.MangoappsSyncedFolderList.Keys
-                                                  select FileUtilities.MangoappsSyncedFolderList[strKey])
+                foreach (var syncedFolderArray in from string strKey in FileUtilities.FenrodorSyncedFolderList.Keys
+                                                  select FileUtilities.FenrodorSyncedFolderList[strKey])
                 {
                     if (tempDirectory.Contains(syncedFolderArray[1].ToString()))
                     {
@@ -1222,7 +1221,7 @@ namespace DorteVan.WPFWindow
             // user as an error.
             if (pstrErrorMessage == "success")
             {
-                Constants.MANGOAPPSSYNC_CURRENT_SYNCING_STATUS = "Sync Resuming";
+                Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS = "Sync Resuming";
                 MainFrameControl.SetNotificationIcon("Sync Resuming");
                 // The flag is cleared before Close, so the summary refresh below runs.
                 MainFrameControl.isDisableSyncCheckBoxSelected = false;
@@ -1231,7 +1230,7 @@ namespace DorteVan.WPFWindow
                 if (!MainFrameControl.isDisableSyncCheckBoxSelected)
                 {
                     MainFrameControl.fileSyncControl.UpdateSyncSummaryUI();
-                    MainFrameControl.SetMangoAppsConfigured();
+                    MainFrameControl.SetFenroDorConfigured();
                     MainFrameControl.refreshAfterSyncOpration(false);
                     MainFrameControl.SetSyncTaskBarIconVisible(true);
                 }
@@ -1257,7 +1256,7 @@ namespace DorteVan.WPFWindow
         {
             bool folderSelected = false;
 
-            foreach (string str in FileUtilities.MangoappsSyncedFolderList.Keys)
+            foreach (string str in FileUtilities.FenrodorSyncedFolderList.Keys)
             {
                 if (str.ToUpper().Contains(pstrKey.ToUpper()) && str.Length > pstrKey.Length)
                 {
@@ -1318,9 +1317,9 @@ namespace DorteVan.WPFWindow
                         // Each synced-folder entry is an ArrayList. Index 0 is passed to
                         // RemoveFromConfigFolder when it is non-empty, index 1 is the local folder
                         // path, and index 2 is reset to "0" when the download location changes.
-                        // Every key here was copied from MangoappsSyncedFolderList, so the indexer
+                        // Every key here was copied from FenrodorSyncedFolderList, so the indexer
                         // finds it.
-                        ArrayList syncedFolderList = FileUtilities.MangoappsSyncedFolderList[str];
+                        ArrayList syncedFolderList = FileUtilities.FenrodorSyncedFolderList[str];
                         string strSyncFolder = syncedFolderList[1].ToString();
                         string returnStr = syncedFolderList[0].ToString();
 
@@ -1337,12 +1336,12 @@ namespace DorteVan.WPFWindow
                         //delete the database
                         MainFrameControl.DeleteDatabase(strSyncFolder + "‡" + str);
 
-                        if (MainFrame.isMangoAppsSyncConfigured)
+                        if (MainFrame.isFenroDorSyncConfigured)
                         {
                             if (Directory.Exists(strSyncFolder))
                             {
                                 // The no-argument overloads check against
-                                // MangoappsSyncedFolderList, and this loop is removing entries
+                                // FenrodorSyncedFolderList, and this loop is removing entries
                                 // from it. So the answer for a key depends on which keys were
                                 // already removed earlier in this loop.
                                 isRootFolderSelected = checkChildFolderSelected(str);
@@ -1356,11 +1355,11 @@ namespace DorteVan.WPFWindow
                                 if (isRootFolderSelected)
                                 {
                                     // we have onServer level folder synced
-                                    if (!FileUtilities.MangoappsSyncedDeleteFolderList.ContainsKey(str))
+                                    if (!FileUtilities.FenrodorSyncedDeleteFolderList.ContainsKey(str))
                                     {
                                         // This must run before the Remove below, because it reads
-                                        // the same entry from MangoappsSyncedFolderList.
-                                        FileUtilities.MangoappsSyncedDeleteFolderList.Add(str, FileUtilities.MangoappsSyncedFolderList[str]);
+                                        // the same entry from FenrodorSyncedFolderList.
+                                        FileUtilities.FenrodorSyncedDeleteFolderList.Add(str, FileUtilities.FenrodorSyncedFolderList[str]);
                                     }
                                 }
                             }
@@ -1368,7 +1367,7 @@ namespace DorteVan.WPFWindow
                         }
 
                         // The entry is removed last, after everything above has read it.
-                        FileUtilities.MangoappsSyncedFolderList.Remove(str.ToString());
+                        FileUtilities.FenrodorSyncedFolderList.Remove(str.ToString());
 
                     }
 
@@ -1391,12 +1390,12 @@ namespace DorteVan.WPFWindow
 
                         if (tempSynced != string.Empty)
                         {
-                            string tempPath1 = Constants.MANGOAPPSSYNC_CONFIG_FOLDER_PATH + "\\folders\\" + tempPath;
+                            string tempPath1 = Constants.FENRODORSYNC_CONFIG_FOLDER_PATH + "\\folders\\" + tempPath;
 
                             // A selected folder is re-added when it is missing from the synced
                             // list or its file under the config "folders" directory is gone.
                             // Either condition alone is enough.
-                            if (!FileUtilities.MangoappsSyncedFolderList.ContainsKey("/" + tempPath) || !File.Exists(tempPath1))
+                            if (!FileUtilities.FenrodorSyncedFolderList.ContainsKey("/" + tempPath) || !File.Exists(tempPath1))
                             {
                                 AddFolder(Helper.GetSpecialCharactersFromString(dr["path"].ToString()), parentSyncId);
                             }
@@ -1417,7 +1416,7 @@ namespace DorteVan.WPFWindow
                         MainFrameControl.RemoveFolders_IDs = string.Empty;
                     }
 
-                    FileUtilities.saveMangoAppsSyncFolderList();
+                    FileUtilities.saveFenroDorSyncFolderList();
 
                     MainFrameControl.ResetSyncMenuProcess();
                     MainFrameControl.fileSyncControl.isSyncFolderListUpdated = true;
@@ -1426,9 +1425,9 @@ namespace DorteVan.WPFWindow
                     // An empty list means nothing is synced any more. Sync is marked unconfigured,
                     // and the failure branch below unlinks sync, unless the owner is the
                     // preferences window.
-                    if (FileUtilities.MangoappsSyncedFolderList.Count == 0)
+                    if (FileUtilities.FenrodorSyncedFolderList.Count == 0)
                     {
-                        MainFrame.isMangoAppsSyncConfigured = false;
+                        MainFrame.isFenroDorSyncConfigured = false;
                         startupdateSuccess = false;
                     }
                     else
@@ -1452,13 +1451,13 @@ namespace DorteVan.WPFWindow
 
             // The flag is read again inside the dispatched action, because it is only read when
             // that action runs on the UI thread.
-            if (!MainFrame.isMangoAppsSyncConfigured)
+            if (!MainFrame.isFenroDorSyncConfigured)
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        if (!MainFrame.isMangoAppsSyncConfigured)
+                        if (!MainFrame.isFenroDorSyncConfigured)
                         {
                             if (startupdateSuccess)
                             {
@@ -1471,7 +1470,7 @@ namespace DorteVan.WPFWindow
                                 gridTreeview.Visibility = Visibility.Visible;
                                 ProgressBar.Visibility = Visibility.Hidden;
                                 btnOpenMangoAppsSyncFolderAdvance.Visibility = Visibility.Visible;
-                                if (!(Owner is MangoAppsPreferencesWindow))
+                                if (!(Owner is FenroDorPreferencesWindow))
                                 {
                                     MainFrameControl.callUnlinkSyncAPIandUpdateUI(Owner);
                                 }
@@ -1493,7 +1492,7 @@ namespace DorteVan.WPFWindow
                                 gridTreeview.Visibility = Visibility.Visible;
                                 ProgressBar.Visibility = Visibility.Hidden;
                                 btnOpenMangoAppsSyncFolderAdvance.Visibility = Visibility.Visible;
-                                if (!(Owner is MangoAppsPreferencesWindow))
+                                if (!(Owner is FenroDorPreferencesWindow))
                                 {
                                     MainFrameControl.callUnlinkSyncAPIandUpdateUI(Owner);
                                 }
@@ -1549,11 +1548,11 @@ namespace DorteVan.WPFWindow
             bool mergeOprationCanceled = false;
             // If creation fails, CheckAndSetSyncFolderPathIfNotExist gets a chance to set a usable
             // path. Existence is tested again below, because either step may fail.
-            if (!Directory.Exists(Constants.MANGOAPPSSYNCFOLDERPATH))
+            if (!Directory.Exists(Constants.FENRODORSYNCFOLDERPATH))
             {
                 try
                 {
-                    Directory.CreateDirectory(Constants.MANGOAPPSSYNCFOLDERPATH);
+                    Directory.CreateDirectory(Constants.FENRODORSYNCFOLDERPATH);
                 }
                 catch { 
                     MainFrameControl.CheckAndSetSyncFolderPathIfNotExist();
@@ -1561,7 +1560,7 @@ namespace DorteVan.WPFWindow
                     
             }
 
-            if (Directory.Exists(Constants.MANGOAPPSSYNCFOLDERPATH))
+            if (Directory.Exists(Constants.FENRODORSYNCFOLDERPATH))
             {
                 bool calculateSyncedDirPath = false;
 
@@ -1575,8 +1574,8 @@ namespace DorteVan.WPFWindow
                     }
                     else
                     {
-                        new DirectoryInfo(Constants.MANGOAPPSSYNCFOLDERPATH);
-                        string[] directories = Directory.GetDirectories(Constants.MANGOAPPSSYNCFOLDERPATH, "*", SearchOption.TopDirectoryOnly);
+                        new DirectoryInfo(Constants.FENRODORSYNCFOLDERPATH);
+                        string[] directories = Directory.GetDirectories(Constants.FENRODORSYNCFOLDERPATH, "*", SearchOption.TopDirectoryOnly);
                         int folderNumber = directories.Count();
 
                         if (folderNumber == 0)
@@ -1703,7 +1702,7 @@ namespace DorteVan.WPFWindow
         {
             bool folderSelected = false;
 
-            foreach (string str in FileUtilities.MangoappsSyncedFolderList.Keys)
+            foreach (string str in FileUtilities.FenrodorSyncedFolderList.Keys)
             {
                 if (pstrKey.ToUpper().Contains(str.ToUpper()) && str.Length < pstrKey.Length)
                 {
@@ -1736,9 +1735,9 @@ namespace DorteVan.WPFWindow
         public void UpdateSyncUiAfterConfigure()
         {
             MainFrameControl.gridMessage.Visibility = Visibility.Hidden;
-            FileUtilities.saveMangoAppsSyncFolderList();
+            FileUtilities.saveFenroDorSyncFolderList();
             MainFrameControl.ResetSyncMenuProcess();
-            MainFrameControl.SetMangoAppsConfigured();
+            MainFrameControl.SetFenroDorConfigured();
             MainFrameControl.StartSync();
             MainFrameControl.refreshAfterSyncOpration(false);
             MainFrameControl.syncSetupWindow = null;
