@@ -13,7 +13,6 @@ using Microsoft.Win32;
 using System.Text;
 using System.Text.RegularExpressions;
 using JSON;
-using Polenter.SharpSerializer;
 using Hardcodet.Wpf.TaskbarNotification;
 using DorteVan.HelperClasses;
 

@@ -3,8 +3,8 @@ using System.Windows.Controls;
 namespace DorteVan
 {
     /// <summary>
-    /// Progress bar of a file upload, download or new version in the main frame; the main frame
-    /// sets Maximum and Value of prgBarStatus1.
+    /// Progress of a file upload, download or new version in the main frame: the main frame sets
+    /// prgBarStatus1 and the transferred/total text in txtStatus.
     /// </summary>
     public partial class UC_FileStatusBar : UserControl
     {
