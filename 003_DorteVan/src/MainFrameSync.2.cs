@@ -1,7 +1,4 @@
-using MangoAppsJson;
 using SeldaTra;
-using MangoAppsCommons;
-using DorteVan.Controls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -522,7 +519,7 @@ namespace DorteVan
                 }
                 else
                 {
-                    if (SeldaTra.CurrentSite.userType.ToUpper() == "S" && !istrial)
+                    if (CurrentSite.userType.ToUpper() == "S" && !istrial)
                     {                     
                             headertabUserControl.mnuUpgradeNow.Header = " Change Plan";
                             mainApplicationWindowObject.mnuUpgradeNow.Header = "Change Plan";
