@@ -151,5 +151,8 @@ namespace SeldaTra
 
         // The server the sign-up wizard creates domains and accounts on.
         public static string SIGNUP_URL_Selected = "https://ms.chatservice.example";
+
+        // Added for 003 sync summary (area D): id of the cloud root folder, upper case.
+        public static string CLOUD_FOLDER_ID = "CLOUD";
     }
 }

@@ -945,5 +945,11 @@ namespace SeldaTra
                 WriteToLogFile("Helper CreateModalDialog Ex_" + ex.Message, LoggingLevel.Error);
             }
         }
+
+        // Added for 003 sync summary (area D).
+        public static string GetFileIconFromExtension(string pstrExtension, bool pblnLarge)
+        {
+            return GetFileIconFromExtension_Downloadfiles(pstrExtension, pblnLarge);
+        }
     }
 }

@@ -125,7 +125,7 @@ namespace DorteVan
             strPassword = pobjSite.Password;
             strDomain = pobjSite.Domain;
             strCookie = Constants.COOKIE;
-            strIsFenroDorite = pobjSite.isFenroDorite;
+            strIsFenroDorite = pobjSite.isFenroDorite.ToString();
 
             FenroDorJsonConnector conn = null;
 
