@@ -10,6 +10,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using FenroDorCommons.Model.Inbox;
 using SeldaTra;
 using Microsoft.Win32;
 using Polenter.Serialization;
@@ -662,7 +663,7 @@ namespace DorteVan
 
         }
 
-        public void updateLastSuccessFullPort(int lastSuccessfulPort)
+        public void saveLastSuccessFullPort(int lastSuccessfulPort)
         {
             AccountConfiguration objAccountConfiguration = new AccountConfiguration(false);
             AccountDocument oldAccountDoc = objAccountConfiguration.GetDocumentDetails();

@@ -638,13 +638,13 @@ namespace DorteVan {
                         }
                        
                         {
-                            // Only full loads notify anw listeners and rebuild the compose menus.
+                            // Only full loads notify ALLTeamCompleted listeners and rebuild the compose menus.
                             // Search calls only change the list and thumbnails.
                             if (!ISSearchCall)
                             {
-                                if (anw != null)
+                                if (ALLTeamCompleted != null)
                                 {
-                                    anw.Invoke(this, null);
+                                    ALLTeamCompleted.Invoke(this, null);
                                 }
                                 addTeamToHeaderMenu(); 
                             }

@@ -21,7 +21,6 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using DorteVan.WPFWindow;
-using FenroDor.Engine;
 using SeldaTra;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
@@ -224,10 +223,13 @@ namespace DorteVan
         /// </summary>
         public MainFrame()
         {
-
+            // ReceiveChatMessageControl reads this brush from Resources directly, which does not
+            // search the application's resources.
+            Resources["DefaultMSForegroundColor"] = Application.Current.FindResource("DefaultMSForegroundColor");
             InitializeComponent();
             Initialize();
             Init_Subclasses();
+            StartPipeServer();
             InitPaths();
             InitUI_AsPerApplication();
             this.headertabUserControl.mnuEmailSyncLogs.Header = "Email Problem Report to OfficeChat Team";
