@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
+using DorteVan.Acknowledgement;
 using DorteVan.Data;
 using SeldaTra;
 using Newtonsoft.Json;

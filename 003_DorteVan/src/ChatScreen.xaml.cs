@@ -20,7 +20,6 @@ namespace DorteVan
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
     using DorteVan.Data;
-    using FenroDor.Engine;
     using System.Runtime.Remoting.Messaging;
     using System.Data;
     using DorteVan.WPFWindow;

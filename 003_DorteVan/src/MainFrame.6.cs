@@ -24,6 +24,9 @@ namespace DorteVan
         public enum Selectedtab { Update = 0, Chat = 2, Inbox = 3 }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        // Lets one MainFrameSync.StartFenroDorSync run at a time.
+        public static readonly object StartFenroDorSyncLock = new object();
         public bool SyncTrayIconVisibility;
 
         public void OnPropertyChanged(string name)
