@@ -7,6 +7,7 @@ using System.IO.Compression;
 using System.Windows;
 using System.Windows.Controls;
 using SeldaTra;
+using Utility = SeldaTra;
 using DorteVan.HelperClasses;
 using System.Text;
 using System.Collections;
