@@ -28,7 +28,7 @@ namespace SeldaTra
         public enum SortType { NAME = 0, ONLINE_PRESENCE = 1, LEVEL_BADGE = 2 }
         public enum TeamSortType { NAME = 0, LAST_ACTIVITY = 1 }
         public enum chatType { SUGGESTED = 0, FRIEND = 1, CHATROOM = 2, LINKEDIN = 3, OUTLOOK = 4, OUTLOOK_SAME_GROUP = 5, OTHER_OUTLOOK_CONTACT = 6 }
-        public enum chatPresenceType { ONLINE = 1, BUSY = 2, IDLE = 3, ONLINE_ON_MOBILE = 4, OFFLINE = 5, TEAM = 6, EXTERNALUSER = 7, EXTERNALUSERSHAREDDOMAIN = 8, NETWORKCONTACT = 9, EXTERNALUSEROTHERDOMAIN = 10 }
+        public enum chatPresenceType { ONLINE = 1, BUSY = 2, IDLE = 3, ONLINE_ON_MOBILE = 4, OFFLINE = 5, TEAM = 6, EXTERNALUSERSHAREDDOMAIN = 7, NETWORKCONTACT = 8, EXTERNALUSEROTHERDOMAIN = 9, EXTERNALUSER = 10 }
 
         public static int loggedInState = 0;
         public static LoggingLevel loggingLevel = LoggingLevel.Errors;

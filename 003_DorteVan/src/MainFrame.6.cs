@@ -18,7 +18,7 @@ namespace DorteVan
     /// </summary>
     public partial class MainFrame : UserControl, INotifyPropertyChanged
     {
-        public enum ChatPresenceType { SameGroupColleagueHeader = 0, SameDomain = 6, OtherDomain = 7, GoogleConnect = 8, LinkedinConnect = 9 }
+        public enum ChatPresenceType { SameGroupColleagueHeader = 7, SameDomain = 8, OtherDomain = 10, GoogleConnect = 11, LinkedinConnect = 12 }
         public enum CollegueListType { GoogleEmailAddress = 10, GoogleConnect = 11, LinkedinConnect = 12 }
         public enum CollegueStatusID { Unavailable = 5 }
         public enum Selectedtab { Update = 0, Chat = 2, Inbox = 3 }
