@@ -119,7 +119,7 @@ namespace SeldaTra
         public static string GetRalvoLiasDataPath() { return GetFenroDorDataPath(); }
         public static string GetMangoAppsDataPath() { return GetFenroDorDataPath(); }
         public static string GetTempPath() { return GetDataFolder("Temp"); }
-        public static string GetUpgradePath() { return GetDataFolder("Upgrade"); }
+        public static string GetUpgradePath() { return GetDataFolder("upgrade"); }
 
         private static string GetDataFolder(string pstrName)
         {

@@ -1211,7 +1211,7 @@ namespace DorteVan
                     if (sender != null)
                     {
                         SoldaFen soldaFenObj = (SoldaFen)sender;
-                        soldaFenObj.mobjConnector.DocumentInfoResponseEvent -= OnDocumentInfoResponse;
+                        soldaFenObj.mobjConnector.GetDocumentInfoResponseEvent -= OnDocumentInfoResponse;
                         response = soldaFenObj.requestData.strResponse;
                         DataSet dsChatObj = null;
                         string err = string.Empty;
