@@ -1650,6 +1650,8 @@ namespace DorteVan {
                 IsVisibleChanged += new DependencyPropertyChangedEventHandler(UC_HeaderTabs_IsVisibleChanged);
                 InboxHelper._GroupCanCreate -= new InboxHelper.GroupCanCreate(InboxHelper__GroupCanCreate);
                 InboxHelper._GroupCanCreate += new InboxHelper.GroupCanCreate(InboxHelper__GroupCanCreate);
+                MainFrameControl.InboxControl.inboxHelper._AutoDestructiveStripStripChange -= InboxHelper__AutoDestructiveStripStripChange;
+                MainFrameControl.InboxControl.inboxHelper._AutoDestructiveStripStripChange += InboxHelper__AutoDestructiveStripStripChange;
                 CheckEnableModule();
             }
             catch (Exception ex)
