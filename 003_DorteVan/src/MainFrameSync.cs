@@ -207,7 +207,7 @@ namespace DorteVan
                                 if (dsApiResponse.Tables.Contains("error"))
                                     parameters = dsApiResponse.Tables["error"].Rows[0]["message"].ToString();
                                 else
-                                    parameters = (request.mobjConnector.serverError == "404NOTFOUND") ? "success" : "Unable to unlink your computer at this time. Please try again!.";
+                                    parameters = (request.requestData.strServerError == "404NOTFOUND") ? "success" : "Unable to unlink your computer at this time. Please try again!.";
                                 Helper.WriteToLogFile("Unlink API Failed!! SyncResult: " + parameters, LoggingLevel.ERROR_LOG, writeCrashLog: true);
                             }
 

@@ -100,6 +100,7 @@ namespace DorteVan
                 InitializeComponent();
 
                 refreshResourceBundleUI();
+                MyNotifyIcon.Icon = DorteVan.Properties.Resources.FenroDor_Offline;
                 DefaultDownloadLocation();
                 InitString();
                 Application.Current.Exit += new ExitEventHandler(Current_Exit);

@@ -17,6 +17,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
     {
         public static readonly RoutedEvent TrayLeftMouseDownEvent = EventManager.RegisterRoutedEvent("TrayLeftMouseDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
         public static readonly RoutedEvent TrayMouseDoubleClickEvent = EventManager.RegisterRoutedEvent("TrayMouseDoubleClick", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
+        public static readonly RoutedEvent TrayMouseMoveEvent = EventManager.RegisterRoutedEvent("TrayMouseMove", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
         public static readonly RoutedEvent BalloonShowingEvent = EventManager.RegisterRoutedEvent("BalloonShowing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
         public static readonly RoutedEvent BalloonClosingEvent = EventManager.RegisterRoutedEvent("BalloonClosing", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(TaskbarIcon));
         public static readonly DependencyProperty ParentTaskbarIconProperty = DependencyProperty.RegisterAttached("ParentTaskbarIcon", typeof(TaskbarIcon), typeof(TaskbarIcon), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
@@ -30,6 +31,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
             notifyIcon = new System.Windows.Forms.NotifyIcon();
             notifyIcon.MouseDown += (s, e) => { if (e.Button == System.Windows.Forms.MouseButtons.Left) RaiseEvent(new RoutedEventArgs(TrayLeftMouseDownEvent)); };
             notifyIcon.MouseDoubleClick += (s, e) => RaiseEvent(new RoutedEventArgs(TrayMouseDoubleClickEvent));
+            notifyIcon.MouseMove += (s, e) => RaiseEvent(new RoutedEventArgs(TrayMouseMoveEvent));
             notifyIcon.MouseUp += (s, e) =>
             {
                 if (e.Button == System.Windows.Forms.MouseButtons.Right && ContextMenu != null)
@@ -42,6 +44,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         public event RoutedEventHandler TrayLeftMouseDown { add { AddHandler(TrayLeftMouseDownEvent, value); } remove { RemoveHandler(TrayLeftMouseDownEvent, value); } }
         public event RoutedEventHandler TrayMouseDoubleClick { add { AddHandler(TrayMouseDoubleClickEvent, value); } remove { RemoveHandler(TrayMouseDoubleClickEvent, value); } }
+        public event RoutedEventHandler TrayMouseMove { add { AddHandler(TrayMouseMoveEvent, value); } remove { RemoveHandler(TrayMouseMoveEvent, value); } }
 
         public Icon Icon
         {

@@ -1802,7 +1802,7 @@ namespace DorteVan.HelperClasses
         /// </summary>
         private void ProcessSync_Request(FileSyncProgress SyncProgress)
         {
-            if (SyncProgress == null || (mainframe.mainApplicationWindowObject == null && mainframe.mainApplicationWindowObject.pause == true))
+            if (SyncProgress == null || (mainframe.mainApplicationWindowObject != null && mainframe.mainApplicationWindowObject.pause == true))
                 return;
 
             try
