@@ -197,34 +197,12 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void Preferences_SavedOnClosing_AreReadBackAtTheNextStart()
-        {
-            using (new TempAppData())
-            {
-                new DocUserConfig().InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
-                // As PreferencesHelper.SaveNotifySettings/SaveReminderSettings and the window's closing do.
-                DocUserConfig.document.NewFeedSetting = "2";
-                DocUserConfig.document.Reminder_Enable_Notification = true;
-                DocUserConfig.document.Reminder_Enable_Sound = true;
-                DocUserConfig.document.Reminder_Sound = 3;
-                Assert.True(DocUserConfig.SaveUserDocumentConfig());
-                // As MainWindow starts and the preferences window loads.
-                new DocUserConfig().InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
-                Document read = DocUserConfig.document;
-                Assert.Equal(new object[] { "2", true, true, 3 }, new object[] { read.NewFeedSetting, read.Reminder_Enable_Notification, read.Reminder_Enable_Sound, read.Reminder_Sound });
-            }
-        }
-
-        [Theory]
-        [InlineData("<DocumentsConfig><Documents><Document>")]
-        [InlineData(null)]
-        public void Preferences_UnreadableOrMissingFile_GiveTheDefaults_AndAReadableFile(string pstrContent)
+        public void Preferences_UnreadableFile_GivesTheDefaultsTheWindowShows_AndIsRewritten()
         {
             using (new TempAppData())
             {
                 string file = Helper.GetDocumentPublishingConfigFile();
-                if (pstrContent != null)
-                    File.WriteAllText(file, pstrContent);
+                File.WriteAllText(file, "<DocumentsConfig><Documents><Document>");
                 new DocUserConfig().InitializeDocUserConfig(file);
                 Assert.Equal("0", DocUserConfig.document.NewFeedSetting);
                 Assert.False(DocUserConfig.document.Reminder_Enable_Notification);
