@@ -117,7 +117,8 @@ namespace Client.Tests
                 File.WriteAllText(file, pstrWritten);
                 var server = new PipeLineServer_Plugin();
                 FileStream stream = File.OpenRead(file);
-                server.clientse = new PipeLineServer_Plugin.Client { stream = stream, handle = stream.SafeFileHandle };
+                // The read loop closes the stream, then its handle; Mono refuses to close a handle twice, so the handle is a non-owning copy.
+                server.clientse = new PipeLineServer_Plugin.Client { stream = stream, handle = new Microsoft.Win32.SafeHandles.SafeFileHandle(stream.SafeFileHandle.DangerousGetHandle(), false) };
                 typeof(PipeLineServer_Plugin).GetMethod("Read", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, null);
             }
             finally
