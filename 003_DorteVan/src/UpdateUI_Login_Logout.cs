@@ -727,6 +727,7 @@ namespace DorteVan
                     UIChanges();
                     Header_Profile_Changes();
                     Default_LoginUI();
+                    SyncUIChanges();
                     GoogleApiHandlers();
 
                     // The InboxControl must get its MainFrame reference before the deferred
