@@ -1,3 +1,4 @@
+// Stand-in for the Google and LinkedIn sign-in services (see the class summary).
 using System.IO;
 using SeldaTra;
 
