@@ -10,9 +10,8 @@ namespace DorteVan
 {
     /// <summary>
     /// The program's in-memory lists and caches of local files: synced folders (by folder id),
-    /// downloaded pictures (by address), and conversations to refresh. The sync setup names the
-    /// synced-folder lists after the older product; they are the same lists. An instance
-    /// downloads files for a main frame's site.
+    /// downloaded pictures (by address), and conversations to refresh. An instance downloads
+    /// files for a main frame's site.
     /// </summary>
     public class FileUtilities
     {
@@ -35,8 +34,6 @@ namespace DorteVan
 
         public static Dictionary<string, ArrayList> FenrodorSyncedFolderList = new Dictionary<string, ArrayList>();
         public static Dictionary<string, ArrayList> FenrodorSyncedDeleteFolderList = new Dictionary<string, ArrayList>();
-        public static Dictionary<string, ArrayList> MangoappsSyncedFolderList = FenrodorSyncedFolderList;
-        public static Dictionary<string, ArrayList> MangoappsSyncedDeleteFolderList = FenrodorSyncedDeleteFolderList;
         public static List<string> FenrodorRenameFolderList = new List<string>();
         public static List<string> FenrodorDirtyConversationList = new List<string>();
         public static Dictionary<string, string> FenrodorUniqueChatID = new Dictionary<string, string>();
@@ -57,11 +54,6 @@ namespace DorteVan
             {
                 Helper.WriteToLogFile("saveFenroDorSyncFolderList " + ex.Message, LoggingLevel.Errors);
             }
-        }
-
-        public static void saveMangoAppsSyncFolderList()
-        {
-            saveFenroDorSyncFolderList();
         }
     }
 }
