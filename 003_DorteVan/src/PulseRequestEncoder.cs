@@ -1,5 +1,4 @@
 using System;
-using System.Security;
 using SeldaTra;
 using DorteVan.Data;
 
@@ -23,9 +22,9 @@ namespace DorteVan
                 if (!string.IsNullOrEmpty(message.attachmentName))
                 {
                     attachment = string.Format("<attachments><attachment id=\"{0}\" fileName=\"{1}\" shortUrl=\"{2}\" contentType=\"{3}\" mlink=\"{4}\" size=\"{5}\" previewURL2=\"{6}\"/></attachments>",
-                        Esc(message.attachmentId), Helper.SetSpecialCharactersFromString(message.attachmentName), Esc(message.download_url), Esc(message.contentType), Esc(message.mlink), Esc(message.size), Esc(message.preview_small));
+                        Esc(message.attachmentId), Esc(message.attachmentName), Esc(message.download_url), Esc(message.contentType), Esc(message.mlink), Esc(message.size), Esc(message.preview_small));
                 }
-                return CreateRequest(message, "<body>" + Helper.SetSpecialCharactersFromString(message.body) + "</body>" + attachment);
+                return CreateRequest(message, "<body>" + Esc(message.body) + "</body>" + attachment);
             }
             catch (Exception e)
             {
@@ -73,7 +72,7 @@ namespace DorteVan
                     "<mstag jid=\"{8}\" userName=\"{9}\" platform=\"{10}\" guid=\"{11}\" msgSubType=\"{12}\"/>{13}</message>",
                     Esc(message.to), Esc(message.from), Esc(message.type), Esc(message.id), Esc(message.is_ack_required), Esc(message.ack_type),
                     Esc(message.conversation_members_count), Esc(message.workflow_participants_count),
-                    Esc(message.jid), Helper.SetSpecialCharactersFromString(message.userName), Esc(message.platform), Esc(message.guid), Esc(message.subType), content);
+                    Esc(message.jid), Esc(message.userName), Esc(message.platform), Esc(message.guid), Esc(message.subType), content);
             }
             catch (Exception e)
             {
@@ -84,7 +83,7 @@ namespace DorteVan
 
         private static string Esc(string value)
         {
-            return SecurityElement.Escape(value ?? string.Empty);
+            return Helper.SetSpecialCharactersFromString(value);
         }
     }
 }
