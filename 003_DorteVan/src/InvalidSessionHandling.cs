@@ -20,13 +20,11 @@ namespace DorteVan
         /// </summary>
         private const int MAX_INVALID_SESSIONS = 3;
 
-        private MainFrame_Push_Socket mainFrame_Push_Socket;
         private MainFrame MainFrameControl;
         private int invalidSessionCount = 0;
 
         public InvalidSessionHandling(MainFrame_Push_Socket mainFrame_Push_Socket, MainFrame MainFrameControl)
         {
-            this.mainFrame_Push_Socket = mainFrame_Push_Socket;
             this.MainFrameControl = MainFrameControl;
             Mainframe_NetworkChange._RetryConnectionAgain -= RetryConnectionAgain;
             Mainframe_NetworkChange._RetryConnectionAgain += RetryConnectionAgain;
@@ -80,8 +78,7 @@ namespace DorteVan
                 }
                 else
                 {
-                    Site site = MainFrameControl.CurrentSite;
-                    mainFrame_Push_Socket.InitializeSocketConnection(site.pushURL, site.UserPrimaryID, site.UserName, site.UserPhoto, Constants.SESSION_ID, site.secondaryPushUrl, site.lastSuccessfullPort);
+                    InvalidSessionHandler.RestartPushEngine();
                 }
             }
             catch (Exception ex)
