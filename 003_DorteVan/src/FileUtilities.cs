@@ -39,8 +39,9 @@ namespace DorteVan
         public static Dictionary<string, string> FenrodorUniqueChatID = new Dictionary<string, string>();
         public static Dictionary<string, string> FenrodorImages_Cache = new Dictionary<string, string>();
         public static Dictionary<string, string> FenrodorShareChatImages_Cache = new Dictionary<string, string>();
-        public static Dictionary<string, string> RalvoliasImages_Cache = new Dictionary<string, string>();
-        public static Dictionary<string, string> RalvoliasShareChatImages_Cache = new Dictionary<string, string>();
+        // The same caches under the names ImageThumbnail uses, so what it fills is saved and cleared.
+        public static Dictionary<string, string> RalvoliasImages_Cache { get { return FenrodorImages_Cache; } set { FenrodorImages_Cache = value; } }
+        public static Dictionary<string, string> RalvoliasShareChatImages_Cache { get { return FenrodorShareChatImages_Cache; } set { FenrodorShareChatImages_Cache = value; } }
 
         /// <summary>Writes the synced-folder list to its file.</summary>
         public static void saveFenroDorSyncFolderList()
