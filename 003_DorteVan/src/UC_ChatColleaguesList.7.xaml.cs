@@ -136,12 +136,12 @@ namespace DorteVan
                                 row["muteVisibility"] = mute ? "Visible" : "Collapsed";
                             }
                         }
-                        if (MainFrameControl.InboxControl != null && MainFrameControl.InboxControl.inboxHelper != null)
+                        if (MainFrameControl.InboxControl != null)
                         {
                             if (mute)
-                                MainFrameControl.InboxControl.inboxHelper.MuteConvo(convoId, endTime);
+                                MainFrameControl.InboxControl.MuteConvo(convoId, endTime);
                             else
-                                MainFrameControl.InboxControl.inboxHelper.UnMuteConvo(convoId);
+                                MainFrameControl.InboxControl.UnMuteConvo(convoId);
                         }
                     }
                     catch (Exception ex)
