@@ -537,7 +537,7 @@ namespace DorteVan
             // middle, typing, progress, notices and the send box below. Images get a drawn glyph
             // so the grids around them can be clicked.
             Func<string, ImageSource> glyph = path => new DrawingImage(new GeometryDrawing(null, new Pen(Brushes.Gray, 1.5), Geometry.Parse(path)));
-            const string close = "M0,0 L10,10 M10,0 L0,10", tick = "M0,5 L4,9 L10,1";
+            const string close = "M0,0 L10,10 M10,0 L0,10", tick = "M0,5 L4,9 L10,1", search = "M7,7 L11,11 M0,4 A4,4 0 1 1 8,4 A4,4 0 1 1 0,4";
             Func<Grid, string, Image, Grid> hit = (grid, path, image) =>
             {
                 image = image ?? new Image();
@@ -562,10 +562,10 @@ namespace DorteVan
                 dock.Children.Add(fill);
                 return dock;
             };
-            Func<string, MenuItem[], MenuItem> menuRoot = (header, items) =>
+            Func<string, Control[], MenuItem> menuRoot = (header, items) =>
             {
                 MenuItem root = new MenuItem { Header = header };
-                foreach (MenuItem item in items) root.Items.Add(item);
+                foreach (Control item in items) root.Items.Add(item);
                 return root;
             };
 
@@ -581,7 +581,7 @@ namespace DorteVan
             gridDelete.Child = stack(Orientation.Horizontal, new UIElement[] { chkSelectAll, btnDeleteSelction, btnCancelSelection, ProgressBarDelete });
             gridDelete.Visibility = Visibility.Collapsed;
 
-            btnSearch.Source = glyph("M7,7 L11,11 M0,4 A4,4 0 1 1 8,4 A4,4 0 1 1 0,4");
+            btnSearch.Source = glyph(search);
             btnSearch.Width = 12;
             DockPanel.SetDock(btnSearch, Dock.Left);
             gridSearchButtons.Orientation = Orientation.Horizontal;
@@ -637,17 +637,12 @@ namespace DorteVan
             mnuViewMembers.Icon = mnuViewMembersImg;
             mnuMuteConvo.Icon = mnuMuteConvoImg;
             mnuHuddle.Icon = mnuHuddleImg;
-            MenuItem chatMenuRoot = menuRoot("MORE", new[] { _mnuHuddle, _mnuinfo, _mnuViewFiles });
-            chatMenuRoot.Items.Add(mnuFirstSeparator);
-            foreach (MenuItem item in new[] { _mnuRefreshChat, _mnuCopyChat, _mnuDeleteMessage, _mnuCreateGroupConversation, mnuFollow }) chatMenuRoot.Items.Add(item);
-            moreMenuChat.Items.Add(chatMenuRoot);
+            moreMenuChat.Items.Add(menuRoot("MORE", new Control[] { _mnuHuddle, _mnuinfo, _mnuViewFiles, mnuFirstSeparator, _mnuRefreshChat, _mnuCopyChat, _mnuDeleteMessage, _mnuCreateGroupConversation, mnuFollow }));
             gridMoreMenuchat.Children.Add(moreMenuChat);
-            MenuItem groupMenuRoot = new MenuItem { Header = "MORE" };
-            foreach (Control item in new Control[] { mnuAddMembers, _mnuSeparator, mnuSetGroupSetting, mnuViewFiles, mnuViewMembers, _mnuSecondSeparator, mnuMuteConvo, mnuSecondSeparator, mnuRefreshChat, mnuCopyChat, mnuDeleteMessage, mnuThirdSeparator, mnuHuddle, mnuConfigureIntegrations, mnuFourthSeparator, mnuLeaveChat, mnuDeleteConv }) groupMenuRoot.Items.Add(item);
-            moreMenu.Items.Add(groupMenuRoot);
+            moreMenu.Items.Add(menuRoot("MORE", new Control[] { mnuAddMembers, _mnuSeparator, mnuSetGroupSetting, mnuViewFiles, mnuViewMembers, _mnuSecondSeparator, mnuMuteConvo, mnuSecondSeparator, mnuRefreshChat, mnuCopyChat, mnuDeleteMessage, mnuThirdSeparator, mnuHuddle, mnuConfigureIntegrations, mnuFourthSeparator, mnuLeaveChat, mnuDeleteConv }));
             gridMoreMenu.Children.Add(moreMenu);
             ProgressBarHuddle.Visibility = ProgressBarUpload.Visibility = Visibility.Collapsed;
-            StackPanel headerButtons = stack(Orientation.Horizontal, new UIElement[] { gridMuteConvo, hit(gridUpdate, "M9,5 A4,4 0 1 1 5,1 L8,1", imgUpdate), hit(gridSearchButton, "M7,7 L11,11 M0,4 A4,4 0 1 1 8,4 A4,4 0 1 1 0,4", null), gridMemberMenu, hit(gridAddMemberToTeam, "M5,0 L5,10 M0,5 L10,5", imgAddMemberToTeamMenu), ProgressBarHuddle, ProgressBarUpload, gridMoreMenuchat, gridMoreMenu, hit(closeGrid, close, imgClose) });
+            StackPanel headerButtons = stack(Orientation.Horizontal, new UIElement[] { gridMuteConvo, hit(gridUpdate, "M9,5 A4,4 0 1 1 5,1 L8,1", imgUpdate), hit(gridSearchButton, search, null), gridMemberMenu, hit(gridAddMemberToTeam, "M5,0 L5,10 M0,5 L10,5", imgAddMemberToTeamMenu), ProgressBarHuddle, ProgressBarUpload, gridMoreMenuchat, gridMoreMenu, hit(closeGrid, close, imgClose) });
             gridHeader.Child = dockRight(headerButtons, userArea);
 
             gridAutoDeleteMessage.Children.Add(txtAutoDelete);
