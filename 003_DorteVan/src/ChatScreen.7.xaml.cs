@@ -393,8 +393,7 @@ namespace DorteVan
                     ImgAcknowledgementRequired.ToolTip = null;
                     return;
                 }
-                string image = type == "D" ? "timerBlack.png" : "ChatAcknowledgementLight.png";
-                ImgAcknowledgementRequired.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/UserControl/" + image, UriKind.Absolute));
+                ImgAcknowledgementRequired.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(ChatScreen_AckMessage.AckImage(type), UriKind.Absolute));
                 ImgAcknowledgementRequired.ToolTip = type == "D" ? "Deleted after it is read" : type == "S" ? "Acknowledge with initials" : "Acknowledgement required";
             }
             catch (Exception ex)

@@ -24,7 +24,7 @@ namespace DorteVan
             this.chatScreen = chatScreen;
         }
 
-        private static string AckImage(string ackType)
+        internal static string AckImage(string ackType)
         {
             string image = (ackType ?? string.Empty).ToUpper() == "D" ? "timerBlack.png" : "ChatAcknowledgementLight.png";
             return "pack://application:,,,/Resources/UserControl/" + image;
