@@ -8,12 +8,9 @@ namespace DorteVan
     /// </summary>
     public partial class TypingControl : UserControl
     {
-        public ChatScreen chatScreenObj;
-
         public TypingControl(ChatScreen chatScreen)
         {
             InitializeComponent();
-            this.chatScreenObj = chatScreen;
         }
     }
 }

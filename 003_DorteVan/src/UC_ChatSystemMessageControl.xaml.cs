@@ -15,14 +15,12 @@ namespace DorteVan
     {
         public string MsgId { get; set; }
         private ChatScreen chatScreenObj;
-        private MessageData message;
         private chatContextMenu moContextMenu;
 
         public UC_ChatSystemMessageControl(ChatScreen chatScreen, MessageData message)
         {
             InitializeComponent();
             this.chatScreenObj = chatScreen;
-            this.message = message;
         }
 
         /// <summary>
