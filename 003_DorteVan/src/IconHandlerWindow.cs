@@ -6,20 +6,14 @@ namespace DorteVan
     /// Tells that File Explorer will not show sync status icons because their handler is not
     /// registered on this computer. pstrMessage, when not empty, replaces the default text.
     /// </summary>
-    public partial class IconHandlerWindow : Window
+    public class IconHandlerWindow : MessageWindow
     {
         public IconHandlerWindow(MainFrame pobjMainFrame, string pstrMessage)
         {
-            InitializeComponent();
             Owner = Window.GetWindow(pobjMainFrame);
-            txtMessage.Text = string.IsNullOrEmpty(pstrMessage)
+            Show(string.IsNullOrEmpty(pstrMessage)
                 ? "The sync status icons are not installed on this computer, so File Explorer cannot show which files are synced. Please reinstall Office Chat as an administrator to add them."
-                : pstrMessage;
-        }
-
-        private void btnOk_Click(object sender, RoutedEventArgs e)
-        {
-            Close();
+                : pstrMessage, "Office Chat", "OK", "Information");
         }
     }
 }
