@@ -112,9 +112,6 @@ namespace SeldaTra
         /// <summary>Placeholder colours, indexed by getSumOfDigits (0-9).</summary>
         public static string[] ProfilePlaceHolderGridColor = { "#FF5C6BC0", "#FF26A69A", "#FFEF6C00", "#FF8E24AA", "#FF43A047", "#FFD81B60", "#FF1E88E5", "#FF6D4C41", "#FF00ACC1", "#FF7CB342" };
 
-        private static readonly object LOGCACHELOCK = new object();
-        private static System.Threading.Timer mobjLogTimer;
-
         public static string GetBelveTecApplicationDataPath() { return GetFenroDorDataPath(); }
         public static string GetRalvoLiasDataPath() { return GetFenroDorDataPath(); }
         public static string GetMangoAppsDataPath() { return GetFenroDorDataPath(); }
@@ -731,22 +728,13 @@ namespace SeldaTra
             return zip;
         }
 
-        /// <summary>Log lines are written at once; the timer and exit flush keep their contract.</summary>
+        /// <summary>Log lines are written at once, so there is no cache for a timer or exit to flush.</summary>
         public static void setwriteToLogFileJobTimer(int pintSeconds)
         {
-            lock (LOGCACHELOCK)
-                if (mobjLogTimer == null)
-                    mobjLogTimer = new System.Threading.Timer(state => WriteToLogFile("log timer", LoggingLevel.Verbose), null, pintSeconds * 1000, pintSeconds * 1000);
         }
 
         public static void saveWriteToLogFileOnExit()
         {
-            lock (LOGCACHELOCK)
-            {
-                if (mobjLogTimer != null)
-                    mobjLogTimer.Dispose();
-                mobjLogTimer = null;
-            }
         }
 
         public static string getComputerName()
