@@ -35,7 +35,7 @@ namespace SeldaTra
             }
         }
 
-        public static void WriteToLogFile(string message, bool writeCrashLog, LoggingLevel level, object source = null, bool isProduction = false)
+        public static void WriteToLogFile(string message, bool writeCrashLog, LoggingLevel level = LoggingLevel.Errors, object source = null, bool isProduction = false)
         {
             WriteToLogFile(message, level, source, isProduction, writeCrashLog);
         }
@@ -103,11 +103,6 @@ namespace SeldaTra
             return secure;
         }
             #region Members the desktop program calls
-
-        public static void WriteToLogFile(string message, bool writeCrashLog)
-        {
-            WriteToLogFile(message, LoggingLevel.Errors, null, false, writeCrashLog);
-        }
 
         /// <summary>Placeholder colours, indexed by getSumOfDigits (0-9).</summary>
         public static string[] ProfilePlaceHolderGridColor = { "#FF5C6BC0", "#FF26A69A", "#FFEF6C00", "#FF8E24AA", "#FF43A047", "#FFD81B60", "#FF1E88E5", "#FF6D4C41", "#FF00ACC1", "#FF7CB342" };
