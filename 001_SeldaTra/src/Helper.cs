@@ -113,11 +113,10 @@ namespace SeldaTra
         public static string GetTempPath() { return GetDataFolder("Temp"); }
         public static string GetUpgradePath() { return GetDataFolder("upgrade"); }
 
-        private static string GetDataFolder(string pstrName)
+        /// <summary>A folder under the data folder, created when missing.</summary>
+        private static string GetDataFolder(params string[] parrNames)
         {
-            string path = Path.Combine(GetFenroDorDataPath(), pstrName);
-            Directory.CreateDirectory(path);
-            return path;
+            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), Path.Combine(parrNames))).FullName;
         }
 
         public static string GetAccountPublishingConfigFile(bool pblnDelete = false) { return GetConfigFile("AccountPublishing.config", pblnDelete); }
@@ -869,7 +868,7 @@ namespace SeldaTra
         /// </summary>
         public static string GetDirectoryPath(string pstrSiteName, string pstrFolderID)
         {
-            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), pstrSiteName, pstrFolderID)).FullName;
+            return GetDataFolder(pstrSiteName, pstrFolderID);
         }
 
         /// <summary>
@@ -877,7 +876,7 @@ namespace SeldaTra
         /// </summary>
         public static string GetOfficePluginDirectoryPath(string pstrSiteName, string pstrFileID)
         {
-            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), "OfficePlugin", pstrSiteName, pstrFileID)).FullName;
+            return GetDataFolder("OfficePlugin", pstrSiteName, pstrFileID);
         }
 
         /// <summary>
