@@ -110,7 +110,6 @@ namespace SeldaTra
         public static DataTable FENRODORSYNC_ACTIVITY = new DataTable();
         public static string FENRODORSYNC_CURRENT_SYNCING_STATUS = string.Empty;
         public static string FENRODORSYNC_CURRENT_SYNCING_ERRORSTATUS = string.Empty;
-        public static string MANGOAPPSSYNC_CURRENT_SYNCING_STATUS = string.Empty;
         public static string FENRODORSYNC_PAUSED_STATUS = string.Empty;
         public static bool FENRODORSYNC_ISUPTODATE = false;
         public static string FENRODORSYNC_CURRENT_OPERATION = string.Empty;
