@@ -78,8 +78,6 @@ namespace SeldaTra
     /// </summary>
     public class AccountConfiguration
     {
-        private static readonly object LOCK = new object();
-
         /// <summary>pblnDelete removes the stored account first.</summary>
         public AccountConfiguration(bool pblnDelete = false)
         {
@@ -89,25 +87,17 @@ namespace SeldaTra
         /// <summary>The stored account, null when there is none or it can't be read.</summary>
         public AccountDocument GetDocumentDetails()
         {
-            lock (LOCK)
+            try
             {
-                try
-                {
-                    string file = Helper.GetAccountPublishingConfigFile();
-                    if (!File.Exists(file))
-                        return null;
-                    using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                    {
-                        AccountDocument document = (AccountDocument)new XmlSerializer(typeof(AccountDocument)).Deserialize(stream);
-                        document.Crypt(AESCrypto.Decrypt);
-                        return document;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Helper.WriteToLogFile("AccountConfiguration.GetDocumentDetails " + ex.Message, LoggingLevel.Errors);
-                    return null;
-                }
+                string file = Helper.GetAccountPublishingConfigFile();
+                AccountDocument document = File.Exists(file) ? Serializer.Read<AccountDocument>(file) : null;
+                document?.Crypt(AESCrypto.Decrypt);
+                return document;
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("AccountConfiguration.GetDocumentDetails " + ex.Message, LoggingLevel.Errors);
+                return null;
             }
         }
 
@@ -137,21 +127,8 @@ namespace SeldaTra
                 msg_settings = msg_settings, huddle_enabled = huddle_enabled, storage_location = storage_location, user_logged_into_box = user_logged_into_box,
                 user_date_format = user_date_format, user_time_format = user_time_format, DomainStarttrial = DomainStarttrial, DomainEndtrial = DomainEndtrial
             };
-            lock (LOCK)
-            {
-                try
-                {
-                    document.Crypt(AESCrypto.Encrypt);
-                    using (StreamWriter writer = new StreamWriter(new FileStream(Helper.GetAccountPublishingConfigFile(), FileMode.Create, FileAccess.ReadWrite, FileShare.Read)))
-                        new XmlSerializer(typeof(AccountDocument)).Serialize(writer, document, new XmlSerializerNamespaces(new[] { System.Xml.XmlQualifiedName.Empty }));
-                    return true;
-                }
-                catch (Exception ex)
-                {
-                    Helper.WriteToLogFile("AccountConfiguration.Add " + ex.Message, LoggingLevel.Errors);
-                    return false;
-                }
-            }
+            document.Crypt(AESCrypto.Encrypt);
+            return Serializer.Save(document, Helper.GetAccountPublishingConfigFile());
         }
     }
 }

@@ -43,7 +43,7 @@ namespace SeldaTra
             return Save(config, pstrFileName);
         }
 
-        private static T Read<T>(string pstrFileName) where T : class
+        internal static T Read<T>(string pstrFileName) where T : class
         {
             lock (LOCK)
             {
@@ -63,7 +63,7 @@ namespace SeldaTra
             }
         }
 
-        private static bool Save<T>(T config, string pstrFileName)
+        internal static bool Save<T>(T config, string pstrFileName)
         {
             lock (LOCK)
             {
