@@ -38,11 +38,6 @@ namespace FenroDorSync
             get { lock (mlstTold) return mlstTold.ToArray(); }
         }
 
-        public bool Stopped
-        {
-            get { return mblnStopped; }
-        }
-
         /// <summary>True once "quit" has been received and the pipe is closed.</summary>
         public bool WaitForQuit(int pintMilliseconds)
         {
