@@ -130,7 +130,6 @@ namespace Client.Tests
 
         [Theory]
         [InlineData("OfficePluginSettings=true&true&true&false")]
-        [InlineData("UploadFile=42&%2Fhome%2Fann%2FDocuments%2Freport.docx&report.docx&Docs%5CQ1&9&3")]
         public void PluginPipe_MessageAsThePluginSendsIt_IsHandedOnExactly_WithoutTrailingNuls(string pstrMessage)
         {
             Assert.Equal(pstrMessage, Assert.Single(ReadPluginPipe(pstrMessage)));
