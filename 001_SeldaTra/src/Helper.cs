@@ -35,7 +35,7 @@ namespace SeldaTra
             }
         }
 
-        public static void WriteToLogFile(string message, bool writeCrashLog, LoggingLevel level, object source = null, bool isProduction = false)
+        public static void WriteToLogFile(string message, bool writeCrashLog, LoggingLevel level = LoggingLevel.Errors, object source = null, bool isProduction = false)
         {
             WriteToLogFile(message, level, source, isProduction, writeCrashLog);
         }
@@ -104,16 +104,8 @@ namespace SeldaTra
         }
             #region Members the desktop program calls
 
-        public static void WriteToLogFile(string message, bool writeCrashLog)
-        {
-            WriteToLogFile(message, LoggingLevel.Errors, null, false, writeCrashLog);
-        }
-
         /// <summary>Placeholder colours, indexed by getSumOfDigits (0-9).</summary>
         public static string[] ProfilePlaceHolderGridColor = { "#FF5C6BC0", "#FF26A69A", "#FFEF6C00", "#FF8E24AA", "#FF43A047", "#FFD81B60", "#FF1E88E5", "#FF6D4C41", "#FF00ACC1", "#FF7CB342" };
-
-        private static readonly object LOGCACHELOCK = new object();
-        private static System.Threading.Timer mobjLogTimer;
 
         public static string GetBelveTecApplicationDataPath() { return GetFenroDorDataPath(); }
         public static string GetRalvoLiasDataPath() { return GetFenroDorDataPath(); }
@@ -121,11 +113,10 @@ namespace SeldaTra
         public static string GetTempPath() { return GetDataFolder("Temp"); }
         public static string GetUpgradePath() { return GetDataFolder("upgrade"); }
 
-        private static string GetDataFolder(string pstrName)
+        /// <summary>A folder under the data folder, created when missing.</summary>
+        private static string GetDataFolder(params string[] parrNames)
         {
-            string path = Path.Combine(GetFenroDorDataPath(), pstrName);
-            Directory.CreateDirectory(path);
-            return path;
+            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), Path.Combine(parrNames))).FullName;
         }
 
         public static string GetAccountPublishingConfigFile(bool pblnDelete = false) { return GetConfigFile("AccountPublishing.config", pblnDelete); }
@@ -731,22 +722,13 @@ namespace SeldaTra
             return zip;
         }
 
-        /// <summary>Log lines are written at once; the timer and exit flush keep their contract.</summary>
+        /// <summary>Log lines are written at once, so there is no cache for a timer or exit to flush.</summary>
         public static void setwriteToLogFileJobTimer(int pintSeconds)
         {
-            lock (LOGCACHELOCK)
-                if (mobjLogTimer == null)
-                    mobjLogTimer = new System.Threading.Timer(state => WriteToLogFile("log timer", LoggingLevel.Verbose), null, pintSeconds * 1000, pintSeconds * 1000);
         }
 
         public static void saveWriteToLogFileOnExit()
         {
-            lock (LOGCACHELOCK)
-            {
-                if (mobjLogTimer != null)
-                    mobjLogTimer.Dispose();
-                mobjLogTimer = null;
-            }
         }
 
         public static string getComputerName()
@@ -886,7 +868,7 @@ namespace SeldaTra
         /// </summary>
         public static string GetDirectoryPath(string pstrSiteName, string pstrFolderID)
         {
-            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), pstrSiteName, pstrFolderID)).FullName;
+            return GetDataFolder(pstrSiteName, pstrFolderID);
         }
 
         /// <summary>
@@ -894,7 +876,7 @@ namespace SeldaTra
         /// </summary>
         public static string GetOfficePluginDirectoryPath(string pstrSiteName, string pstrFileID)
         {
-            return Directory.CreateDirectory(Path.Combine(GetFenroDorDataPath(), "OfficePlugin", pstrSiteName, pstrFileID)).FullName;
+            return GetDataFolder("OfficePlugin", pstrSiteName, pstrFileID);
         }
 
         /// <summary>
