@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Pipes;
+using System.Threading.Tasks;
 using SeldaTra;
 using Xunit;
 
@@ -65,6 +67,23 @@ namespace Client.Tests
                 Assert.Equal(1, reloaded.RecentFiles.Count);
                 Assert.Equal("report.docx", reloaded.RecentFiles[0].FileName);
                 Assert.Equal(0, new RecentFileList("Excel").RecentFiles.Count);
+            }
+        }
+
+        [Fact]
+        public void PipeClient_MessageArrives_UnderTheComputedName()
+        {
+            string name = Constants.FENRODORSERVERPIPEPLUGIN_FROMPLUGIN + System.Diagnostics.Process.GetCurrentProcess().SessionId;
+            using (var server = new NamedPipeServerStream(name, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+            {
+                Task<string> received = Task.Run(() =>
+                {
+                    server.WaitForConnection();
+                    return new StreamReader(server).ReadToEnd();
+                });
+                Assert.True(PipeClient.SendMessageToFenroDor("UploadFile=/tmp/a.docx "));
+                Assert.True(received.Wait(5000));
+                Assert.Equal("UploadFile=/tmp/a.docx", received.Result);
             }
         }
     }
