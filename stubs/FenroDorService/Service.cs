@@ -20,7 +20,7 @@ using Newtonsoft.Json.Linq;
 
 namespace FenroDorService
 {
-    public class Service : IDisposable
+    public partial class Service : IDisposable
     {
         public const string COOKIE_NAME = "_felix_session_id";
 
@@ -29,10 +29,10 @@ namespace FenroDorService
         public string UpgradeVersion = string.Empty, UpgradeURL = string.Empty, UpgradeCRC = string.Empty;
         public bool UpgradeForce, UpgradeSilent;
 
-        private class User { public string id, email, password, name; }
-        private class Message { public string user_id, message, created_at; }
-        private class Conversation { public string id, name; public bool group; public List<string> members = new List<string>(); public List<Message> messages = new List<Message>(); public Dictionary<string, int> unread = new Dictionary<string, int>(); public long updated_at; }
-        private class Notification { public string id, user_id, sender_id, context, text; public bool read; public long updated_at; }
+        private partial class User { public string id, email, password, name; }
+        private partial class Message { public string user_id, message, created_at; }
+        private partial class Conversation { public string id, name; public bool group; public List<string> members = new List<string>(); public List<Message> messages = new List<Message>(); public Dictionary<string, int> unread = new Dictionary<string, int>(); public long updated_at; }
+        private partial class Notification { public string id, user_id, sender_id, context, text; public bool read; public long updated_at; }
         private class Reply { public int status = 200; public string type = "application/json", body = string.Empty, cookie; }
 
         private readonly TcpListener mobjListener;
@@ -113,7 +113,7 @@ namespace FenroDorService
                     try
                     {
                         lock (mobjLock)
-                            lobjReply = Route(larrLine[0], larrLine[1], lobjCookie.Success ? lobjCookie.Groups[1].Value : null, Encoding.UTF8.GetString(lbytBody));
+                            lobjReply = Route(larrLine[0], larrLine[1], lobjCookie.Success ? lobjCookie.Groups[1].Value : null, Encoding.UTF8.GetString(lbytBody), Header(ldicHeaders, "Content-Type"), lbytBody);
                     }
                     catch (Exception ex)
                     {
@@ -160,7 +160,7 @@ namespace FenroDorService
         #endregion
 
         #region Router
-        private Reply Route(string pstrMethod, string pstrTarget, string pstrSession, string pstrBody)
+        private Reply Route(string pstrMethod, string pstrTarget, string pstrSession, string pstrBody, string pstrContentType, byte[] pbytBody)
         {
             int lintQuery = pstrTarget.IndexOf('?');
             string lstrPath = lintQuery < 0 ? pstrTarget : pstrTarget.Substring(0, lintQuery);
@@ -169,6 +169,9 @@ namespace FenroDorService
             string lstrUserID;
             if (lstrPath == "/api/login.json")
                 return Login(JObject.Parse(pstrBody)["ms_request"]["user"]);
+            Reply lobjOpen = OpenRoute(pstrMethod + " " + lstrPath, ldicQuery, pstrBody);
+            if (lobjOpen != null)
+                return lobjOpen;
             if (pstrSession == null || !mdicSessions.TryGetValue(pstrSession, out lstrUserID))
                 return Error(401, "INVALID_SESSION", "Session expired");
             User lobjMe = mlstUsers.First(u => u.id == lstrUserID);
@@ -182,9 +185,8 @@ namespace FenroDorService
                     return new Reply { type = "application/xml", body = "<ms_response><domain><domain_id type=\"integer\">1</domain_id><is_synched_domain>N</is_synched_domain><invitation_privacy>A</invitation_privacy><can_invite_without_company_email>N</can_invite_without_company_email><domain_plan>" + SecurityElement.Escape(Plan) + "</domain_plan></domain></ms_response>" };
                 case "GET /api/users/colleagues.json":
                     string lstrQuery = Query(ldicQuery, "query").ToLower();
-                    return Json(new JObject { ["users"] = new JArray(mlstUsers.Where(u => u != lobjMe && (u.name + " " + u.email).ToLower().Contains(lstrQuery)).Select(u => new JObject {
-                        ["id"] = u.id, ["name"] = Uri.EscapeDataString(u.name), ["email"] = u.email, ["user_type"] = "U", ["image_url"] = string.Empty,
-                        ["presence_string"] = mdicSessions.ContainsValue(u.id) ? "Online" : "Offline", ["presence_option_id"] = string.Empty })) });
+                    return Json(new JObject { ["users"] = new JArray(mlstUsers.Where(u => u != lobjMe && (u.name + " " + u.email).ToLower().Contains(lstrQuery)).Select(u => Presence(u, new JObject {
+                        ["id"] = u.id, ["name"] = Uri.EscapeDataString(u.name), ["email"] = u.email, ["user_type"] = "U", ["image_url"] = string.Empty }))) });
                 case "GET /api/conversations.json":
                 case "GET /api/conversations/unread.json":
                     return Inbox(lobjMe, ldicQuery, lstrPath.Contains("unread"));
@@ -216,6 +218,10 @@ namespace FenroDorService
                 case "POST /api/version/check_silent_upgrade.xml":
                     return Upgrade(pstrBody);
             }
+            Reply lobjMore = AccountRoute(lobjMe, lstrRoute, ldicQuery, pstrBody) ?? ConversationRoute(lobjMe, lstrRoute, ldicQuery, pstrBody)
+                ?? FileRoute(lobjMe, lstrRoute, ldicQuery, pstrContentType, pbytBody);
+            if (lobjMore != null)
+                return lobjMore;
             Match lobjMembers = Regex.Match(lstrRoute, @"^GET /api/conversations/(\d+)/members\.json$");
             if (lobjMembers.Success)
                 return Json(new JObject { ["members"] = Members(mlstConversations.FirstOrDefault(c => c.id == lobjMembers.Groups[1].Value) ?? new Conversation()) });
@@ -277,7 +283,9 @@ namespace FenroDorService
                 foreach (string lstrMember in lobjConversation.members.Where(m => m != pobjMe.id))
                     lobjConversation.unread[lstrMember] = Unread(lobjConversation, lstrMember) + 1;
             }
-            return Json(new JObject { ["conversation"] = new JObject { ["id"] = lobjConversation.id, ["name"] = Name(lobjConversation, pobjMe) } });
+            JObject lobjAnswer = new JObject { ["id"] = lobjConversation.id, ["name"] = Name(lobjConversation, pobjMe) };
+            ConversationStarted(pobjMe, lobjConversation, pobjConversation, lobjAnswer);
+            return Json(new JObject { ["conversation"] = lobjAnswer });
         }
 
         private Reply History(User pobjMe, Dictionary<string, string> pdicQuery)
@@ -325,6 +333,17 @@ namespace FenroDorService
         #endregion
 
         #region Helpers
+        /// <summary>Adds the user's presence, as the colleague lists read it, to the user's answer.</summary>
+        private JObject Presence(User pobjUser, JObject pobjAnswer)
+        {
+            pobjAnswer["presence_string"] = mdicSessions.ContainsValue(pobjUser.id) ? "Online" : "Offline";
+            pobjAnswer["presence_option_id"] = string.Empty;
+            return pobjAnswer;
+        }
+
+        /// <summary>Lets the conversation routes keep what else was sent with a new conversation and add to the answer.</summary>
+        partial void ConversationStarted(User pobjMe, Conversation pobjConversation, JToken pobjRequest, JObject pobjAnswer);
+
         private static Reply Json(JObject pobjResponse)
         {
             return new Reply { body = new JObject { ["ms_response"] = pobjResponse }.ToString(Newtonsoft.Json.Formatting.None) };
