@@ -73,6 +73,18 @@ namespace Client.Tests
             return FenroDorJsonConnector.GetDataSetFromJSON(answer, "info");
         }
 
+        private static string CreateFolder(FenroDorJsonConnector connector, string name)
+        {
+            return connector.GetDataSetFromJSON(connector.createFolder(name, "CLOUD")).Tables["folder"].Rows[0]["id"].ToString();
+        }
+
+        /// <summary>MainFrame.setFileUploadQueue's upload of a new file into a folder; the kept file's id.</summary>
+        private static string UploadIntoFolder(ServiceEnv env, string folder, string name)
+        {
+            BackgroundWorker worker = Worker();
+            return ReadFileInfo(env.Connector().UploadFile(LocalFile(env, name, name), folder, name, false, ref worker)).Tables["info"].Rows[1]["id"].ToString();
+        }
+
         [Fact]
         public void PluginSave_UploadsANewVersion_OfTheFileInItsFolder()
         {
@@ -80,13 +92,12 @@ namespace Client.Tests
             {
                 env.LogIn("ann@corp.example", "pw-ann");
                 FenroDorJsonConnector connector = env.Connector();
-                string folder = connector.GetDataSetFromJSON(connector.createFolder("Reports", "CLOUD")).Tables["folder"].Rows[0]["id"].ToString();
-                BackgroundWorker worker = Worker();
-                // MainFrame.setFileUploadQueue, new files.
-                string budget = ReadFileInfo(connector.UploadFile(LocalFile(env, "Budget.xlsx", "v1"), folder, "Budget.xlsx", false, ref worker)).Tables["info"].Rows[1]["id"].ToString();
-                connector.UploadFile(LocalFile(env, "Notes.docx", "n1"), folder, "Notes.docx", false, ref worker);
+                string folder = CreateFolder(connector, "Reports");
+                string budget = UploadIntoFolder(env, folder, "Budget.xlsx");
+                UploadIntoFolder(env, folder, "Notes.docx");
 
                 // The plugin's UploadFile= hand-off: setFileUploadQueue with isNewVersion, once per save.
+                BackgroundWorker worker = Worker();
                 string saved = LocalFile(env, "Budget (edited).xlsx", "v2");
                 DataTable first = ReadFileInfo(connector.UploadFileNewVersion(saved, budget, "1", "Budget.xlsx", ref worker, null)).Tables["info"];
                 DataTable second = ReadFileInfo(connector.UploadFileNewVersion(saved, budget, "2", "Budget.xlsx", ref worker, null)).Tables["info"];
@@ -116,10 +127,9 @@ namespace Client.Tests
             {
                 env.LogIn("ann@corp.example", "pw-ann");
                 FenroDorJsonConnector connector = env.Connector();
-                string reports = connector.GetDataSetFromJSON(connector.createFolder("Reports", "CLOUD")).Tables["folder"].Rows[0]["id"].ToString();
-                string plans = connector.GetDataSetFromJSON(connector.createFolder("Q3 plans & ideas", "CLOUD")).Tables["folder"].Rows[0]["id"].ToString();
-                BackgroundWorker worker = Worker();
-                string notes = ReadFileInfo(connector.UploadFile(LocalFile(env, "Notes.docx", "n1"), plans, "Notes.docx", false, ref worker)).Tables["info"].Rows[1]["id"].ToString();
+                string reports = CreateFolder(connector, "Reports");
+                string plans = CreateFolder(connector, "Q3 plans & ideas");
+                string notes = UploadIntoFolder(env, plans, "Notes.docx");
 
                 // FenroDorSyncSetupWindow.SendRequest and OnGetFolderSyncListSetupResponse.
                 var answer = new TaskCompletionSource<object>();
