@@ -873,11 +873,11 @@ namespace DorteVan
                                 {
                                     if (string.IsNullOrEmpty(strMailID))
                                     {
-                                        strMailID = control.txtTeam.Text;
+                                        strMailID = "\"" + control.txtTeam.Text + "\"";
                                     }
                                     else
                                     {
-                                        strMailID = strMailID + "," + control.txtTeam.Text;
+                                        strMailID = strMailID + ",\"" + control.txtTeam.Text + "\"";
                                     }
                                 }
                                 else
