@@ -47,7 +47,10 @@ namespace Client.Tests
 
                 DataRow team = connector.GetDataSetFromJSON(connector.getTeamGroupinfoList(group)).Tables["team"].Rows[0];
                 Assert.Equal("A", team["conv_sub_type"].ToString());
-                Assert.Equal(group, connector.GetDataSetFromJSON(connector.getTeamGroupList(null)).Tables["teams"].Rows[0]["id"].ToString());
+                var teams = new TaskCompletionSource<object>();
+                connector.TeamGroupListResponseEvent += s => teams.TrySetResult(s);
+                connector.getTeamGroupList();
+                Assert.Equal(group, connector.GetDataSetFromJSON(ServiceEnv.Answer(teams).requestData.strResponse).Tables["teams"].Rows[0]["id"].ToString());
                 Assert.Equal(group, connector.GetDataSetFromJSON(connector.getTeamALL("plan")).Tables["teams"].Select("can_post = 'Y'")[0]["id"].ToString());
                 Assert.Null(connector.GetDataSetFromJSON(connector.getTeamALL("lunch")).Tables["teams"]);
             }
