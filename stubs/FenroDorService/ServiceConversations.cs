@@ -11,7 +11,6 @@ namespace FenroDorService
     {
         /// <summary>A group's settings (the create-group window's defaults until others are sent), its admins, and whether it was started as a huddle.</summary>
         private partial class Conversation { public Dictionary<string, string> settings = new Dictionary<string, string> { ["im_permission"] = "B", ["other_member_invite"] = "Y", ["can_view_member"] = "B" }; public List<string> admins = new List<string>(); public bool huddle; }
-        /// <summary>The group's image: sent when it is created, or uploaded for it (ServiceFiles.cs).</summary>
 
         /// <summary>The calls on one conversation the caller belongs to ({id} stands for its id); refused when there is none.</summary>
         private static readonly string[] marrGroupCalls = { "GET /api/teams/{id}.json", "PUT /api/conversations/{id}.json", "GET /api/conversations/{id}/settings.json", "POST /api/conversations/{id}/manage.json",
