@@ -2,6 +2,7 @@
 // certificate, serving the calls of FenroDorJsonConnector with the fields its callers read, answered
 // from what it was sent (kept in memory). The account is on the free plan unless the caller sets
 // Plan/PremiumAccount; the upgrade check offers a version only when the caller sets UpgradeVersion.
+// The login answer names the push listener of the same process (PushServer.cs, PushAddress).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +54,7 @@ namespace FenroDorService
             mobjListener.Start();
             Port = ((IPEndPoint)mobjListener.LocalEndpoint).Port;
             new Thread(Accept) { IsBackground = true }.Start();
+            StartPush();
         }
 
         public int Port { get; private set; }
@@ -72,6 +74,7 @@ namespace FenroDorService
         public void Dispose()
         {
             mobjListener.Stop();
+            StopPush();
         }
 
         #region HTTP
@@ -113,7 +116,11 @@ namespace FenroDorService
                     try
                     {
                         lock (mobjLock)
+                        {
+                            int lintNotifications = mlstNotifications.Count;
                             lobjReply = Route(larrLine[0], larrLine[1], lobjCookie.Success ? lobjCookie.Groups[1].Value : null, Encoding.UTF8.GetString(lbytBody), Header(ldicHeaders, "Content-Type"), lbytBody);
+                            PushNotifications(lintNotifications);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -180,6 +187,7 @@ namespace FenroDorService
             {
                 case "POST /api/logout.json":
                     mdicSessions.Remove(pstrSession);
+                    SessionChanged(lobjMe, false);
                     return new Reply();
                 case "GET /api/configuration.xml":
                     return new Reply { type = "application/xml", body = "<ms_response><domain><domain_id type=\"integer\">1</domain_id><is_synched_domain>N</is_synched_domain><invitation_privacy>A</invitation_privacy><can_invite_without_company_email>N</can_invite_without_company_email><domain_plan>" + SecurityElement.Escape(Plan) + "</domain_plan></domain></ms_response>" };
@@ -203,7 +211,7 @@ namespace FenroDorService
                 case "POST /api/feeds/direct_messages.json":
                     JToken lobjFeed = JObject.Parse(pstrBody)["ms_request"]["feed"];
                     foreach (string lstrTo in lobjFeed["users"].Select(t => (string)t).Where(id => mlstUsers.Any(u => u.id == id)))
-                        mlstNotifications.Add(new Notification { id = NextID(), user_id = lstrTo, sender_id = lobjMe.id, context = lobjMe.name + " sent you a private message", text = (string)lobjFeed["body"], updated_at = Now() / 1000 });
+                        mlstNotifications.Add(new Notification { id = NextID(), user_id = lstrTo, sender_id = lobjMe.id, context = lobjMe.name + " sent you a private message", text = (string)lobjFeed["body"], updated_at = Now() / 1000, reminder_source = "MESSAGE" });
                     return new Reply();
                 case "PUT /api/users/notifications/mark_as_read.json":
                     string[] larrIDs = Query(ldicQuery, "ids").Split(',');
@@ -238,11 +246,14 @@ namespace FenroDorService
             User lobjUser = mlstUsers.FirstOrDefault(u => string.Equals(u.email, (string)pobjUser["username"], StringComparison.OrdinalIgnoreCase) && u.password == lstrPassword);
             if (lobjUser == null)
                 return Error(401, "AUTHENTICATION_ERROR", "Login Failed");
+            string lstrSession = Guid.NewGuid().ToString("N");
             Reply lobjReply = Json(new JObject { ["user"] = new JObject {
                 ["id"] = lobjUser.id, ["name"] = lobjUser.name, ["email"] = lobjUser.email, ["user_type"] = "U", ["image_url"] = string.Empty,
-                ["has_default_photo"] = "true", ["is_first_login"] = "false", ["has_premium_account"] = PremiumAccount ? "true" : "false" } });
-            lobjReply.cookie = Guid.NewGuid().ToString("N");
-            mdicSessions[lobjReply.cookie] = lobjUser.id;
+                ["has_default_photo"] = "true", ["is_first_login"] = "false", ["has_premium_account"] = PremiumAccount ? "true" : "false",
+                ["session_id"] = lstrSession, ["push_url"] = PushAddress, ["push_secondary_url"] = PushAddress } });
+            lobjReply.cookie = lstrSession;
+            mdicSessions[lstrSession] = lobjUser.id;
+            SessionChanged(lobjUser, true);
             return lobjReply;
         }
 
@@ -277,12 +288,7 @@ namespace FenroDorService
             }
             string lstrText = (string)pobjConversation["invite_msg"];
             if (!string.IsNullOrEmpty(lstrText))
-            {
-                lobjConversation.messages.Add(new Message { user_id = pobjMe.id, message = lstrText, created_at = Now().ToString() });
-                lobjConversation.updated_at = Now() / 1000;
-                foreach (string lstrMember in lobjConversation.members.Where(m => m != pobjMe.id))
-                    lobjConversation.unread[lstrMember] = Unread(lobjConversation, lstrMember) + 1;
-            }
+                PushChat(pobjMe, lobjConversation, AddMessage(lobjConversation, pobjMe, lstrText));
             JObject lobjAnswer = new JObject { ["id"] = lobjConversation.id, ["name"] = Name(lobjConversation, pobjMe) };
             ConversationStarted(pobjMe, lobjConversation, pobjConversation, lobjAnswer);
             return Json(new JObject { ["conversation"] = lobjAnswer });
@@ -298,7 +304,10 @@ namespace FenroDorService
             if (int.TryParse(Query(pdicQuery, "limit"), out lintLimit))
                 llstMessages = llstMessages.Skip(Math.Max(0, llstMessages.Count - Math.Abs(lintLimit))).ToList();
             if (!lblnOlder)
+            {
+                PushHistoryRead(pobjMe, lobjConversation);
                 lobjConversation.unread[pobjMe.id] = 0;
+            }
             return Json(new JObject { ["messages"] = new JArray(llstMessages.Select(m => new JObject {
                 ["user_id"] = m.user_id, ["user_name"] = Uri.EscapeDataString(UserName(m.user_id)), ["message"] = m.message,
                 ["message_type"] = lobjConversation.group ? "groupchat" : "chat", ["created_at"] = m.created_at, ["team_id"] = lobjConversation.id })) });
@@ -336,8 +345,9 @@ namespace FenroDorService
         /// <summary>Adds the user's presence, as the colleague lists read it, to the user's answer.</summary>
         private JObject Presence(User pobjUser, JObject pobjAnswer)
         {
-            pobjAnswer["presence_string"] = mdicSessions.ContainsValue(pobjUser.id) ? "Online" : "Offline";
-            pobjAnswer["presence_option_id"] = string.Empty;
+            pobjAnswer["presence_string"] = pobjUser.presence_status;
+            pobjAnswer["presence_option_id"] = pobjUser.presence_show;
+            pobjAnswer["custom_status"] = Uri.EscapeDataString(pobjUser.presence_custom);
             return pobjAnswer;
         }
 
@@ -370,6 +380,17 @@ namespace FenroDorService
                 mlstConversations.Add(lobjConversation);
             }
             return lobjConversation;
+        }
+
+        /// <summary>Keeps a message sent to the conversation; each other member has one more unread.</summary>
+        private Message AddMessage(Conversation pobjConversation, User pobjMe, string pstrText)
+        {
+            Message lobjMessage = new Message { user_id = pobjMe.id, message = pstrText, created_at = Now().ToString() };
+            pobjConversation.messages.Add(lobjMessage);
+            pobjConversation.updated_at = Now() / 1000;
+            foreach (string lstrMember in pobjConversation.members.Where(m => m != pobjMe.id))
+                pobjConversation.unread[lstrMember] = Unread(pobjConversation, lstrMember) + 1;
+            return lobjMessage;
         }
 
         private JArray Members(Conversation pobjConversation)
