@@ -129,9 +129,9 @@ namespace FenroDorService
                         pobjClient.user = lobjMe = mlstUsers.First(u => u.id == lstrUserID);
                         lobjMe.push_platform = (string)lobjSubscribe.Attribute("platform") ?? string.Empty;
                         lobjMe.push_image = (string)lobjSubscribe.Attribute("userImage") ?? string.Empty;
+                        // The connected answer, then the user's kept presence as Push_IQ reads a subscribe answer.
                         PushTo(pobjClient, "<connected/>");
-                        PushTo(pobjClient, new XElement("iq", new XAttribute("type", "result"), new XAttribute("to", lobjMe.id),
-                            new XAttribute("custom_presence", lobjMe.presence_status), new XAttribute("custom_status", lobjMe.presence_custom)).ToString(SaveOptions.DisableFormatting));
+                        PushTo(pobjClient, new XElement("iq", new XAttribute("custom_presence", lobjMe.presence_status), new XAttribute("custom_status", lobjMe.presence_custom)).ToString(SaveOptions.DisableFormatting));
                     }
                     break;
                 case "message":

@@ -188,6 +188,12 @@ namespace Client.Tests
             ServiceEnv.Answer(answer);
         }
 
+        /// <summary>ReAuthenticate refuses a second re-login in the process for 15 s; another test's re-login must not block this one's, nor this one's the next.</summary>
+        private static void ReleaseReLoginLock()
+        {
+            ((System.Timers.Timer)typeof(FenroDorJsonConnector).GetField("LockTimer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))?.Stop();
+        }
+
         [Fact]
         public void SavedSession_ThatEnded_GetsTheInvalidSessionAnswer_LogsInAgain_AndReconnects()
         {
@@ -199,8 +205,7 @@ namespace Client.Tests
                 new AccountConfiguration(false).Add("Ann Lee", env.Url, "ann@corp.example", "pw-ann", "", "", 0, true, false, false, false, false, Constants.COOKIE, true, "", "Ann Lee", env.Ann, ended, ann["push_url"].ToString(), "ann@corp.example", "U", "", "basic_free", "", "true", "", ann["push_secondary_url"].ToString(), 0, false, "", "", "", false, false, false, false, "", "", false, false, "", "", "", "", "", "");
                 LogOut(env, ann);
 
-                // A re-login of an earlier test in this process may still hold ReAuthenticate's 15 s lock.
-                ((System.Timers.Timer)typeof(FenroDorJsonConnector).GetField("LockTimer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))?.Stop();
+                ReleaseReLoginLock();
                 FenroDorJsonConnector.loginRequestRetryCounter = 1;
                 // As MainFrame does on restartPushEngine: reconnect with the stored account and the new session.
                 InvalidSessionHandler.NotifyInvalidSessionEvent restart = s =>
@@ -225,6 +230,7 @@ namespace Client.Tests
                 finally
                 {
                     InvalidSessionHandler.restartPushEngine -= restart;
+                    ReleaseReLoginLock();
                 }
             }
         }
