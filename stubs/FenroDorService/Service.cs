@@ -215,8 +215,7 @@ namespace FenroDorService
                     return new Reply();
                 case "PUT /api/users/notifications/mark_as_read.json":
                     string[] larrIDs = Query(ldicQuery, "ids").Split(',');
-                    mlstNotifications.Where(n => n.user_id == lobjMe.id && larrIDs.Contains(n.id)).ToList().ForEach(n => n.read = true);
-                    return new Reply();
+                    return MarkRead(lobjMe, mlstNotifications.Where(n => n.user_id == lobjMe.id && larrIDs.Contains(n.id)), new JObject { ["feed"] = new JObject { ["id"] = Query(ldicQuery, "ids") } });
                 case "GET /api/folders.json":
                     return Json(new JObject { ["transaction_id"] = null, ["folders"] = marrFolders });
                 case "POST /api/folders.json":
@@ -273,9 +272,7 @@ namespace FenroDorService
 
         private Reply StartConversation(User pobjMe, JToken pobjConversation)
         {
-            List<string> llstIDs = pobjConversation["add_member_ids"].Select(t => (string)t)
-                .Concat((pobjConversation["member_email_ids"] ?? new JArray()).Select(e => mlstUsers.Where(u => string.Equals(u.email, (string)e, StringComparison.OrdinalIgnoreCase)).Select(u => u.id).FirstOrDefault()))
-                .Where(id => id != pobjMe.id && mlstUsers.Any(u => u.id == id)).Distinct().ToList();
+            List<string> llstIDs = MemberIDs(pobjConversation).Where(id => id != pobjMe.id).ToList();
             if (llstIDs.Count == 0)
                 return Error(200, "INVALID_MEMBERS", "Please add at least one member.");
             string lstrName = (string)pobjConversation["name"];
@@ -310,7 +307,7 @@ namespace FenroDorService
             }
             return Json(new JObject { ["messages"] = new JArray(llstMessages.Select(m => new JObject {
                 ["user_id"] = m.user_id, ["user_name"] = Uri.EscapeDataString(UserName(m.user_id)), ["message"] = m.message,
-                ["message_type"] = lobjConversation.group ? "groupchat" : "chat", ["created_at"] = m.created_at, ["team_id"] = lobjConversation.id })) });
+                ["message_type"] = lobjConversation.group ? "groupchat" : "chat", ["created_at"] = m.created_at, ["team_id"] = lobjConversation.id, ["attachment"] = m.attachment })) });
         }
 
         private Reply Notifications(User pobjMe, Dictionary<string, string> pdicQuery, bool pblnUnread)
@@ -321,8 +318,7 @@ namespace FenroDorService
             if (!int.TryParse(Query(pdicQuery, "limit"), out lintLimit))
                 lintLimit = int.MaxValue;
             int lintSkip = int.TryParse(Query(pdicQuery, "page"), out lintPage) ? (lintPage - 1) * lintLimit : int.TryParse(Query(pdicQuery, "offset"), out lintOffset) ? lintOffset : 0;
-            string lstrUnread = llstMine.Count(n => !n.read).ToString();
-            return Json(new JObject { ["total_count"] = llstShown.Count.ToString(), ["unread_counts"] = new JObject { ["notifications_count"] = lstrUnread, ["all_count"] = lstrUnread, ["direct_messages_count"] = lstrUnread },
+            return Json(new JObject { ["total_count"] = llstShown.Count.ToString(), ["unread_counts"] = UnreadCounts(pobjMe),
                 ["notifications"] = new JArray(llstShown.Skip(lintSkip).Take(lintLimit).Select(n => new JObject {
                 ["id"] = n.id, ["feed_id"] = n.id, ["sender_id"] = n.sender_id, ["sender_name"] = UserName(n.sender_id), ["image_url"] = string.Empty,
                 ["notification_context"] = n.context, ["notification_str"] = n.text, ["mlink"] = string.Empty, ["is_read"] = n.read ? "true" : "false", ["updated_at"] = n.updated_at.ToString() })) });

@@ -65,6 +65,7 @@ namespace Client.Tests
                 Assert.Equal("3", connector.GetDataSetFromJSON(connector.GetInboxData()).Tables["conversations"].Rows[0]["unread_count"].ToString());
                 MSResponse history = JSON.JSONReader.ConvertJSONToObject<MSResponse>(connector.GetConversationMessages(conversation, 10, string.Empty));
                 Assert.Equal(new[] { env.Ann, env.Ann }, history.ms_response.messages.Skip(1).Select(m => m.user_id));
+                Assert.Equal(new[] { minutes, photo }, history.ms_response.messages.Skip(1).Select(m => m.attachment.id));
             }
         }
 
