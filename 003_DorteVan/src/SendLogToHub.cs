@@ -24,19 +24,20 @@ namespace DorteVan
         private const string LOG_FOLDER = @"\LOGS\";
         private static MainFrame MainFrameControl;
         private static FileInfo logFileInfo;
-        static string Destination_URL = "https://reports.example";
+        // The report hub: the one setting the addresses below are made from, so a run can point it elsewhere.
+        internal static string Destination_URL = "https://reports.example";
         static string Destination_Team = "459576";
 
         private static string Destination_User = "log-uploader";
         private static string Destination_UserID = "899126";
         private static string Destination_Password = "<PASSWORD>";
 
-        static string Destination_API_Feed = "https://reports.example/api/feeds.json";
-        static string Destination_API_Login = "https://reports.example/api/login.json";
-        static string Destination_API_Logout = "https://reports.example/api/logout.json";
-        static string Destination_API_PostLogin = "https://reports.example/api/post_login.json";
+        static string Destination_API_Feed => Destination_URL + "/api/feeds.json";
+        static string Destination_API_Login => Destination_URL + "/api/login.json";
+        static string Destination_API_Logout => Destination_URL + "/api/logout.json";
+        static string Destination_API_PostLogin => Destination_URL + "/api/post_login.json";
         static string Destination_SessionCookie = string.Empty;
-        static string Destination_URL_UPLOADFILE = "https://reports.example/fu?attachment_type=FA&felix_id=899126";
+        static string Destination_URL_UPLOADFILE => Destination_URL + "/fu?attachment_type=FA&felix_id=899126";
         static bool BackGround { get; set; } = false;
         public delegate void SendLogsStatus(bool Send);
         public static event SendLogsStatus _SendLogsStatus;

@@ -109,6 +109,8 @@ namespace DorteVan
                 Messenger.Default.Register<LoginDataModel>(this, new Action<LoginDataModel>(CallLogin));
                 Messenger.Default.Register<SignupController>(this, new Action<SignupController>(SignupModuleExit));
 
+                // The wizard's service is the site URL's, so one setting points both at a server.
+                Constants.SIGNUP_URL_Selected = Constants.OC_DEFAULT_DOMAINURL;
                 SignupController modalController = new SignupController(container);
 
                 this.mobjMainFrameControl.mainApplicationWindowObject.WindowState = WindowState.Minimized;
@@ -136,6 +138,8 @@ namespace DorteVan
                 Messenger.Default.Register<SignupController>(this, new Action<SignupController>(SignupModuleExit));
 
 
+                // The wizard's service is the site URL's, so one setting points both at a server.
+                Constants.SIGNUP_URL_Selected = Constants.OC_DEFAULT_DOMAINURL;
                 SignupController modalController = new SignupController(container);
 
                 this.mobjMainFrameControl.mainApplicationWindowObject.WindowState = WindowState.Minimized;
