@@ -34,7 +34,7 @@ namespace FenroDorService
         private partial class Message { public string user_id, message, created_at; }
         private partial class Conversation { public string id, name; public bool group; public List<string> members = new List<string>(); public List<Message> messages = new List<Message>(); public Dictionary<string, int> unread = new Dictionary<string, int>(); public long updated_at; }
         private partial class Notification { public string id, user_id, sender_id, context, text; public bool read; public long updated_at; }
-        private class Reply { public int status = 200; public string type = "application/json", body = string.Empty, cookie; }
+        private class Reply { public int status = 200; public string type = "application/json", body = string.Empty, cookie; public byte[] bytes; }
 
         private readonly TcpListener mobjListener;
         private readonly X509Certificate2 mobjCertificate = TestCertificate.Load();
@@ -126,7 +126,7 @@ namespace FenroDorService
                     {
                         lobjReply = Error(400, "BAD_REQUEST", ex.Message);
                     }
-                    byte[] lbytReply = Encoding.UTF8.GetBytes(lobjReply.body);
+                    byte[] lbytReply = lobjReply.bytes ?? Encoding.UTF8.GetBytes(lobjReply.body);
                     Write(lobjStream, "HTTP/1.1 " + lobjReply.status + " " + (lobjReply.status == 200 ? "OK" : ((HttpStatusCode)lobjReply.status).ToString()) +
                         "\r\nContent-Type: " + lobjReply.type + "; charset=utf-8\r\nContent-Length: " + lbytReply.Length + "\r\nConnection: close\r\n" +
                         (lobjReply.cookie == null ? string.Empty : "Set-Cookie: " + COOKIE_NAME + "=" + lobjReply.cookie + "; path=/\r\n") + "\r\n");
@@ -353,6 +353,12 @@ namespace FenroDorService
         private static Reply Json(JObject pobjResponse)
         {
             return new Reply { body = new JObject { ["ms_response"] = pobjResponse }.ToString(Newtonsoft.Json.Formatting.None) };
+        }
+
+        /// <summary>A plain success answer with the message the caller shows.</summary>
+        private static Reply Success(string pstrMessage)
+        {
+            return Json(new JObject { ["success"] = new JObject { ["message"] = pstrMessage } });
         }
 
         /// <summary>The error shape the connector checks: an "error" table with message and error_code.</summary>

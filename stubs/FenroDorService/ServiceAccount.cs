@@ -71,9 +71,8 @@ namespace FenroDorService
                     JToken lobjSignup = JObject.Parse(pstrBody)["ms_request"];
                     return SignUp((string)lobjSignup["email"], (string)lobjSignup["oc_domain_url"]);
             }
-            // Serve writes a reply's body as UTF-8 text, so the setup file comes back byte for byte only when it is UTF-8 text.
             if (mstrSetupFile != null && pstrRoute == "GET " + SetupPath())
-                return new Reply { type = "application/octet-stream", body = Encoding.UTF8.GetString(File.ReadAllBytes(mstrSetupFile)) };
+                return new Reply { type = "application/octet-stream", bytes = File.ReadAllBytes(mstrSetupFile) };
             return null;
         }
 
@@ -186,11 +185,6 @@ namespace FenroDorService
         #endregion
 
         #region Helpers
-        private static Reply Success(string pstrMessage)
-        {
-            return Json(new JObject { ["success"] = new JObject { ["message"] = pstrMessage } });
-        }
-
         private User UserByEmail(string pstrEmail)
         {
             return mlstUsers.FirstOrDefault(u => string.Equals(u.email, pstrEmail, StringComparison.OrdinalIgnoreCase));

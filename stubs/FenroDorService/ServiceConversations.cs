@@ -189,11 +189,6 @@ namespace FenroDorService
         {
             return URL + "/huddles/" + pobjConversation.id;
         }
-
-        private static Reply Success(string pstrMessage)
-        {
-            return Json(new JObject { ["success"] = new JObject { ["message"] = pstrMessage } });
-        }
         #endregion
 
         #region Notifications
