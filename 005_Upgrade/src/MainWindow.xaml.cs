@@ -259,7 +259,7 @@ namespace Upgrade
                     if (Directory.Exists(fenrodordirpath))
                     {
                         Log("CreateBackUp DirectoryCopy path = " + fenrodordirpath + "tempPath = " + tempPath);
-                        DirectoryCopy(fenrodordirpath, tempPath, true);
+                        DirectoryCopy(fenrodordirpath, Path.Combine(tempPath, directory.Name), true);
                     }
                 }
 

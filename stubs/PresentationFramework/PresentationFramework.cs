@@ -1,6 +1,7 @@
 // Stand-in for WPF's windows and controls (PresentationFramework) under Mono, which has none: the
 // members the add-in calls, holding their values; a dialog shows nothing and returns its result, a
-// message box writes its text to the console. The tests load it; Windows uses the real one.
+// message box writes its text to the console. The desktop program's frame and main window load with
+// the control types their fields name (no members). The tests load it; Windows uses the real one.
 using System;
 using System.ComponentModel;
 
@@ -81,6 +82,34 @@ namespace System.Windows.Controls
     public class Button : Primitives.ButtonBase
     {
     }
+
+    public class UserControl : FrameworkElement
+    {
+    }
+
+    public class Label : FrameworkElement
+    {
+    }
+
+    public class Grid : FrameworkElement
+    {
+    }
+
+    public class Border : FrameworkElement
+    {
+    }
+
+    public class MenuItem : FrameworkElement
+    {
+    }
+
+    public class Separator : FrameworkElement
+    {
+    }
+
+    public class ListView : FrameworkElement
+    {
+    }
 }
 
 namespace System.Windows.Controls.Primitives
@@ -94,5 +123,27 @@ namespace System.Windows.Controls.Primitives
     public class ButtonBase : FrameworkElement
     {
         public event RoutedEventHandler Click;
+    }
+
+    public class Popup : FrameworkElement
+    {
+    }
+}
+
+namespace System.Windows.Documents
+{
+    public class Run
+    {
+    }
+
+    public class Hyperlink
+    {
+    }
+}
+
+namespace System.Windows.Markup
+{
+    public interface IStyleConnector
+    {
     }
 }
