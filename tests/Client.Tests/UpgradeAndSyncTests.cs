@@ -151,10 +151,11 @@ namespace Client.Tests
                 {
                     Task lobjListen = Task.Run(() =>
                     {
-                        for (int i = 0; i < 2; i++, lobjPipe.Disconnect())
+                        for (int i = 0; i < 2; i++)
                         {
                             lobjPipe.WaitForConnection();
                             lobjSplit.Invoke(new PipeLineServer(), new object[] { new StreamReader(lobjPipe, Encoding.ASCII).ReadToEnd() });
+                            lobjPipe.Disconnect();
                         }
                     });
                     // As InitPaths names the engine beside the program and OnGetProfileDateResponse starts it.
