@@ -2035,13 +2035,13 @@ namespace DorteVan {
         }
 
         /// <summary>
-        /// Hides the whole add button when both of its menu items are collapsed, so the header
+        /// Hides the whole add button when all of its menu items are collapsed, so the header
         /// never shows a button that opens an empty menu. Any other visible item added to
         /// _optionmenu would need to count here too.
         /// </summary>
         private void CheckMenuVisibility()
         {
-            if (mnuAddUsers.Visibility == Visibility.Collapsed && mnuTeamConversation.Visibility == Visibility.Collapsed)
+            if (mnuAddUsers.Visibility == Visibility.Collapsed && mnuTeamConversation.Visibility == Visibility.Collapsed && mnuHuddleConversation.Visibility == Visibility.Collapsed)
             {
                 gridnviteColleagues.Visibility = Visibility.Collapsed;
             }
