@@ -179,9 +179,10 @@ namespace Client.Tests
                 SyncEngineRunning(false);
                 SocketEngine.Send("mfwtosync=pause");   // engine program not running: queued untried
                 SyncEngineRunning(true);
+                Constants.FENRODORSERVERSYNCPIPE += "-queued";   // a pipe of this test's own, which no earlier engine answers
                 SocketEngine.Send("mfwtosync=ping");    // running, but nobody on the pipe: queued
                 Assert.Equal(new[] { "mfwtosync=pause", "mfwtosync=ping" }, Constants.FenroDorSync_Events);
-                using (var engine = new SyncEngine())
+                using (var engine = new SyncEngine(Constants.FENRODORSERVERSYNCPIPE))
                 {
                     SocketEngine.Send("mfwtosync=resume");
                     Assert.True(SpinWait.SpinUntil(() => engine.Told.Length == 3, 5000));
