@@ -1,6 +1,6 @@
 // Stand-in for the Office host (Microsoft Excel's object model), holding only the members the add-in
-// calls. A workbook is the bytes of its file: opening reads them, saving writes them, and merging
-// another workbook takes that workbook's bytes.
+// calls. A workbook is the bytes of its file: opening reads them (and tells the add-in it was opened),
+// saving writes them, and merging another workbook takes that workbook's bytes.
 using System.Collections.Generic;
 using System.IO;
 
@@ -11,9 +11,15 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlSearchOrder { xlByRows, xlByColumns }
     public enum XlSearchDirection { xlPrevious }
 
+    public delegate void AppEvents_WorkbookOpenEventHandler(Workbook Wb);
+
     public class Application
     {
         public Workbooks Workbooks { get; }
+        /// <summary>Raised when a workbook is opened.</summary>
+        public event AppEvents_WorkbookOpenEventHandler WorkbookOpen;
+        /// <summary>The workbook opened last; null when none is open.</summary>
+        public Workbook ActiveWorkbook { get { return Workbooks.mobjOpen.Count > 0 ? Workbooks.mobjOpen[Workbooks.mobjOpen.Count - 1] : null; } }
         public RecentFiles RecentFiles { get; } = new RecentFiles();
         public bool Visible { get; set; }
         public bool DisplayAlerts { get; set; }
@@ -21,6 +27,11 @@ namespace Microsoft.Office.Interop.Excel
         public Application()
         {
             Workbooks = new Workbooks(this);
+        }
+
+        internal void RaiseWorkbookOpen(Workbook pobjWorkbook)
+        {
+            WorkbookOpen?.Invoke(pobjWorkbook);
         }
 
         public void Quit()
@@ -56,6 +67,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             Workbook book = new Workbook(mobjApplication, Filename);
             mobjOpen.Add(book);
+            mobjApplication.RaiseWorkbookOpen(book);
             return book;
         }
     }
@@ -74,6 +86,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Application Application { get; }
         public string Name { get { return Path.GetFileName(mstrFullName); } }
+        public string FullName { get { return mstrFullName; } }
         public bool CheckCompatibility { get; set; }
         public bool Saved { get; private set; } = true;
 

@@ -1,6 +1,6 @@
 // Stand-in for the Office host (Microsoft Word's object model), holding only the members the add-in
-// calls. A document is the bytes of its file: opening reads them, saving writes them, reloading reads
-// them again, and a merge takes the revised document's bytes.
+// calls. A document is the bytes of its file: opening reads them (and tells the add-in it was opened),
+// saving writes them, reloading reads them again, and a merge takes the revised document's bytes.
 using System.Collections.Generic;
 using System.IO;
 
@@ -12,9 +12,13 @@ namespace Microsoft.Office.Interop.Word
     public enum WdSaveFormat { wdFormatXPS }
     public enum WdSaveOptions { wdDoNotSaveChanges }
 
+    public delegate void ApplicationEvents4_DocumentOpenEventHandler(Document Doc);
+
     public class Application
     {
         public Documents Documents { get; }
+        /// <summary>Raised when a document is opened.</summary>
+        public event ApplicationEvents4_DocumentOpenEventHandler DocumentOpen;
         public bool Visible { get; set; }
         /// <summary>Saves finish before they return here, so none is ever running in the background.</summary>
         public int BackgroundSavingStatus { get { return 0; } }
@@ -23,6 +27,11 @@ namespace Microsoft.Office.Interop.Word
         public Application()
         {
             Documents = new Documents(this);
+        }
+
+        internal void RaiseDocumentOpen(Document pobjDocument)
+        {
+            DocumentOpen?.Invoke(pobjDocument);
         }
 
         public Document MergeDocuments(Document OriginalDocument, Document RevisedDocument, WdCompareDestination Destination, WdGranularity Granularity,
@@ -50,6 +59,8 @@ namespace Microsoft.Office.Interop.Word
             mobjApplication = pobjApplication;
         }
 
+        public int Count { get { return mobjOpen.Count; } }
+
         internal Document Add(string pstrFullName)
         {
             Document doc = new Document(mobjApplication, pstrFullName);
@@ -63,6 +74,7 @@ namespace Microsoft.Office.Interop.Word
         {
             Document doc = Add(FileName.ToString());
             doc.Reload();
+            mobjApplication.RaiseDocumentOpen(doc);
             return doc;
         }
     }

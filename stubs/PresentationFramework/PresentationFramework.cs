@@ -14,6 +14,12 @@ namespace System.Windows
 
     public static class MessageBox
     {
+        public static MessageBoxResult Show(string messageBoxText)
+        {
+            Console.WriteLine(messageBoxText);
+            return MessageBoxResult.OK;
+        }
+
         public static MessageBoxResult Show(string messageBoxText, string caption)
         {
             Console.WriteLine(caption + ": " + messageBoxText);

@@ -489,7 +489,7 @@ namespace OfficeConnectUI.MSOffice
         }
 
         // Pipeclient methods
-        public void SendFileUploadRequest(string fileID, string filePath, string fileName, string destinationFolderName,
+        public bool SendFileUploadRequest(string fileID, string filePath, string fileName, string destinationFolderName,
                                           string destinationFolderID, string versionNumber)
         {
             // A null result becomes an empty string so that the message always has six fields.
@@ -515,6 +515,7 @@ namespace OfficeConnectUI.MSOffice
             {
                 MessageBox.Show("Unable to process this request, Please try again.");
             }
+            return response;
         }
 
         /// <summary>

@@ -43,15 +43,17 @@ namespace OfficeConnectUI.MSOffice
         }
 
         /// <summary>
-        /// Asks the desktop program to upload the saved file; "200" once the request is handed on. The
-        /// saved file is sent, not the dated copy, because the caller deletes that copy on return.
+        /// Asks the desktop program to upload the saved file; "200" once the request is handed on, the
+        /// reason when it is not (the desktop program not listening). The saved file is sent, not the
+        /// dated copy, because the caller deletes that copy on return.
         /// </summary>
         public string UploadFile(string pstrFolderID, string pstrUploadFilePath, string pstrServerFilePath, string pstrFileName, SiteOffice pobjSite, ref BackgroundWorker pobjBackgroundWorker)
         {
             try
             {
                 string lstrFolderID = pstrFolderID.Trim() != string.Empty ? pstrFolderID : mstrLastFolderID;
-                ((dynamic)this).SendFileUploadRequest(mobjProperties.ID, pstrServerFilePath, pstrFileName, mobjProperties.FileDestiPath, lstrFolderID, mobjProperties.VersionNo);
+                if (!((dynamic)this).SendFileUploadRequest(mobjProperties.ID, pstrServerFilePath, pstrFileName, mobjProperties.FileDestiPath, lstrFolderID, mobjProperties.VersionNo))
+                    return "Not handed on to the desktop program";
                 mobjProperties.LocalFileURL = pstrServerFilePath;
                 mobjProperties.FileName = pstrFileName;
                 mobjProperties.LastFolderID = lstrFolderID;

@@ -187,7 +187,7 @@ namespace OfficeConnectUI.MSOffice
         /// percent-escaped so an ampersand inside them cannot split a field, while the id, folder
         /// id and version are sent as they are.
         /// </summary>
-        public void SendFileUploadRequest(string fileID, string filePath, string fileName, string destinationFolderName, string destinationFolderID, string versionNumber)
+        public bool SendFileUploadRequest(string fileID, string filePath, string fileName, string destinationFolderName, string destinationFolderID, string versionNumber)
         {
             destinationFolderName = FormetFilePath(destinationFolderName);
             if (destinationFolderName == null)
@@ -201,6 +201,7 @@ namespace OfficeConnectUI.MSOffice
             {
                 MessageBox.Show("Unable to process this request, Please try again.");
             }
+            return blnStatus;
         }
 
         /// <summary>

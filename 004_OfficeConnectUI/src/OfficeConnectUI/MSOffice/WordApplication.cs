@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using SeldaTra;
 using Word = Microsoft.Office.Interop.Word;
@@ -8,13 +6,11 @@ namespace OfficeConnectUI.MSOffice
 {
     /// <summary>
     /// Word's side of OfficeApplication: one WordDocument for each document Word has open through
-    /// the add-in; the last one opened is the current one.
+    /// the add-in.
     /// </summary>
-    public class WordApplication : OfficeApplication
+    public class WordApplication : OfficeApplication<Word.Document>
     {
         public Word.Application mobjWordApplication;
-        public Dictionary<Word.Document, OfficeDocument> mobjDocuments = new Dictionary<Word.Document, OfficeDocument>();
-        private OfficeDocument mobjCurrentDocument;
 
         public WordApplication(Word.Application pobjWordApplication)
         {
@@ -22,14 +18,10 @@ namespace OfficeConnectUI.MSOffice
             mobjWordApplication = pobjWordApplication;
         }
 
-        public override OfficeApplication Application
+        /// <summary>Word has no active document to give while none is open.</summary>
+        protected override Word.Document ActiveDocument
         {
-            get { return this; }
-        }
-
-        public override OfficeDocument CurrentDocument
-        {
-            get { return mobjCurrentDocument; }
+            get { return mobjWordApplication.Documents.Count > 0 ? mobjWordApplication.ActiveDocument : null; }
         }
 
         /// <summary>
@@ -43,14 +35,8 @@ namespace OfficeConnectUI.MSOffice
                 ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing), pobjProperties);
         }
 
-        /// <summary>Takes in the document Word already shows when the add-in loads.</summary>
-        public override void AddFirstDocument()
-        {
-            if (mobjWordApplication.ActiveDocument != null && !mobjDocuments.ContainsKey(mobjWordApplication.ActiveDocument))
-                AddDocument(mobjWordApplication.ActiveDocument, null);
-        }
-
-        private void AddDocument(Word.Document pobjDocument, DocumentProperties pobjProperties)
+        /// <summary>The document is made the current one before it initializes, as it reads the current one.</summary>
+        protected override void AddDocument(Word.Document pobjDocument, DocumentProperties pobjProperties)
         {
             WordDocument lobjDocument = new WordDocument
             {
@@ -61,24 +47,8 @@ namespace OfficeConnectUI.MSOffice
                 mstrFilePath = pobjDocument.FullName,
                 CurrentDocumentName = System.IO.Path.GetFileName(pobjDocument.FullName)
             };
-            mobjDocuments[pobjDocument] = lobjDocument;
-            mobjCurrentDocument = lobjDocument;
+            SetCurrentDocument(pobjDocument, lobjDocument);
             lobjDocument.InitializeDocument();
-        }
-
-        /// <summary>Drops the document; the last one left becomes the current one.</summary>
-        public void RemoveDocument(Word.Document pobjDocument)
-        {
-            mobjDocuments.Remove(pobjDocument);
-            mobjCurrentDocument = mobjDocuments.Values.LastOrDefault();
-        }
-
-        /// <summary>Without a network no document's timer may keep running.</summary>
-        public override void UpdateTimerStatus()
-        {
-            if (!mblnIsNetworkAvailable)
-                foreach (OfficeDocument lobjDocument in mobjDocuments.Values)
-                    lobjDocument.EndCoAuthorSession();
         }
     }
 }

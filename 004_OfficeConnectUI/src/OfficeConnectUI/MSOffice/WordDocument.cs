@@ -469,7 +469,7 @@ namespace OfficeConnectUI.MSOffice
         }
 
 
-        public void SendFileUploadRequest(string fileID, string filePath, string fileName, string destinationFolderName, string destinationFolderID, string versionNumber)
+        public bool SendFileUploadRequest(string fileID, string filePath, string fileName, string destinationFolderName, string destinationFolderID, string versionNumber)
         {
             destinationFolderName = FormetFilePath(destinationFolderName);
             if (destinationFolderName == null)
@@ -483,7 +483,7 @@ namespace OfficeConnectUI.MSOffice
             {
                 MessageBox.Show("Unable to process this request, Please try again.");
             }
-
+            return blnStatus;
         }
         /// <summary>
         /// Busy while Word is still saving in the background, or when the COM call throws.
