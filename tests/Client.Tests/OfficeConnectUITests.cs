@@ -4,12 +4,15 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
+using Microsoft.Office.Core;
 using OfficeConnectUI;
 using OfficeConnectUI.MSOffice;
 using SeldaTra;
@@ -46,6 +49,120 @@ namespace Client.Tests
             });
             SoldaFenWrapper.mblnIsOnlineMode = SoldaFenWrapper.mblnIsNetWorkConnected = true;
             return prefix;
+        }
+
+        /// <summary>The host's ribbon: it notes when the add-in has it drawn again.</summary>
+        private class Ribbon : IRibbonUI
+        {
+            public bool Refreshed;
+            public void Invalidate() { Refreshed = true; }
+            public void InvalidateControl(string ControlID) { Refreshed = true; }
+        }
+
+        private class RibbonControl : IRibbonControl
+        {
+            public string Id { get; set; }
+        }
+
+        /// <summary>Calls the add-in's method the ribbon markup names for the control's callback, as the host does.</summary>
+        private static object Callback(ThisAddIn addin, string controlId, string callback)
+        {
+            XElement control = XElement.Parse(addin.GetCustomUI("Microsoft.Word.Document")).Descendants().Single(e => (string)e.Attribute("id") == controlId);
+            return typeof(ThisAddIn).GetMethod((string)control.Attribute(callback)).Invoke(addin, new object[] { new RibbonControl { Id = controlId } });
+        }
+
+        /// <summary>The add-in started in Word with the site's document report.docx (version 3) open in it.</summary>
+        private static ThisAddIn StartInWordWithSiteDocument(string local, SiteOffice site)
+        {
+            new DocUserConfig().InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
+            DocUserConfig.document.autoLockOfficeDocument = false;
+            File.WriteAllText(local, "older text");
+            var addin = new ThisAddIn();
+            addin.OnConnection(new Microsoft.Office.Interop.Word.Application());
+            addin.mobjApplication.Open(local, new DocumentProperties { ID = "42", FileName = "report.docx", LocalFileURL = local, VersionNo = "3", objSite = site });
+            return addin;
+        }
+
+        [Fact]
+        public void NewerVersion_IsMergedIntoTheDocument_ThroughTheRibbonsMergeButton()
+        {
+            using (var temp = new TempAppData())
+            {
+                string[] last = new string[2];
+                string prefix = Serve(r => r.Url.AbsolutePath == "/f/42" ? "newer text"
+                    : "{\"ms_response\":{\"file\":{\"ID\":\"42\",\"filename\":\"report.docx\",\"short_url\":\"/f/42\",\"version_no\":\"4\"}}}", last);
+                string local = Path.Combine(temp.Root, "report.docx");
+                ThisAddIn addin = StartInWordWithSiteDocument(local, new SiteOffice { URL = prefix.TrimEnd('/'), Name = "site", Cookies = "_felix_session_id=abc" });
+
+                Callback(addin, "btnMergeUpdate", "onAction");
+
+                var document = (WordDocument)addin.mobjApplication.CurrentDocument;
+                Assert.Equal("4", document.mobjProperties.VersionNo);
+                Assert.Equal("4", new RecentFileList("Word").RecentFiles[0].VersionNo);
+                document.mobjDocument.Save();
+                Assert.Equal("newer text", File.ReadAllText(local));
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void NewerVersion_WhoseFileIsMissing_IsNeitherPreviewedNorMerged(bool preview)
+        {
+            using (var temp = new TempAppData())
+            {
+                string local = Path.Combine(temp.Root, "report.docx");
+                OfficeDocument document = StartInWordWithSiteDocument(local, new SiteOffice { Name = "site" }).mobjApplication.CurrentDocument;
+                string missing = Path.Combine(temp.Root, "newer.docx"), xps = Path.Combine(temp.Root, "preview.xps");
+
+                Assert.False(preview ? document.Preview(missing, xps) : document.Merge(missing, false, 4));
+                Assert.False(File.Exists(xps));
+                Assert.Equal("3", document.mobjProperties.VersionNo);
+                Assert.Equal("older text", File.ReadAllText(local));
+            }
+        }
+
+        [Fact]
+        public void SocketLogout_FromTheDesktopProgram_TakesTheAddInOffline()
+        {
+            using (var temp = new TempAppData())
+            {
+                ThisAddIn addin = StartInWordWithSiteDocument(Path.Combine(temp.Root, "report.docx"), new SiteOffice { Name = "site" });
+                var ribbon = new Ribbon();
+                addin.Ribbon_Load(ribbon);
+                OfficeApplication.mblnIsNetworkAvailable = true;
+                Assert.True((bool)Callback(addin, "btnSaveandPublish", "getEnabled"));
+
+                PipeLineServer.Invoke("SOCKET_LOGOUT");
+
+                Assert.False(OfficeApplication.mblnIsOnlineMode);
+                Assert.True(ribbon.Refreshed);
+                Assert.False((bool)Callback(addin, "btnSaveandPublish", "getEnabled"));
+            }
+        }
+
+        [Fact]
+        public void AddInStartedInExcel_SavesTheWorkbook_ThroughTheRibbon_AndHandsItOnForUpload()
+        {
+            using (var temp = new TempAppData())
+            {
+                // The desktop program is the test's own pipe below: none is installed here for the add-in to start.
+                Constants.STR_LAUNCH_APPLICATION_PATH = Path.Combine(temp.Root, "Office Chat.exe");
+                string local = temp.Root + "\\figures.xlsx";
+                File.WriteAllText(local, "figures");
+                var addin = new ThisAddIn();
+                addin.OnConnection(new Microsoft.Office.Interop.Excel.Application());
+                addin.mobjApplication.Open(local, new DocumentProperties { ID = "7", FileName = "figures.xlsx", LocalFileURL = local, LastFolderID = "9", FileDestiPath = "Docs", VersionNo = "2", objSite = new SiteOffice { Name = "site" } });
+
+                Task save = Task.Run(() => Callback(addin, "btnSaveandPublish", "onAction"));
+                using (var server = new NamedPipeServerStream("fenrodorserverplugin9192pipe" + Process.GetCurrentProcess().SessionId, PipeDirection.In))
+                {
+                    Assert.True(server.WaitForConnectionAsync().Wait(5000));
+                    Assert.Equal("UploadFile=7&" + Uri.EscapeDataString(local) + "&figures.xlsx&Docs&9&2", new StreamReader(server).ReadToEnd());
+                }
+                Assert.True(save.Wait(5000));
+                Assert.Equal("figures", File.ReadAllText(local));
+            }
         }
 
         [Fact]
