@@ -45,7 +45,7 @@ class Program
 
         XElement save = markup.Descendants().First(e => (string)e.Attribute("id") == "btnSaveandPublish");
         Control control = new Control { Id = "btnSaveandPublish" };
-        Console.WriteLine("Ribbon: " + string.Join(", ", markup.Descendants().Where(e => e.Attribute("onAction") != null).Select(e => (string)e.Attribute("label"))));
+        Console.WriteLine("Ribbon buttons: " + string.Join(", ", markup.Descendants().Where(e => e.Attribute("onAction") != null).Select(e => (string)e.Attribute("label"))));
         Console.WriteLine("Save and Publish enabled for " + file + ": " + Call(addin, save, "getEnabled", control));
         ribbon.Refreshed = false;
         Call(addin, save, "onAction", control);

@@ -8,19 +8,16 @@ namespace OfficeConnectUI.MSOffice
     /// Excel's side of OfficeApplication: one ExcelDocument for each workbook Excel has open through
     /// the add-in.
     /// </summary>
-    public class ExcelApplication : OfficeApplication<Excel.Workbook>
+    public class ExcelApplication : OfficeApplication<Excel.Application, Excel.Workbook>
     {
-        public Excel.Application mobjExcelApplication;
-
         public ExcelApplication(Excel.Application pobjExcelApplication)
+            : base(ApplicationType.Excel, pobjExcelApplication)
         {
-            mobjApplicationType = ApplicationType.Excel;
-            mobjExcelApplication = pobjExcelApplication;
         }
 
         protected override Excel.Workbook ActiveDocument
         {
-            get { return mobjExcelApplication.ActiveWorkbook; }
+            get { return mobjHostApplication.ActiveWorkbook; }
         }
 
         /// <summary>
@@ -29,7 +26,7 @@ namespace OfficeConnectUI.MSOffice
         public override void Open(string pstrFileURL, DocumentProperties pobjProperties, bool IsExcelReview = false)
         {
             object lobjMissing = Missing.Value;
-            AddDocument(mobjExcelApplication.Workbooks.Open(pstrFileURL, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing,
+            AddDocument(mobjHostApplication.Workbooks.Open(pstrFileURL, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing,
                 lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing, lobjMissing), pobjProperties);
         }
 

@@ -7,20 +7,17 @@ namespace OfficeConnectUI.MSOffice
     /// PowerPoint's side of OfficeApplication: one PowerPointDocument for each presentation
     /// PowerPoint has open through the add-in.
     /// </summary>
-    public class PowerPointApplication : OfficeApplication<PowerPoint.Presentation>
+    public class PowerPointApplication : OfficeApplication<PowerPoint.Application, PowerPoint.Presentation>
     {
-        public PowerPoint.Application mobjPowerPointApplication;
-
         public PowerPointApplication(PowerPoint.Application pobjPowerPointApplication)
+            : base(ApplicationType.PowerPoint, pobjPowerPointApplication)
         {
-            mobjApplicationType = ApplicationType.PowerPoint;
-            mobjPowerPointApplication = pobjPowerPointApplication;
         }
 
         /// <summary>PowerPoint has no active presentation to give while none is open.</summary>
         protected override PowerPoint.Presentation ActiveDocument
         {
-            get { return mobjPowerPointApplication.Presentations.Count > 0 ? mobjPowerPointApplication.ActivePresentation : null; }
+            get { return mobjHostApplication.Presentations.Count > 0 ? mobjHostApplication.ActivePresentation : null; }
         }
 
         /// <summary>
@@ -28,7 +25,7 @@ namespace OfficeConnectUI.MSOffice
         /// </summary>
         public override void Open(string pstrFileURL, DocumentProperties pobjProperties, bool IsExcelReview = false)
         {
-            AddDocument(mobjPowerPointApplication.Presentations.Open(pstrFileURL), pobjProperties);
+            AddDocument(mobjHostApplication.Presentations.Open(pstrFileURL), pobjProperties);
         }
 
         protected override void AddDocument(PowerPoint.Presentation pobjDocument, DocumentProperties pobjProperties)

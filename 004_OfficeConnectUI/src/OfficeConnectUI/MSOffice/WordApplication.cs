@@ -8,20 +8,17 @@ namespace OfficeConnectUI.MSOffice
     /// Word's side of OfficeApplication: one WordDocument for each document Word has open through
     /// the add-in.
     /// </summary>
-    public class WordApplication : OfficeApplication<Word.Document>
+    public class WordApplication : OfficeApplication<Word.Application, Word.Document>
     {
-        public Word.Application mobjWordApplication;
-
         public WordApplication(Word.Application pobjWordApplication)
+            : base(ApplicationType.Word, pobjWordApplication)
         {
-            mobjApplicationType = ApplicationType.Word;
-            mobjWordApplication = pobjWordApplication;
         }
 
         /// <summary>Word has no active document to give while none is open.</summary>
         protected override Word.Document ActiveDocument
         {
-            get { return mobjWordApplication.Documents.Count > 0 ? mobjWordApplication.ActiveDocument : null; }
+            get { return mobjHostApplication.Documents.Count > 0 ? mobjHostApplication.ActiveDocument : null; }
         }
 
         /// <summary>
@@ -31,7 +28,7 @@ namespace OfficeConnectUI.MSOffice
         {
             object lobjPath = pstrFileURL;
             object lobjMissing = Missing.Value;
-            AddDocument(mobjWordApplication.Documents.Open(ref lobjPath, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing,
+            AddDocument(mobjHostApplication.Documents.Open(ref lobjPath, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing,
                 ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing, ref lobjMissing), pobjProperties);
         }
 
