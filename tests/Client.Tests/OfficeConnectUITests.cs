@@ -144,7 +144,9 @@ namespace Client.Tests
         [Fact]
         public void AddInStartedInExcel_SavesTheWorkbook_ThroughTheRibbon_AndHandsItOnForUpload()
         {
+            string launch = Constants.STR_LAUNCH_APPLICATION_PATH;
             using (var temp = new TempAppData())
+            try
             {
                 // The desktop program is the test's own pipe below: none is installed here for the add-in to start.
                 Constants.STR_LAUNCH_APPLICATION_PATH = Path.Combine(temp.Root, "Office Chat.exe");
@@ -162,6 +164,10 @@ namespace Client.Tests
                 }
                 Assert.True(save.Wait(5000));
                 Assert.Equal("figures", File.ReadAllText(local));
+            }
+            finally
+            {
+                Constants.STR_LAUNCH_APPLICATION_PATH = launch;
             }
         }
 
