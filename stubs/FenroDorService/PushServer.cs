@@ -39,7 +39,7 @@ namespace FenroDorService
         private void StartPush()
         {
             mobjPushListener.Start();
-            new Thread(AcceptPush) { IsBackground = true }.Start();
+            new Thread(() => Accept(mobjPushListener, ServePush)) { IsBackground = true }.Start();
         }
 
         private void StopPush()
@@ -47,22 +47,6 @@ namespace FenroDorService
             mobjPushListener.Stop();
             lock (mobjLock)
                 mlstPushClients.ForEach(c => c.stream.Close());
-        }
-
-        private void AcceptPush()
-        {
-            try
-            {
-                while (true)
-                {
-                    TcpClient lobjClient = mobjPushListener.AcceptTcpClient();
-                    new Thread(() => ServePush(lobjClient)) { IsBackground = true }.Start();
-                }
-            }
-            catch (Exception)
-            {
-                // the listener was stopped
-            }
         }
 
         /// <summary>Reads NUL-ended frames until the client closes (a port probe closes at once).</summary>
@@ -135,7 +119,7 @@ namespace FenroDorService
                     }
                     break;
                 case "message":
-                    Conversation lobjConversation = lobjMe == null ? null : mlstConversations.FirstOrDefault(c => c.id == (string)lobjFrame.Attribute("to") && c.members.Contains(lobjMe.id));
+                    Conversation lobjConversation = lobjMe == null ? null : Group(lobjMe, (string)lobjFrame.Attribute("to"));
                     if (lobjConversation != null)
                     {
                         string lstrBody = (string)lobjFrame.Element("body");

@@ -53,7 +53,7 @@ namespace FenroDorService
             mobjListener = new TcpListener(IPAddress.Loopback, pintPort);
             mobjListener.Start();
             Port = ((IPEndPoint)mobjListener.LocalEndpoint).Port;
-            new Thread(Accept) { IsBackground = true }.Start();
+            new Thread(() => Accept(mobjListener, Serve)) { IsBackground = true }.Start();
             StartPush();
         }
 
@@ -78,14 +78,15 @@ namespace FenroDorService
         }
 
         #region HTTP
-        private void Accept()
+        /// <summary>Serves each connection of the listener on a thread of its own until the listener is stopped (HTTP and push).</summary>
+        private static void Accept(TcpListener pobjListener, Action<TcpClient> pobjServe)
         {
             try
             {
                 while (true)
                 {
-                    TcpClient lobjClient = mobjListener.AcceptTcpClient();
-                    ThreadPool.QueueUserWorkItem(delegate { Serve(lobjClient); });
+                    TcpClient lobjClient = pobjListener.AcceptTcpClient();
+                    new Thread(() => pobjServe(lobjClient)) { IsBackground = true }.Start();
                 }
             }
             catch (Exception)
@@ -241,9 +242,8 @@ namespace FenroDorService
         #region Answers
         private Reply Login(JToken pobjUser)
         {
-            string lstrPassword = Encoding.UTF8.GetString(Convert.FromBase64String((string)pobjUser["password"] ?? string.Empty));
-            User lobjUser = mlstUsers.FirstOrDefault(u => string.Equals(u.email, (string)pobjUser["username"], StringComparison.OrdinalIgnoreCase) && u.password == lstrPassword);
-            if (lobjUser == null)
+            User lobjUser = UserByEmail((string)pobjUser["username"]);
+            if (lobjUser == null || lobjUser.password != Base64((string)pobjUser["password"]))
                 return Error(401, "AUTHENTICATION_ERROR", "Login Failed");
             string lstrSession = Guid.NewGuid().ToString("N");
             Reply lobjReply = Json(new JObject { ["user"] = new JObject {
@@ -293,7 +293,7 @@ namespace FenroDorService
 
         private Reply History(User pobjMe, Dictionary<string, string> pdicQuery)
         {
-            Conversation lobjConversation = mlstConversations.FirstOrDefault(c => c.id == Query(pdicQuery, "conversation_id") && c.members.Contains(pobjMe.id)) ?? new Conversation();
+            Conversation lobjConversation = Group(pobjMe, Query(pdicQuery, "conversation_id")) ?? new Conversation();
             int lintLimit;
             long llngBefore;
             bool lblnOlder = long.TryParse(Query(pdicQuery, "created_at"), out llngBefore);
@@ -355,6 +355,16 @@ namespace FenroDorService
             return new Reply { body = new JObject { ["ms_response"] = pobjResponse }.ToString(Newtonsoft.Json.Formatting.None) };
         }
 
+        private User UserByEmail(string pstrEmail)
+        {
+            return mlstUsers.FirstOrDefault(u => string.Equals(u.email, pstrEmail, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private static string Base64(string pstrValue)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(pstrValue ?? string.Empty));
+        }
+
         /// <summary>A plain success answer with the message the caller shows.</summary>
         private static Reply Success(string pstrMessage)
         {
@@ -382,6 +392,12 @@ namespace FenroDorService
                 mlstConversations.Add(lobjConversation);
             }
             return lobjConversation;
+        }
+
+        /// <summary>The conversation of that id the user belongs to, or null.</summary>
+        private Conversation Group(User pobjMe, string pstrID)
+        {
+            return mlstConversations.FirstOrDefault(c => c.id == pstrID && c.members.Contains(pobjMe.id));
         }
 
         /// <summary>Keeps a message sent to the conversation; each other member has one more unread.</summary>

@@ -185,11 +185,6 @@ namespace FenroDorService
         #endregion
 
         #region Helpers
-        private User UserByEmail(string pstrEmail)
-        {
-            return mlstUsers.FirstOrDefault(u => string.Equals(u.email, pstrEmail, StringComparison.OrdinalIgnoreCase));
-        }
-
         private static bool IsEmail(string pstrEmail)
         {
             return pstrEmail != null && Regex.IsMatch(pstrEmail, @"^[^@\s|]+@[^@\s.]+(\.[^@\s.]+)+$");
@@ -218,11 +213,6 @@ namespace FenroDorService
             pobjUser.password = Guid.NewGuid().ToString("N").Substring(0, 10);
             mdicMail[pobjUser.email] = "Your password is " + pobjUser.password;
             Console.WriteLine("Mail to " + pobjUser.email + ": " + mdicMail[pobjUser.email]);
-        }
-
-        private static string Base64(string pstrValue)
-        {
-            return Encoding.UTF8.GetString(Convert.FromBase64String(pstrValue ?? string.Empty));
         }
 
         private string SetupPath()

@@ -116,12 +116,6 @@ namespace FenroDorService
         }
 
         #region Groups
-        /// <summary>The conversation of that id the user belongs to, or null.</summary>
-        private Conversation Group(User pobjMe, string pstrID)
-        {
-            return mlstConversations.FirstOrDefault(c => c.id == pstrID && c.members.Contains(pobjMe.id));
-        }
-
         private IEnumerable<Conversation> Groups(User pobjMe)
         {
             return mlstConversations.Where(c => c.group && c.members.Contains(pobjMe.id));
@@ -172,7 +166,7 @@ namespace FenroDorService
         private IEnumerable<string> MemberIDs(JToken pobjRequest)
         {
             return (pobjRequest["add_member_ids"] ?? new JArray()).Select(t => (string)t)
-                .Concat((pobjRequest["member_email_ids"] ?? new JArray()).Select(e => mlstUsers.Where(u => string.Equals(u.email, (string)e, StringComparison.OrdinalIgnoreCase)).Select(u => u.id).FirstOrDefault()))
+                .Concat((pobjRequest["member_email_ids"] ?? new JArray()).Select(e => UserByEmail((string)e)?.id))
                 .Where(id => mlstUsers.Any(u => u.id == id)).Distinct();
         }
 

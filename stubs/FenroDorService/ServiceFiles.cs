@@ -67,19 +67,14 @@ namespace FenroDorService
             if (Query(pdicQuery, "attachment_type") == "IM")
             {
                 string lstrConversation = Query(pdicQuery, "conversation_id");
-                Conversation lobjConversation = mlstConversations.FirstOrDefault(c => c.id == lstrConversation && c.members.Contains(pobjMe.id));
+                Conversation lobjConversation = Group(pobjMe, lstrConversation);
                 if (lstrConversation != string.Empty && lobjConversation == null)
                     return Error(404, "NOT_FOUND", "No such conversation");
                 pobjUpload.conversation_id = lstrConversation;
                 Keep(pobjUpload);
                 if (lobjConversation != null)
-                {
-                    lobjConversation.messages.Add(new Message { user_id = pobjMe.id, created_at = Now().ToString(), attachment = new JObject {
-                        ["id"] = pobjUpload.id, ["filename"] = pobjUpload.name, ["content_type"] = pobjUpload.content_type, ["size"] = pobjUpload.bytes.Length.ToString(), ["short_url"] = FileURL(pobjUpload) } });
-                    lobjConversation.updated_at = Now() / 1000;
-                    foreach (string lstrMember in lobjConversation.members.Where(m => m != pobjMe.id))
-                        lobjConversation.unread[lstrMember] = Unread(lobjConversation, lstrMember) + 1;
-                }
+                    AddMessage(lobjConversation, pobjMe, null).attachment = new JObject {
+                        ["id"] = pobjUpload.id, ["filename"] = pobjUpload.name, ["content_type"] = pobjUpload.content_type, ["size"] = pobjUpload.bytes.Length.ToString(), ["short_url"] = FileURL(pobjUpload) };
                 return Json(new JObject { ["attachment"] = new JObject { ["id"] = pobjUpload.id } });
             }
             pobjUpload.folder_id = Query(pdicQuery, "folder_id");
@@ -91,7 +86,7 @@ namespace FenroDorService
         /// <summary>POST /fileupload?upload_type=UTP: a group's image; with a conversation id it becomes that group's image.</summary>
         private Reply GroupImage(User pobjMe, string pstrConversationID, KeptFile pobjUpload)
         {
-            Conversation lobjGroup = mlstConversations.FirstOrDefault(c => c.id == pstrConversationID && c.group && c.members.Contains(pobjMe.id));
+            Conversation lobjGroup = Groups(pobjMe).FirstOrDefault(c => c.id == pstrConversationID);
             string lstrError = pobjUpload == null ? "No image was sent" : pstrConversationID != string.Empty && lobjGroup == null ? "No such group" : null;
             if (lstrError != null)
                 return new Reply { body = new JObject { ["SUCCESS"] = "false", ["IMG_URL"] = string.Empty, ["errorMsg"] = lstrError }.ToString(Newtonsoft.Json.Formatting.None) };
