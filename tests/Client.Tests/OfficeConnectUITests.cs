@@ -171,6 +171,38 @@ namespace Client.Tests
             }
         }
 
+        [Theory]
+        [InlineData("figures.xlsx")]
+        [InlineData("slides.pptx")]
+        public void AddInStartedInExcelOrPowerPoint_WithNobodyListening_SavesButAnswersFalse_AndLeavesTheRibbon(string name)
+        {
+            string launch = Constants.STR_LAUNCH_APPLICATION_PATH;
+            using (var temp = new TempAppData())
+            try
+            {
+                Constants.STR_LAUNCH_APPLICATION_PATH = Path.Combine(temp.Root, "Office Chat.exe");
+                string local = temp.Root + "\\" + name;
+                File.WriteAllText(local, "figures");
+                var addin = new ThisAddIn();
+                addin.OnConnection(name.EndsWith(".xlsx") ? (object)new Microsoft.Office.Interop.Excel.Application() : new Microsoft.Office.Interop.PowerPoint.Application());
+                var ribbon = new Ribbon();
+                addin.Ribbon_Load(ribbon);
+                addin.mobjApplication.Open(local, new DocumentProperties { ID = "7", FileName = name, LocalFileURL = local, LastFolderID = "9", VersionNo = "2", objSite = new SiteOffice { Name = "site" } });
+
+                Callback(addin, "btnSaveandPublish", "onAction");
+                BackgroundWorker worker = null;
+
+                Assert.False(ribbon.Refreshed);
+                Assert.False(addin.mobjApplication.CurrentDocument.Save("", "", new SiteOffice { Name = "site" }, ref worker));
+                Assert.Equal("figures", File.ReadAllText(local));
+                Assert.False(File.Exists(temp.Root + "\\" + DateTime.Now.ToString("dd-MMM-yyyy") + "_" + name));
+            }
+            finally
+            {
+                Constants.STR_LAUNCH_APPLICATION_PATH = launch;
+            }
+        }
+
         [Fact]
         public void WordSave_WritesDatedCopy_AndSendsUploadFileToDesktopProgram()
         {

@@ -206,8 +206,12 @@ namespace OfficeConnectUI.MSOffice
 
                 // The upload receives both the dated copy and the main path. The dated copy must
                 // stay on disk until this call returns, because finally deletes it.
-                this.UploadFile(pstrFolderID, stFilepathConflit, stGlobalPath, pstrFileName, pobjSite, ref pobjBackgroundWorker);
+                bool uploaded = this.UploadFile(pstrFolderID, stFilepathConflit, stGlobalPath, pstrFileName, pobjSite, ref pobjBackgroundWorker) == "200";
                 this.mobjDocument.Application.RecentFiles.Add(stGlobalPath);
+                if (!uploaded)
+                {
+                    return false;
+                }
             }
             catch (Exception ex)
             {

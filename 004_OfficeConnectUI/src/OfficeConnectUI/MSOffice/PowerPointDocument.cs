@@ -127,8 +127,7 @@ namespace OfficeConnectUI.MSOffice
                 // Saving to the server name last leaves the open presentation pointing at that
                 // path rather than at the dated copy.
                 mobjDocument.SaveAs(pobjFileNameServer.ToString(), PpSaveAsFileType.ppSaveAsDefault, Microsoft.Office.Core.MsoTriState.msoTriStateMixed);
-                UploadFile(pstrFolderID, pobjFileNameUPLOAD.ToString(), pobjFileNameServer.ToString(), pstrFileName, pobjSite, ref pobjBackgroundWorker);
-                return true;
+                return UploadFile(pstrFolderID, pobjFileNameUPLOAD.ToString(), pobjFileNameServer.ToString(), pstrFileName, pobjSite, ref pobjBackgroundWorker) == "200";
 
             }
             catch (Exception ex)
