@@ -203,13 +203,13 @@ namespace FenroDorService
             return new XElement("ackMessage", new XAttribute("id", pstrID ?? string.Empty), new XAttribute("conversation_id", pstrConversationID)).ToString(SaveOptions.DisableFormatting);
         }
 
-        /// <summary>Pushes the notifications made since the count given to their users, as the reminder popup reads them (JSON, HTML- and URL-escaped, in Base64).</summary>
+        /// <summary>Pushes the notifications made since the count given to their users, as the reminder popup reads them (JSON, HTML- and URL-escaped, in Base64); the note is the text decoded as the notification lists decode it.</summary>
         private void PushNotifications(int pintFrom)
         {
             foreach (Notification lobjNotification in mlstNotifications.Skip(pintFrom).ToList())
             {
                 string lstrReminder = new JObject { ["reminder_id"] = lobjNotification.id, ["actual_source"] = lobjNotification.reminder_source, ["source_text"] = lobjNotification.context,
-                    ["short_note"] = lobjNotification.text, ["link"] = string.Empty, ["color"] = "DarkGray" }.ToString(Newtonsoft.Json.Formatting.None);
+                    ["short_note"] = WebUtility.HtmlDecode(lobjNotification.text), ["link"] = string.Empty, ["color"] = "DarkGray" }.ToString(Newtonsoft.Json.Formatting.None);
                 PushTo(new[] { lobjNotification.user_id }, new XElement("reminder", new XAttribute("body",
                     Convert.ToBase64String(Encoding.UTF8.GetBytes(Uri.EscapeDataString(SecurityElement.Escape(lstrReminder)))))).ToString(SaveOptions.DisableFormatting));
             }

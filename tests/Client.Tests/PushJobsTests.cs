@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
@@ -146,6 +147,39 @@ namespace Client.Tests
                     DataRow kept = connector.GetDataSetFromJSON(connector.GetConversationMessages(conversation, 10, string.Empty)).Tables["messages"].Rows.Cast<DataRow>().Single();
                     Assert.Equal(new[] { "Lunch & a <walk>?", env.Ann, message.msgID }, new[] { kept["message"].ToString(), kept["user_id"].ToString(), kept["created_at"].ToString() });
                     Wait(() => peer.Has(f => PulseAckDecoder.DecodeAck(f).conversation_id == conversation));
+                }
+            }
+        }
+
+        /// <summary>The short_note of a pushed reminder frame: the frame read as MainPushHandler reads it, the body decoded as ReminderHelper.ShowReminder decodes it.</summary>
+        private static string ShortNote(string frame)
+        {
+            var ds = new DataSet();
+            ds.ReadXml(new StringReader(frame.TrimEnd('\0')));
+            string body = Encoding.UTF8.GetString(Convert.FromBase64String(ds.Tables["reminder"].Rows[0]["body"].ToString()));
+            return FenroDorJsonConnector.GetDataFromJSON(Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(body)), "reminder").Rows[0]["short_note"].ToString();
+        }
+
+        [Fact]
+        public void PrivateMessages_WithQuotesAndAmpersand_ReachTheOthersReminderAsWritten()
+        {
+            using (var env = new ServiceEnv())
+            {
+                DataRow bob = User(env.LogIn("bob@corp.example", "pw-bob"));
+                using (var push = new PushSession().Start(bob))
+                {
+                    env.LogIn("ann@corp.example", "pw-ann");
+                    string[] texts = { "Caf\u00e9 at noon? \"yes\"", "Q3 & Q4 <draft>" };
+                    foreach (string text in texts)
+                    {
+                        FenroDorJsonConnector sender = env.Connector();
+                        var posted = new TaskCompletionSource<object>();
+                        sender.PostPrivateMessageResponseEvent += s => posted.TrySetResult(s);
+                        sender.postPrivateMessage(string.Empty, text, string.Empty, "\"" + env.Bob + "\"", string.Empty, "False");
+                        ServiceEnv.Answer(posted);
+                    }
+                    Wait(() => { lock (push.Frames) return push.Frames.Count(f => f.StartsWith("<reminder")) == 2; });
+                    Assert.Equal(texts, push.Frames.Where(f => f.StartsWith("<reminder")).Select(ShortNote));
                 }
             }
         }
