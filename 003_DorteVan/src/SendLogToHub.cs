@@ -278,7 +278,7 @@ namespace DorteVan
                 stream.Close();
                 stream.Dispose();
 
-                HttpWebResponse resp = (HttpWebResponse)request.GetResponse();
+                using (HttpWebResponse resp = (HttpWebResponse)request.GetResponse())
                 if (resp.StatusCode == HttpStatusCode.OK)
                 {
                     Success();
@@ -529,7 +529,8 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// Sends nothing when no session cookie is held. The result is always false.
+        /// Ends the hub session and closes its reply. Sends nothing when no session cookie is held.
+        /// The result is always false.
         /// </summary>
         private static bool SendLogout()
         {
@@ -555,6 +556,7 @@ namespace DorteVan
                     {
                         requestStream.Write(bytes, 0, bytes.Length);
                     }
+                    request.GetResponse().Close();
                 }
             }
             catch (Exception ex)

@@ -1,7 +1,10 @@
 using System;
-using System.ComponentModel;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using DorteVan;
@@ -98,34 +101,61 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// What SendLogToHub sends, through the connector's calls of the same shape (SendLogToHub holds
-        /// a MainFrame and does not load under Mono): the hub account's login and its session_id as
-        /// the cookie, post_login, the zipped logs uploaded on their own, the report posted to the team.
+        /// The problem report as the help menu's window sends it (WindowsSendLogTohub__SendLogs), twice in one run.
+        /// SendLogToHub takes only a certificate without errors, so the stand-in's is trusted in the temporary
+        /// user store, where cert-sync --user writes it; Mono fixes that folder at a process's first certificate
+        /// check, so the report runs in an AppDomain of its own, which takes it afresh.
         /// </summary>
         [Fact]
-        public void ProblemReport_ReachesTheTeamFeed_WithTheLogsAttached()
+        public void ProblemReport_SentTwice_ReachesTheTeamFeed_WithTheLogsAttached_EachTime()
         {
             using (var env = new ServiceEnv())
             {
                 env.Service.AddUser("log-uploader", "<PASSWORD>", "Log uploader");
-                SoldaFen login = env.LogIn("log-uploader", "<PASSWORD>");
-                DataTable user = FenroDorJsonConnector.GetDataSetFromJSON(login.requestData.strResponse, string.Empty).Tables["user"];
-                Constants.COOKIE = "_felix_session_id=" + user.Rows[0]["session_id"];
-                FenroDorJsonConnector connector = env.Connector();
-                connector.GetServerResponseForAuthenticate(env.Url);
-                Assert.Equal(string.Empty, connector.serverError);
+                var certificate = (X509Certificate2)typeof(FenroDorService.Service).Assembly.GetType("FenroDorService.TestCertificate").GetMethod("Load").Invoke(null, null);
+                // The file is named by OpenSSL's subject hash: the SHA-1 of the name's SETs in canonical form, as this UTF8, lower-case name already is.
+                byte[] name = certificate.SubjectName.RawData;
+                string trust = Directory.CreateDirectory(Path.Combine(env.Temp.Root, ".mono", "new-certs", "Trust")).FullName;
+                File.WriteAllText(Path.Combine(trust, BitConverter.ToUInt32(SHA1.Create().ComputeHash(name, 2, name.Length - 2), 0).ToString("x8") + ".0"),
+                    "-----BEGIN CERTIFICATE-----\n" + Regex.Replace(Convert.ToBase64String(certificate.RawData), ".{1,64}", "$0\n") + "-----END CERTIFICATE-----\n");
 
-                string zip = Helper.createLogFolderAsZIP("Client 2.4 on test machine");
-                BackgroundWorker worker = new BackgroundWorker();
-                string fileID = FenroDorJsonConnector.GetDataSetFromJSON(connector.UploadcomposeFile(zip, "899126", ref worker), "info").Tables["info"].Rows[1]["id"].ToString();
-                connector.postNewFeed_grouporProj(fileID, "Client 2.4 on \"test\" machine", "team", "459576", "DEFAULT", "false");
+                AppDomain domain = AppDomain.CreateDomain("problem report", null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    var report = (Report)domain.CreateInstanceAndUnwrap(typeof(Report).Assembly.FullName, typeof(Report).FullName);
+                    for (int i = 1; i <= 2; i++)
+                    {
+                        Assert.True(report.Send("https://localhost:" + env.Service.Port, "Client 2.4 on \"test\" machine"), "report " + i);
+                        var post = env.Service.TeamFeed("459576")[i - 1];
+                        Assert.Equal("log-uploader", (string)post["email"]);
+                        Assert.Equal("Client 2.4 on &#34;test&#34; machine", (string)post["body"]);
+                        Assert.NotEmpty((string)Assert.Single(post["attachments"]));
+                        // Helper names the zipped logs by the second: the next report comes in a later second, as a user's would.
+                        Thread.Sleep(1000);
+                    }
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
 
-                for (int i = 0; i < 200 && env.Service.TeamFeed("459576").Count == 0; i++)
-                    Thread.Sleep(100);
-                var post = Assert.Single(env.Service.TeamFeed("459576"));
-                Assert.Equal("log-uploader", (string)post["email"]);
-                Assert.Equal("Client 2.4 on &#34;test&#34; machine", (string)post["body"]);
-                Assert.Equal(fileID, (string)post["attachments"][0]);
+        /// <summary>The report in the AppDomain of the test: sent as the window's Send sends it; true once _SendLogsStatus reports success.</summary>
+        public sealed class Report : MarshalByRefObject
+        {
+            public bool Send(string hub, string body)
+            {
+                // MainFrame (a WPF control, named here by reflection) gives the scheduler the status is reported on.
+                typeof(SendLogToHub).Assembly.GetType("DorteVan.MainFrame").GetMethod("Initialize").Invoke(null, null);
+                SendLogToHub.Destination_URL = hub;
+                var status = new TaskCompletionSource<bool>();
+                SendLogToHub.SendLogsStatus answer = sent => status.TrySetResult(sent);
+                SendLogToHub._SendLogsStatus += answer;
+                SendLogToHub.WindowsSendLogTohub__SendLogs(true, body);
+                bool success = status.Task.Wait(20000) && status.Task.Result;
+                SendLogToHub._SendLogsStatus -= answer;
+                return success;
             }
         }
 
