@@ -13,6 +13,8 @@ namespace SeldaTra
             // Copies fully before deleting. If the copy throws, the source is left in place, but a
             // partial destination may remain. If newSubKeyName already exists, the copy merges
             // into it.
+            if (string.Equals(subKeyName, newSubKeyName, System.StringComparison.OrdinalIgnoreCase))
+                return true;
             CopyKey(parentKey, subKeyName, newSubKeyName);
             // Throws if the source key does not exist.
             parentKey.DeleteSubKeyTree(subKeyName);
@@ -42,9 +44,9 @@ namespace SeldaTra
             //copy all the values 
             foreach (string valueName in sourceKey.GetValueNames())
             {
-                // GetValue expands REG_EXPAND_SZ strings by default, so the copied value can hold
-                // the expanded text while keeping the ExpandString kind.
-                object objValue = sourceKey.GetValue(valueName);
+                // REG_EXPAND_SZ strings are read without expanding environment variable references,
+                // so the copied value keeps its original text along with the ExpandString kind.
+                object objValue = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 RegistryValueKind valKind = sourceKey.GetValueKind(valueName);
                 // Passing the original kind keeps types such as DWord and MultiString from being
                 // coerced into strings.
