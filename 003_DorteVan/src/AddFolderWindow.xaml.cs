@@ -128,6 +128,8 @@ namespace DorteVan
             strIsFenroDorite = pobjSite.isFenroDorite.ToString();
 
             FenroDorJsonConnector conn = null;
+            try
+            {
 
             conn = new FenroDorJsonConnector(strURL);
             strResponse = conn.createFolder(pstrFolderName, strParentMangoFolderID);
@@ -155,6 +157,11 @@ namespace DorteVan
                 {                    
                     newFolderID = resultSet.Tables["folder"].Rows[0]["id"].ToString();
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                strError = ex.Message;
             }
 
             // Posts back to the UI thread. The parent folder ID arrives as pstrFolderURL.
