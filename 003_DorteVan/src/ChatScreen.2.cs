@@ -643,8 +643,9 @@ namespace DorteVan
             try
             {
 
-                // The board is created once on the first click and reused. Placement is set only
-                // at creation, but the target is reset on every open.
+                // A board is created on the first click after the last one closed, because
+                // EmojiBoard_Closed disposes and drops it. Placement is set only at creation, but
+                // the target is reset on every open.
                 if (MainFrameControl.tabchatscreen.emojiBoard == null)
                 {
                     MainFrameControl.tabchatscreen.emojiBoard = new EmojiBoard_GIF(MainFrameControl);
@@ -659,7 +660,8 @@ namespace DorteVan
                 MainFrameControl.tabchatscreen.emojiBoard.EmojiSelectedEvent += EmojiBoard_ChatTextBox_EmojiSelectedEvent;
                 MainFrameControl.tabchatscreen.emojiBoard.GifSelectedEvent -= EmojiBoard_GifSelectedEvent;
                 MainFrameControl.tabchatscreen.emojiBoard.GifSelectedEvent += EmojiBoard_GifSelectedEvent;
-                MainFrameControl.tabchatscreen.Closed += EmojiBoard_Closed;
+                MainFrameControl.tabchatscreen.emojiBoard.Closed -= EmojiBoard_Closed;
+                MainFrameControl.tabchatscreen.emojiBoard.Closed += EmojiBoard_Closed;
                 MainFrameControl.tabchatscreen.emojiBoard.IsOpen = true;
             }
             catch (Exception ex)
@@ -696,6 +698,11 @@ namespace DorteVan
             {
                 emojiBoard.EmojiSelectedEvent -= EmojiBoard_ChatTextBox_EmojiSelectedEvent;
                 emojiBoard.GifSelectedEvent -= EmojiBoard_GifSelectedEvent;
+                emojiBoard.Closed -= EmojiBoard_Closed;
+                if (MainFrameControl != null && MainFrameControl.tabchatscreen != null && MainFrameControl.tabchatscreen.emojiBoard == emojiBoard)
+                {
+                    MainFrameControl.tabchatscreen.emojiBoard = null;
+                }
                 emojiBoard.Dispose();
             }
         }
