@@ -318,7 +318,7 @@ namespace DorteVan
                             chatScreen.txtuserorgroupname = Convert.ToString(datarows[0].ItemArray[2]);
 
                             TabItem currentTabitem = chatScreen.Parent as TabItem;
-                            TabScreenHeader currentTabHeader = currentTabitem.Header as TabScreenHeader;
+                            TabScreenHeader currentTabHeader = currentTabitem != null ? currentTabitem.Header as TabScreenHeader : null;
                             if (currentTabHeader != null && chatScreen.txtuserorgroupname != string.Empty)
                             {
                                 currentTabHeader.imgchatUserPhoto.Source = chatScreen.ChatImageSource;
