@@ -22,6 +22,7 @@ namespace DorteVan
 
         public ConfirmNewSignUp(string domain)
         {
+            InitializeComponent();
             this.domain = domain;
         }
 
