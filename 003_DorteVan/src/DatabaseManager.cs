@@ -57,10 +57,12 @@ namespace DorteVan
             {
                 using (SQLiteCommand command = sql_con.CreateCommand())
                 {
-                    command.CommandText = @"select path from " + dbName + " where path like @path";
-                    // The wildcards on both sides match rootPath anywhere in the stored path. For
-                    // example, "C:\Sync" matches both "C:\Sync\a.txt" and "C:\SyncOld\b.txt".
-                    command.Parameters.AddWithValue("@path", "%" + rootPath + "%");
+                    command.CommandText = @"select path from " + dbName + " where path = @root or path like @path";
+                    // Matches rootPath itself and the paths under it. For example, "C:\Sync"
+                    // matches "C:\Sync\a.txt" but not "C:\SyncOld\b.txt". An empty rootPath
+                    // matches every path.
+                    command.Parameters.AddWithValue("@root", rootPath);
+                    command.Parameters.AddWithValue("@path", rootPath == "" ? "%" : rootPath.TrimEnd('\\') + "\\%");
                     using (SQLiteDataReader rdr = command.ExecuteReader())
                     {
                         while (rdr.Read())
@@ -222,10 +224,11 @@ namespace DorteVan
             {
                 using (SQLiteCommand command = sql_con.CreateCommand())
                 {
-                    // path + "%" selects rows that start with path. REPLACE then substitutes every
-                    // occurrence of Oldfilename inside each selected row.
-                    command.CommandText = @"update  " + tableName_Ignore + " set  path = REPLACE(path, @Oldfilename, @Newfilename) where path like @path";
-                    command.Parameters.AddWithValue("@path", path + "%");
+                    // Selects the row equal to path and the rows under it. REPLACE substitutes
+                    // Oldfilename only within the leading part of each row that matches path.
+                    command.CommandText = @"update  " + tableName_Ignore + " set  path = REPLACE(substr(path, 1, length(@root)), @Oldfilename, @Newfilename) || substr(path, length(@root) + 1) where path = @root or path like @path";
+                    command.Parameters.AddWithValue("@root", path);
+                    command.Parameters.AddWithValue("@path", path.TrimEnd('\\') + "\\%");
                     command.Parameters.AddWithValue("@Oldfilename", Oldfilename);
                     command.Parameters.AddWithValue("@Newfilename", Newfilename);
                     command.ExecuteNonQuery();
