@@ -66,7 +66,7 @@ namespace DorteVan
             {
                 isHttp = true;
                 if (URL.ToLower().StartsWith("http://"))
-                    URL = URL.Replace("http://", "https://");
+                    URL = "https://" + URL.Substring("http://".Length);
             }
             if (isHttp == false)
                 URL = "https://" + pstrServerURL;
@@ -421,7 +421,8 @@ namespace DorteVan
             {
 
                 DataTable dtUser = new DataTable();
-                dtUser = ds.Tables["user"];
+                if (ds != null && ds.Tables.Contains("user"))
+                    dtUser = ds.Tables["user"];
                 string strPublicPushChannelURL = string.Empty;
                 string strClientID = string.Empty;
                 string lastSuccessPushURL = string.Empty;
