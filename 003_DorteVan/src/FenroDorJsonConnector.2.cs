@@ -64,11 +64,15 @@ namespace DorteVan
 
             try
             {
-                // Only CRLF pairs are converted, to the two characters backslash and n, which JSON
+                // Backslashes and tabs are escaped, and CRLF pairs and lone LFs are converted to the
+                // two characters backslash and n, which JSON
                 // reads as a newline. Unlike the invitation note, the message is not
                 // percent-encoded.
+                pstrMessage = pstrMessage.Replace("\\", "\\\\");
                 pstrMessage = pstrMessage.Replace("\"", "&#34;");
                 pstrMessage = pstrMessage.Replace("\r\n", "\\n");
+                pstrMessage = pstrMessage.Replace("\n", "\\n");
+                pstrMessage = pstrMessage.Replace("\t", "\\t");
 
                 // The body shape depends on which recipient lists are non-empty. If both are
                 // empty, lstrServerXml stays empty and is still queued.
@@ -133,8 +137,12 @@ namespace DorteVan
             try
             {
 
+                // Same escaping as the other overload.
+                pstrMessage = pstrMessage.Replace("\\", "\\\\");
                 pstrMessage = pstrMessage.Replace("\"", "&#34;");
                 pstrMessage = pstrMessage.Replace("\r\n", "\\n");
+                pstrMessage = pstrMessage.Replace("\n", "\\n");
+                pstrMessage = pstrMessage.Replace("\t", "\\t");
 
                 // In this overload role_id is quoted while user_ids and conv_ids are inserted raw,
                 // so callers pass ready-made JSON values such as arrays. The other overload does
@@ -383,8 +391,8 @@ namespace DorteVan
             
             if (pstrRelativeFolderPath == string.Empty)
             {
-                // At the root only the sort type adds the "?" that starts the query string. Sort
-                // order then appends with "&".
+                // At the root the sort type adds the "?" that starts the query string. Sort
+                // order then appends with "&", or starts the query string itself if no sort type was given.
                 switch (pSortType)
                 {
                     case 1:
@@ -397,10 +405,10 @@ namespace DorteVan
                 switch (pSortOrder)
                 {
                     case 1:
-                        lstrURL += "&order=asc";
+                        lstrURL += (lstrURL.Contains("?") ? "&" : "?") + "order=asc";
                         break;
                     case 2:
-                        lstrURL += "&order=desc";
+                        lstrURL += (lstrURL.Contains("?") ? "&" : "?") + "order=desc";
                         break;
                 }
                 loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, lstrURL);
@@ -771,15 +779,15 @@ namespace DorteVan
                                     if (numRead > 0)
                                     {
                                         fs.Write(arrReadBytes, 0, numRead);
-                                        numRead = lstrStream.Read(arrReadBytes, 0, arrReadBytes.Length);
                                         receivedBytes = receivedBytes + numRead;
+                                        numRead = lstrStream.Read(arrReadBytes, 0, arrReadBytes.Length);
 
                                         status[1] = receivedBytes;
                                         // For example, 1,000,000 bytes received of a
                                         // 4,000,000-byte file reports 25. status goes along as the
                                         // user state, so status[0] is the total size and status[1]
                                         // is the running count.
-                                        lobjBackgroundWorker.ReportProgress(Convert.ToInt32((100 * receivedBytes) / fileSize), status);
+                                        lobjBackgroundWorker.ReportProgress(fileSize > 0 ? Convert.ToInt32((100L * receivedBytes) / fileSize) : 0, status);
                                     }
                                 }
                                 else
