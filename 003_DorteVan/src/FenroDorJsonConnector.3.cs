@@ -491,9 +491,10 @@ namespace DorteVan
             SoldaFenWrapper requestwithFiles;
 
             string content = string.Empty;
-            // Double quotes become the entity &#34; so the comment cannot end the JSON string
-            // early. A Windows line break becomes the two characters backslash and n, which JSON
-            // reads as a newline. A lone "\n" or "\r" is left as it is.
+            // Backslashes are doubled first. Double quotes become the entity &#34; so the comment
+            // cannot end the JSON string early. A Windows line break becomes the two characters
+            // backslash and n, which JSON reads as a newline. A lone "\n" or "\r" is left as it is.
+            pstrcomment = pstrcomment.Replace("\\", "\\\\");
             pstrcomment = pstrcomment.Replace("\"", "&#34;");
             pstrcomment = pstrcomment.Replace("\r\n", "\\n");
 
@@ -533,6 +534,7 @@ namespace DorteVan
         {
             string response = string.Empty;
 
+            pstrcomment = pstrcomment.Replace("\\", "\\\\");
             pstrcomment = pstrcomment.Replace("\"", "&#34;");
             pstrcomment = pstrcomment.Replace("\r\n", "\\n");
 
@@ -571,6 +573,7 @@ namespace DorteVan
             string content = string.Empty;
 
             // Same escaping and attachment formatting as postPrivateMessage.
+            pstrcomment = pstrcomment.Replace("\\", "\\\\");
             pstrcomment = pstrcomment.Replace("\"", "&#34;");
             pstrcomment = pstrcomment.Replace("\r\n", "\\n");
 
@@ -1077,9 +1080,9 @@ namespace DorteVan
             string response = string.Empty;
             SoldaFenWrapper request;
             // Only the first member id and the first email are sent. Both arrays need at least one
-            // element, or indexing throws IndexOutOfRangeException. The message and attachment id
-            // go into the JSON as given.
-            var content = "{\"ms_request\":{\"conversation\":{\"add_member_ids\":[\"" + pstrMemberUserIDs[0] + "\"], \"member_email_ids\":[\"" + pstrMemberEmailIDs[0] + "\"], \"invite_msg\" : \"" + pinviteMessage + "\", \"msg_attachment_id\":\"" + pattachementID + "\"}}}";
+            // element, or indexing throws IndexOutOfRangeException. Backslashes and double quotes
+            // in the message are JSON-escaped. The attachment id goes into the JSON as given.
+            var content = "{\"ms_request\":{\"conversation\":{\"add_member_ids\":[\"" + pstrMemberUserIDs[0] + "\"], \"member_email_ids\":[\"" + pstrMemberEmailIDs[0] + "\"], \"invite_msg\" : \"" + (pinviteMessage ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\", \"msg_attachment_id\":\"" + pattachementID + "\"}}}";
 
             var url = mstrServerURL + "/api/conversations.json";
             request = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
