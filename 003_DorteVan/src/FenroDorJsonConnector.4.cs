@@ -690,7 +690,7 @@ namespace DorteVan
                 // Get Encoded path here
                 FolderPath = Helper.GetEncodedSpecialCharactersString(FolderPath);
                 strURLRequest = mstrServerURL + "/fenrodorsync/remote.php/webdav" + FolderPath;
-                strRequest = "<?xml version=\"1.0\" ?>\n<d:propfind xmlns:d=\"DAV:\" xmlns:oc=\"http://owncloud.org/ns\">\n<d:prop>\n<d:resourcetype xmlns:d=\"DAV:</d:prop>\n</d:propfind>\n";
+                strRequest = "<?xml version=\"1.0\" ?>\n<d:propfind xmlns:d=\"DAV:\" xmlns:oc=\"http://owncloud.org/ns\">\n<d:prop>\n<d:resourcetype xmlns:d=\"DAV:\"/>\n</d:prop>\n</d:propfind>\n";
             }
             objMangoReqWrap = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, strURLRequest);
             objMangoReqWrap.mstrFormName = FormName;
