@@ -286,7 +286,7 @@ namespace DorteVan
 
         private void Window_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Return)
+            if (e.Key == Key.Return && btnSubmit.Visibility == Visibility.Visible)
             {
                 // btnSubmit_Click ignores its arguments, so Enter can reuse it with nulls.
                 btnSubmit_Click(null, null);
