@@ -25,6 +25,7 @@ namespace DorteVan
         public static DataTable TableCache = null;
         public delegate void NotifyGifAfterDownload(DataRow row);
         private static bool isRunning = false;
+        private static readonly object runLock = new object();
         private static Queue DataQueue = new Queue();
         public static event NotifyGifAfterDownload GifDownloaded;
         internal static void DownloadGif(List<string> list)
@@ -60,6 +61,8 @@ namespace DorteVan
             try
             {
 
+                lock (runLock)
+                {
                 if (!isRunning)
                 {
                     if (DataQueue.Count > 0)
@@ -70,15 +73,17 @@ namespace DorteVan
                         if (TableCache == null)
                             CheckGifDir();
                         // Each queued item is a list whose first element is the link to fetch.
-                        var dataItem = DataQueue.Dequeue() as List<string>;
+                        List<string> dataItem;
+                        lock (DataQueue)
+                            dataItem = DataQueue.Dequeue() as List<string>;
                         var row = DownLoadData(dataItem);
                         if (GifDownloaded != null)
                         {
                             if (row.Table.Columns.Contains("gif"))
                                 GifDownloaded(row);
-                            isRunning = false;
-                            StartDownloader();
                         }
+                        isRunning = false;
+                        StartDownloader();
                     }
                     else
                     {
@@ -86,6 +91,7 @@ namespace DorteVan
                         DataTable_ExportImport.GetDataSourceToFile(TableCache, GifCahce);
                         isRunning = false;
                     }
+                }
                 }
             }
             catch (Exception ex)
@@ -131,16 +137,17 @@ namespace DorteVan
                     if (File.Exists(strWithPath) && fi.Length > 0)
                     {
                         row["giflocal"] = strWithPath;
-                        Image imgTemp = Image.FromFile(strWithPath);
-
+                        using (Image imgTemp = Image.FromFile(strWithPath))
+                        {
                         if (imgTemp != null)
                         {
                             imgTemp.Save(strWithPathOut);
                             fi = new FileInfo(strWithPathOut);
                             if (File.Exists(strWithPathOut) && fi.Length > 0)
                             {
-                                row["thumbnail"] = strWithPath;
+                                row["thumbnail"] = strWithPathOut;
                             }
+                        }
                         }
 
 
