@@ -22,7 +22,7 @@ namespace DorteVan
         /// Prevents overlapping trending fetches. It is cleared when a response arrives or the
         /// fetch throws.
         /// </summary>
-        private bool AlreadyGettingData;
+        private volatile bool AlreadyGettingData;
         private DataTable FullGifData;
         private DataTable SearchGifData;
 
@@ -136,7 +136,7 @@ namespace DorteVan
                 this.CurrentMode = Mode.Search;
                 this.emojiBoard_GIF.searchProcessStarted = true;
                 // limit=48 fills four pages of twelve per request.
-                string strURL = "https://api.tenor.com/v1/search?key=" + APIKEY + "&limit=48&safesearch=strict&tag=" + strSearchText;
+                string strURL = "https://api.tenor.com/v1/search?key=" + APIKEY + "&limit=48&safesearch=strict&tag=" + Uri.EscapeDataString(strSearchText);
 
                 // The token is sent once and then cleared, so each position is requested only
                 // once. A new search has already cleared it.
@@ -148,18 +148,23 @@ namespace DorteVan
 
                 FenroDorJsonConnector _MangoJsoConnector = new FenroDorJsonConnector(this.emojiBoard_GIF.mainFrameControl.CurrentSite.URL);
                 string strdata = _MangoJsoConnector.Gettenor(strURL);
+                DataSet Data = null;
                 if (strdata != null)
                 {
-                    DataSet Data = FenroDorJsonConnector.GetDataSetFromJSON(strdata, "tenor");
+                    Data = FenroDorJsonConnector.GetDataSetFromJSON(strdata, "tenor");
                     if (Data != null)
                     {
                         AddDatatoTable(Data, ShowUI);
                     }
                 }
+                if (Data == null)
+                {
+                    ReleaseSearchUI();
+                }
             }
             catch (Exception ex)
             {
-                this.emojiBoard_GIF.searchProcessStarted = false;
+                ReleaseSearchUI();
                 Helper.WriteToLogFile("GifHelper.cs Search :: " + ex.Message, LoggingLevel.Error);
             }
 
@@ -167,6 +172,15 @@ namespace DorteVan
         }
 
 
+
+        private void ReleaseSearchUI()
+        {
+            this.emojiBoard_GIF.searchProcessStarted = false;
+            Task.Factory.StartNew(() =>
+            {
+                emojiBoard_GIF.UnblockSearchUI();
+            }, CancellationToken.None, TaskCreationOptions.None, MainFrame.Current);
+        }
 
         /// <summary>
         /// Runs GetData on the thread pool. The call is ignored while a trending fetch is already
@@ -216,8 +230,15 @@ namespace DorteVan
                     DataSet Data = FenroDorJsonConnector.GetDataSetFromJSON(strdata, "tenor");
                     if (Data != null)
                     {
-                        AddDatatoTable(Data, ShowUI);
+                        Task.Factory.StartNew(() =>
+                        {
+                            AddDatatoTable(Data, ShowUI);
+                        }, CancellationToken.None, TaskCreationOptions.None, MainFrame.Current);
                     }
+                }
+                else
+                {
+                    AlreadyGettingData = false;
                 }
 
 
