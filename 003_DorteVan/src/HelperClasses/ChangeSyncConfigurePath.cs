@@ -75,6 +75,8 @@ namespace DorteVan.HelperClasses
 
                     if (FileCopyOrMove())
                     {
+                        Constants.FENRODORSYNCFOLDERPATH = NewconfigurePath;
+                        Constants.USERFOLDERPATH = tempNewconfigurePath;
                         System.IO.File.Move(fenroDorConfigPath_TempRename, fenroDorConfigPath);
                         // Stored paths may appear with or without the trailing separator, so the
                         // trimmed form and the full form are both rewritten.
@@ -285,6 +287,7 @@ namespace DorteVan.HelperClasses
 
                 // Creates the whole directory tree first. Empty folders are kept, and each
                 // File.Copy finds its target folder.
+                Directory.CreateDirectory(NewconfigurePath);
                 foreach (string dirPath in Directory.GetDirectories(OLDconfigurePath, "*", SearchOption.AllDirectories))
                     Directory.CreateDirectory(dirPath.Replace(OLDconfigurePath, NewconfigurePath));
                 int count = 0;
