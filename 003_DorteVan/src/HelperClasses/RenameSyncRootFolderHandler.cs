@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.IO;
 using System.Data;
 using System.Windows.Threading;
+using System.Text.RegularExpressions;
 
 namespace DorteVan.HelperClasses
 {
@@ -219,9 +220,10 @@ namespace DorteVan.HelperClasses
                                             SpiltOldFolderPath += Path.DirectorySeparatorChar + oldPathSplit[i];
                                             if (SpiltOldFolderPath != SpiltNewFolderPath)
                                             {
-                                                // Each differing cumulative prefix is replaced as
-                                                // plain text across the whole file.
-                                                File.WriteAllText(mangoSyncConfigFileFullPath, File.ReadAllText(mangoSyncConfigFileFullPath).Replace(SpiltOldFolderPath, SpiltNewFolderPath));
+                                                // Each differing cumulative prefix is replaced
+                                                // across the whole file where a separator or the
+                                                // line end follows it, so siblings stay as they are.
+                                                File.WriteAllText(mangoSyncConfigFileFullPath, Regex.Replace(File.ReadAllText(mangoSyncConfigFileFullPath), Regex.Escape(SpiltOldFolderPath) + @"(?=[\\/:*?""<>|\r\n]|$)", SpiltNewFolderPath.Replace("$", "$$")));
                                             }
                                         }
                                     }
@@ -237,8 +239,10 @@ namespace DorteVan.HelperClasses
                                             {
                                                 // The summary is rewritten twice: first with
                                                 // absolute backslash paths, then with relative "/"
-                                                // paths that have no leading slash.
-                                                File.WriteAllText(syncActivityFile, File.ReadAllText(syncActivityFile).Replace(SpiltOldFolderPath, SpiltNewFolderPath));
+                                                // paths that have no leading slash, which match
+                                                // only at the start of a value. Both match only
+                                                // where a separator or the value's end follows.
+                                                File.WriteAllText(syncActivityFile, Regex.Replace(File.ReadAllText(syncActivityFile), Regex.Escape(SpiltOldFolderPath) + @"(?=[\\/:*?""<>|\r\n]|$)", SpiltNewFolderPath.Replace("$", "$$")));
                                             }
                                         }
                                         ResetSpiltPath(string.Empty);
@@ -256,7 +260,7 @@ namespace DorteVan.HelperClasses
                                             }
                                             if (SpiltOldFolderPath != SpiltNewFolderPath)
                                             {
-                                                File.WriteAllText(syncActivityFile, File.ReadAllText(syncActivityFile).Replace(SpiltOldFolderPath, SpiltNewFolderPath));
+                                                File.WriteAllText(syncActivityFile, Regex.Replace(File.ReadAllText(syncActivityFile), @"(?<=>/?)" + Regex.Escape(SpiltOldFolderPath) + @"(?=[\\/:*?""<>|\r\n]|$)", SpiltNewFolderPath.Replace("$", "$$")));
                                             }
                                         }
                                         Constants.FENRODORSYNC_ACTIVITY.Clear();
@@ -299,9 +303,14 @@ namespace DorteVan.HelperClasses
                                             {
                                                 var value = FileUtilities.FenrodorSyncedFolderList[key];
                                                 FileUtilities.FenrodorSyncedFolderList.Remove(key);
-                                                string newkey = key.Replace(SpiltOldFolderPath, SpiltNewFolderPath);
+                                                string newkey = (key == SpiltOldFolderPath || key.StartsWith(SpiltOldFolderPath + "/", StringComparison.Ordinal)) ? SpiltNewFolderPath + key.Substring(SpiltOldFolderPath.Length) : key;
                                                 string foldersyncpath = value[1].ToString();
-                                                foldersyncpath = foldersyncpath.Replace(OldFullPath, NewFullPath);
+                                                string syncRootPath = Constants.FENRODORSYNCFOLDERPATH.TrimEnd(Path.DirectorySeparatorChar);
+                                                string oldLocalPath = syncRootPath + OldFullPath;
+                                                if (foldersyncpath == oldLocalPath || foldersyncpath.StartsWith(oldLocalPath + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                                                {
+                                                    foldersyncpath = syncRootPath + NewFullPath + foldersyncpath.Substring(oldLocalPath.Length);
+                                                }
                                                 value[1] = foldersyncpath;
                                                 FileUtilities.FenrodorSyncedFolderList.Add(newkey, value);
                                             }
