@@ -27,6 +27,7 @@ namespace DorteVan.HelperClasses
         private string strBodyMessage;
         private RichTextBox rtbNotificationBody;
         private bool p;
+        private int emojiTotal;
 
         private int imageHeight = 18;
 
@@ -154,15 +155,15 @@ namespace DorteVan.HelperClasses
 
                 if (uC_ChatReceiveMessageControl != null)
                 {
-                    uC_ChatReceiveMessageControl.emojiCount = listCountEmoji.Count();
+                    uC_ChatReceiveMessageControl.emojiCount = emojiTotal;
                 }
                 else if (uC_ChatSendMessageControl != null)
                 {
-                    uC_ChatSendMessageControl.emojiCount = listCountEmoji.Count();
+                    uC_ChatSendMessageControl.emojiCount = emojiTotal;
                 }
                 else if (uC_MessageNotificationBalloon != null)
                 {
-                    uC_MessageNotificationBalloon.emojiCount = listCountEmoji.Count();
+                    uC_MessageNotificationBalloon.emojiCount = emojiTotal;
                 }
             }
             catch (Exception ex)
@@ -176,6 +177,7 @@ namespace DorteVan.HelperClasses
         {
             try
             {
+                emojiTotal = 0;
                 for (int i = 0; i < tokens.Length; i++)
                 {
                     listCountEmoji = new List<EmojiAnalysis>();
@@ -191,6 +193,7 @@ namespace DorteVan.HelperClasses
                         {
                             if (countEmoji.emoji)
                             {
+                                emojiTotal++;
                                 if (countEmoji.colorEmoji != null)
                                 {
                                     Image emojiIcon = new Image();
@@ -324,7 +327,7 @@ namespace DorteVan.HelperClasses
                 {
                     if (coveredIndex.Contains(i))
                     {
-                        coveredIndex.Remove(i);
+                        coveredIndex.RemoveAll(x => x == i);
                         continue;
                     }
                     string test = string.Empty;
