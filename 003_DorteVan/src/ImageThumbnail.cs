@@ -427,7 +427,7 @@ namespace DorteVan
 
 									if (this.chatmessagecontrol as UC_ChatReceiveMessageControl != null)
 									{
-										UC_ChatSendMessageControl objSenduc = this.chatmessagecontrol as UC_ChatSendMessageControl;
+										UC_ChatReceiveMessageControl objSenduc = this.chatmessagecontrol as UC_ChatReceiveMessageControl;
 										if (objSenduc != null && Nocache == false)
 										{
 											objSenduc.DownloadedDone();
