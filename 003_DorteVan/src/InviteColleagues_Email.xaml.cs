@@ -337,6 +337,7 @@ namespace DorteVan
             {
                 lstrInviteUserJSON = "#error";
                 Helper.WriteToLogFile("CallInvitecollService Ex_" + ex.Message.ToString(), LoggingLevel.Error);
+                this.Dispatcher.BeginInvoke(new Action(() => UnBlockUI()));
             }
         }
         //
