@@ -63,9 +63,10 @@ namespace DorteVan
                             {
                                 // Delete acts only when the copy already holds a matching chat
                                 // row.
-                                if (peopleTable.Select("chatColleagueID='" + dr["chatColleagueID"].ToString() + "' and chatconversation_type='" + "chat" + "'").Length > 0)
+                                DataRow[] peopleRows = peopleTable.Select("chatColleagueID='" + dr["chatColleagueID"].ToString() + "' and chatconversation_type='" + "chat" + "'");
+                                if (peopleRows.Length > 0)
                                 {
-                                    peopleTable.Rows.Remove(dr);
+                                    peopleTable.Rows.Remove(peopleRows[0]);
                                 }
                             }
                         }
@@ -84,10 +85,11 @@ namespace DorteVan
                             }
                             else if (e.Action == DataRowAction.Delete)
                             {
-                                if (teamTable.Select("chatColleagueID='" + dr["chatColleagueID"].ToString() + "' and chatconversation_type='" +
-                                        "groupchat" + "'").Length > 0)
+                                DataRow[] teamRows = teamTable.Select("chatColleagueID='" + dr["chatColleagueID"].ToString() + "' and chatconversation_type='" +
+                                        "groupchat" + "'");
+                                if (teamRows.Length > 0)
                                 {
-                                    teamTable.Rows.Remove(dr);
+                                    teamTable.Rows.Remove(teamRows[0]);
                                 }
                             }
                         }
@@ -150,8 +152,9 @@ namespace DorteVan
         #endregion
 
         /// <summary>
-        /// The first opening builds the people copy, binds it, and reapplies the list's current row
-        /// filter and sort to the new view. Later openings only toggle visibility and notify the
+        /// An opening while the list does not show the people copy builds the copy when missing
+        /// (the team path may have built it unbound), binds it, and reapplies the list's current
+        /// row filter and sort to the view. Later openings only toggle visibility and notify the
         /// menu bar.
         /// </summary>
         public void Grid_ExpanderPeople(object sender, MouseButtonEventArgs e)
@@ -161,7 +164,7 @@ namespace DorteVan
                 uC_ChatColleaguesList.ExpanderPeople.Visibility = Visibility.Visible;
                 uC_ChatColleaguesList.ExpanderTeam.Visibility = Visibility.Hidden;
 
-                if ((peopleTable == null) && (uC_ChatColleaguesList.chatColleagueMasterList != null))
+                if (((peopleTable == null) || (uC_ChatColleaguesList.colleagueListView_People.ItemsSource != peopleTable.DefaultView)) && (uC_ChatColleaguesList.chatColleagueMasterList != null))
                 {
                     ImportpeopleData();
                     uC_ChatColleaguesList.colleagueListView_People.ItemsSource = peopleTable.DefaultView;
