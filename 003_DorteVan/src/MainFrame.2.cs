@@ -426,6 +426,10 @@ namespace DorteVan
                     string credentialsResponse = objsoldaFen.requestData.strResponse;
                     DataSet objDataSet = objsoldaFen.mobjConnector.GetDataSetFromJSON(credentialsResponse);
                     bool containsDataSet = objDataSet.Tables.Contains("tags");
+                    if (containsDataSet)
+                    {
+                        MentionTags = objDataSet.Tables["tags"];
+                    }
                     // The request's data is released once the response has been read.
                     objsoldaFen.nullifySoldaFenDataObject(objsoldaFen);
                 }
