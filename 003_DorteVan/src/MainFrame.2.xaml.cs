@@ -671,6 +671,8 @@ namespace DorteVan
 			composeWindow.Show();
 		}
 
+		private bool displayChatScreenRetrying;
+
 		public ChatScreen DisplayChatScreen(ConversationData conversation)
 		{
 			try
@@ -796,11 +798,19 @@ namespace DorteVan
 				{
 					Helper.WriteToLogFile("DisplayChatScreen Ex_::" + ex.Message, LoggingLevel.FinerDebugging, null, false);
 					// On failure, the cached conversation is removed and the whole display runs
-					// again from scratch, which adds it back as a new conversation.
-					if (conversation != null)
+					// once more from scratch, which adds it back as a new conversation.
+					if (conversation != null && !this.displayChatScreenRetrying)
 					{
 						ConversationRepository.conversationList.Remove(conversation);
-						this.DisplayChatScreen(conversation);
+						this.displayChatScreenRetrying = true;
+						try
+						{
+							return this.DisplayChatScreen(conversation);
+						}
+						finally
+						{
+							this.displayChatScreenRetrying = false;
+						}
 					}
 				}
 				// When an existing tab was reused and no screen was created, the screen of the
