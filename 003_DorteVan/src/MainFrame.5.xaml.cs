@@ -905,12 +905,19 @@ namespace DorteVan
 			}
 
 			errorInAttachingLogFile = 0;
-			string mprstrFile = System.IO.Path.GetFileName(emailLogFilePath);
+			try
+			{
+				string mprstrFile = System.IO.Path.GetFileName(emailLogFilePath);
 
-			string mprstrPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\" + mprstrFile;
-			System.IO.File.Copy(emailLogFilePath, mprstrPath);
-			string strMessageSuccessfulAttachments = string.Format(Constants.STR_EMAILLOG_FAIL_MESSAGE, mprstrFile);
-			SeldaTra.ConnectorHelper.ShowMessage(strMessageSuccessfulAttachments, resBundle.GetString("CommonResourceBundle", "str_dortevan"), "OK", "Error", mainApplicationWindowObject);
+				string mprstrPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\" + mprstrFile;
+				System.IO.File.Copy(emailLogFilePath, mprstrPath);
+				string strMessageSuccessfulAttachments = string.Format(Constants.STR_EMAILLOG_FAIL_MESSAGE, mprstrFile);
+				SeldaTra.ConnectorHelper.ShowMessage(strMessageSuccessfulAttachments, resBundle.GetString("CommonResourceBundle", "str_dortevan"), "OK", "Error", mainApplicationWindowObject);
+			}
+			catch (Exception ex)
+			{
+				Helper.WriteToLogFile("MainFrame.cs  displayEmailLogFailMessage Ex_" + ex.Message, LoggingLevel.Level1, null, false);
+			}
 			gridMessage.Visibility = Visibility.Hidden;
 			createEmailwithLogsIsInProcess = false;
 			emailLogFilePath = string.Empty;
