@@ -166,10 +166,10 @@ namespace DorteVan
                 if (ColleaguesProfileRow.Count() > 0)
                 {
                   
-                    // TeamMemberWindow takes a DataRowView, so a new view row from the same table
-                    // is filled. Values are copied by column index, which works because the source
-                    // and target share one table schema.
-                    var row = ColleaguesProfileRow[0].Table.DefaultView.AddNew();                    
+                    // TeamMemberWindow takes a DataRowView, so a new view row of an empty copy of
+                    // the table is filled; the master table gets no pending row. Values are copied
+                    // by column index, which works because the source and target share one schema.
+                    var row = ColleaguesProfileRow[0].Table.Clone().DefaultView.AddNew();                    
                     for ( int i =0; i < ColleaguesProfileRow[0].ItemArray.Length;i++)
                     {
                         row.Row[i] = ColleaguesProfileRow[0][i];
