@@ -111,9 +111,16 @@ namespace DorteVan
             string filename = Path.GetFileName(emailLogFilePath);
             string destFileName = SeldaTra.Helper.GetBelveTecApplicationDataPath() + "\\" + filename;
             // File.Copy does not overwrite, so an existing file of the same name makes it throw.
-            // It sits outside the try, so that exception reaches the caller and emailLogFilePath
-            // is left unchanged.
-            File.Copy(emailLogFilePath, destFileName);
+            // That exception is logged and emailLogFilePath is left unchanged.
+            try
+            {
+                File.Copy(emailLogFilePath, destFileName);
+            }
+            catch (Exception ex)
+            {
+                SeldaTra.Helper.WriteToLogFile("OpenLogZIPFileLocation ex::" + ex.Message, LoggingLevel.Error, null, true);
+                return;
+            }
             emailLogFilePath = string.Empty;
             // The "/select," switch makes Explorer open the parent folder with the file
             // highlighted. The quotes keep paths that contain spaces intact.
@@ -149,14 +156,10 @@ namespace DorteVan
                 if (syncDataSet.Tables.Count == 2)
                 {
                     List<string> paths = new List<string>();
-                    string syncParentActualPath = string.Empty;
+                    // Insert this path in Cache file to Inform Context Menu Handler about Syncing Path....
+                    string syncParentActualPath = Constants.MANGOAPPSSYNCFOLDERPATH.Substring(0, Constants.MANGOAPPSSYNCFOLDERPATH.Length - 1);
                     foreach (DataRow syncDataRow in syncDataSet.Tables[0].Rows)
                     {
-                        // Insert this path in Cache file to Inform Context Menu Handler about Syncing Path....
-                        syncParentActualPath = syncDataRow["path"].ToString();
-                        if (syncParentActualPath == "/")
-                            syncParentActualPath = Constants.MANGOAPPSSYNCFOLDERPATH.Substring(0, Constants.MANGOAPPSSYNCFOLDERPATH.Length - 1); ;
-
                         string isUploadAllowed = syncDataRow["isUploadAllowed"].ToString();
                         string isRenameAllowed = syncDataRow["isRenameAllowed"].ToString();
                         string isDeleteAllowed = syncDataRow["isDeleteAllowed"].ToString();
@@ -203,9 +206,7 @@ namespace DorteVan
                       
                     }
 
-                    // Child paths are joined to syncParentActualPath as the parent loop last left
-                    // it, which is the last parent row's value, or empty if there were no parent
-                    // rows. Because of that, this loop must stay after the parent loop.
+                    // Child paths are joined to the local sync folder path, as parent paths are.
                     foreach (DataRow syncChildDataRow in syncDataSet.Tables[1].Rows)
                     {
 
