@@ -55,8 +55,8 @@ namespace DorteVan
                     string jsonResponseData = JsonConnector.changePassword(currentPassword, strNewPassword);
                     string strSuccessMessage = string.Empty;
                     string strErrorMessage = string.Empty;
-                    // An empty reply, or one with neither an "error" nor a "success" table, leaves
-                    // both messages empty.
+                    // An empty reply, or one with neither an "error" nor a "success" table, is
+                    // reported as a failure below.
                     if (jsonResponseData != string.Empty)
                     {
                         DataSet tbl = JsonConnector.GetDataSetFromJSON(jsonResponseData);
@@ -83,6 +83,10 @@ namespace DorteVan
                             }
                         }
                     }
+                    if (strErrorMessage == string.Empty && strSuccessMessage == string.Empty)
+                    {
+                        strErrorMessage = "Unable to change the password. Please try again.";
+                    }
                     // WPF controls may only be touched on the dispatcher thread, so the result is
                     // queued there.
                     mainFrame.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new UpdaterDelegate(UpdateChangePasswordFlowUI), strErrorMessage, strSuccessMessage);
@@ -90,8 +94,12 @@ namespace DorteVan
             }
             catch (System.Exception excep)
             {
-                // Failures are only logged, and no UI update is dispatched in that case.
+                // Failures are logged and reported to the dialog as an error.
                 Helper.WriteToLogFile("MainFrame_ChangePswd.cs ChangePassword= " + excep.Message);
+                if (this.mainFrame != null)
+                {
+                    mainFrame.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new UpdaterDelegate(UpdateChangePasswordFlowUI), "Unable to change the password. Please try again.", string.Empty);
+                }
             }
         }
 
