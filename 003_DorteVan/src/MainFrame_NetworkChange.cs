@@ -292,14 +292,17 @@ namespace DorteVan
                             Helper.WriteToLogFile("### Inside OnTimedEvent DisposeTimer Timer Interval = " + timerElapseValue, true, LoggingLevel.Detailed);
                             RetryConnection(true);
                         }
-                        if (MainFrameControl.txtConnecting.Visibility != Visibility.Visible)
+                        Task.Factory.StartNew(() =>
                         {
-                            Helper.WriteToLogFile("### Inside OnTimedEvent getNetworkTimerBasedOnLastMessageActivityTime = " + timerElapseValue, true, LoggingLevel.Detailed);
-                            // Shows the full new countdown at once instead of waiting for the
-                            // first tick. It is skipped while "Connecting..." is on screen so that
-                            // label isn't overwritten.
-                            UpdateErrorTimerMessage(MainFrameControl.getNetworkTimerBasedOnLastMessageActivityTime(null));
-                        }
+                            if (MainFrameControl.txtConnecting.Visibility != Visibility.Visible)
+                            {
+                                Helper.WriteToLogFile("### Inside OnTimedEvent getNetworkTimerBasedOnLastMessageActivityTime = " + timerElapseValue, true, LoggingLevel.Detailed);
+                                // Shows the full new countdown at once instead of waiting for the
+                                // first tick. It is skipped while "Connecting..." is on screen so
+                                // that label isn't overwritten.
+                                UpdateErrorTimerMessage(MainFrameControl.getNetworkTimerBasedOnLastMessageActivityTime(null));
+                            }
+                        }, System.Threading.CancellationToken.None, TaskCreationOptions.None, MainFrame.Current);
                     }
                     else
                     {
@@ -316,11 +319,14 @@ namespace DorteVan
                         // On the eleventh tick timerStartValue has reached 10, so the retry branch
                         // above runs.
                         int time = timerElapseValue - timerStartValue++;
-                        if (MainFrameControl.txtConnecting.Visibility != Visibility.Visible)
+                        Task.Factory.StartNew(() =>
                         {
-                            Helper.WriteToLogFile("### Inside OnTimedEvent UpdateErrorTimerMessage", true, LoggingLevel.Detailed);
-                            UpdateErrorTimerMessage(time);
-                        }
+                            if (MainFrameControl.txtConnecting.Visibility != Visibility.Visible)
+                            {
+                                Helper.WriteToLogFile("### Inside OnTimedEvent UpdateErrorTimerMessage", true, LoggingLevel.Detailed);
+                                UpdateErrorTimerMessage(time);
+                            }
+                        }, System.Threading.CancellationToken.None, TaskCreationOptions.None, MainFrame.Current);
                     }
                     else
                     {
