@@ -430,7 +430,7 @@ namespace DorteVan
                     // name.
                     int istrindex = MainFrame.currentSyncingFolder.LastIndexOf('/');
                     string syncRootFolderName = MainFrame.currentSyncingFolder.Substring(istrindex + 1);
-                    if (string.IsNullOrEmpty(syncRootFolderName))
+                    if (!string.IsNullOrEmpty(syncRootFolderName))
                     {
                         mainFrame.SyncdispatcherTimer.Stop();
                         string strMsg = string.Empty;
