@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -657,7 +658,7 @@ namespace DorteVan
                     if ((this.ActualHeight != ((double)70 / 100) * SystemParameters.VirtualScreenHeight)
                    || (this.ActualWidth != ((double)15 / 100) * SystemParameters.VirtualScreenWidth))
                     {
-                        string MainWindowPos = this.ActualHeight + "," + this.ActualWidth;
+                        string MainWindowPos = this.ActualHeight.ToString(CultureInfo.InvariantCulture) + "," + this.ActualWidth.ToString(CultureInfo.InvariantCulture);
 
                         DocUserConfig.document.MainWindowPos = MainWindowPos;
                     }
@@ -748,8 +749,8 @@ namespace DorteVan
                 double currentHeight = SystemParameters.VirtualScreenHeight;
                 double currentWidth = SystemParameters.VirtualScreenWidth;
 
-                double prevHeight = MainWidowPos.Length >= 2 ? Convert.ToDouble(MainWidowPos[0]) : 0;
-                double prevWidth = MainWidowPos.Length >= 2 ? Convert.ToDouble(MainWidowPos[1]) : 0;
+                double prevHeight = MainWidowPos.Length >= 2 ? Convert.ToDouble(MainWidowPos[0], CultureInfo.InvariantCulture) : 0;
+                double prevWidth = MainWidowPos.Length >= 2 ? Convert.ToDouble(MainWidowPos[1], CultureInfo.InvariantCulture) : 0;
 
 
                 if (MainWidowPos.Length >= 2 && MainWidowPos[0] != "0" && MainWidowPos[1] != "0"
@@ -840,7 +841,7 @@ namespace DorteVan
                     // Idle-to-Online check, run every second. It applies only while the session is
                     // unlocked, the last input is under 6 minutes old, presence is "Idle", and no
                     // presence request is in flight.
-                    if ((((DateTime.Now - lastInput.GetLastInputTime()).Minutes) < IdleTimerRequestToBeSend) && Constants.AppPresence == "Idle" && Constants.InProcessPresence == false)
+                    if ((((DateTime.Now - lastInput.GetLastInputTime()).TotalMinutes) < IdleTimerRequestToBeSend) && Constants.AppPresence == "Idle" && Constants.InProcessPresence == false)
                     {
                         // Only an Idle that this timer pair sent itself is reversed.
                         // IsAlreadyUpdatedIdle is set only in timeronline_Tick, and it is cleared
@@ -969,7 +970,7 @@ namespace DorteVan
                 // the user is logged in, presence is "Online", and Idle has not already been sent.
                 // For example, with the last input 7 minutes ago, the elapsed minutes are 7, which
                 // is at least 6, so "6"/"Idle" is sent once.
-                if ((((DateTime.Now - lastInput.GetLastInputTime()).Minutes) >= IdleTimerRequestToBeSend) && Constants.loggedInState == 1 && Constants.AppPresence == "Online"
+                if ((((DateTime.Now - lastInput.GetLastInputTime()).TotalMinutes) >= IdleTimerRequestToBeSend) && Constants.loggedInState == 1 && Constants.AppPresence == "Online"
                     && !IsAlreadyUpdatedIdle)
                 {
                     Helper.WriteToLogFile("calling SetPresenceStatus IDLE TimerTick----:: ", LoggingLevel.Level_Debugging);
@@ -1691,7 +1692,7 @@ namespace DorteVan
                         if (adminPortalUrl.ToLower().StartsWith("http://"))
                         {
                             hasScheme = true;
-                            adminPortalUrl = adminPortalUrl.Replace("http://", "https://");
+                            adminPortalUrl = "https://" + adminPortalUrl.Substring("http://".Length);
                         }
                         else
                         {
