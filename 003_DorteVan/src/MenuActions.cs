@@ -937,6 +937,8 @@ namespace DorteVan
                     // ShowMessage returns, the same way DeleteConv reads it.
                     if (ConnectorHelper.mstrResult.ToUpper() == "YES")
                     { chatScreen.leaveConfirmation = true; }
+                    else
+                    { chatScreen.leaveConfirmation = false; }
                     //if yes then mark leave confirmation as true
                     if (chatScreen.leaveConfirmation)
                     {
@@ -1133,6 +1135,8 @@ namespace DorteVan
                         }
                         else
                         {
+                            chatScreen.ProgressBarUpload.Visibility = Visibility.Collapsed;
+                            chatScreen.gridMoreMenu.Visibility = Visibility.Visible;
                             ConnectorHelper.ShowMessage("No network available!!! Try again.", "Office Chat", "OK", "Error", chatScreen.MainFrameControl.tabchatscreen);
                         }
                     }
