@@ -1283,9 +1283,9 @@ namespace DorteVan
                 if (MODE == WindowsMode.EnterPassword_ForgotFlow)
                 {
                     // Going back from the forgot-password step returns to the domain list with the
-                    // same list and e-mail. The chosen URL is passed as domainName, so domainKey
-                    // becomes that URL.
-                    ShowUserAlreadyExist(AlldomainURLS, emailID, strdomainURL);
+                    // same list and e-mail. The current domainKey is passed as domainName, so it
+                    // keeps the short name.
+                    ShowUserAlreadyExist(AlldomainURLS, emailID, domainKey);
                 }
                 else
                 {
@@ -1363,7 +1363,7 @@ namespace DorteVan
         {
             try
             {
-                if (txtboxCustomizeDomain.Foreground == new SolidColorBrush(SeldaTra.Helper.returnBrushColor("#FFB4B4B4")))
+                if (txtboxCustomizeDomain.Foreground == Brushes.Gray)
                 {
                     ConnectorHelper.ShowMessage("Please enter valid Domain URL.",
                     oC_UC_Login.uC_LoginScreen.resBundle.GetString(@"CommonResourceBundle", "str_dortevan"),
