@@ -78,6 +78,7 @@ namespace DorteVan
                     }
                     else
                     {
+                        oC_SignUp.oC_UC_Login.uC_LoginScreen.MainFrameControl.Dispatcher.Invoke(new MainFrame.UpdateDelegate(oC_SignUp.UnBlockUI));
                         oC_SignUp.GenericErrorMessage();
                     }
 
@@ -85,7 +86,7 @@ namespace DorteVan
             }
             catch (Exception ex)
             {
-                oC_SignUp.UnBlockUI();
+                oC_SignUp.oC_UC_Login.uC_LoginScreen.MainFrameControl.Dispatcher.Invoke(new MainFrame.UpdateDelegate(oC_SignUp.UnBlockUI));
                 Helper.WriteToLogFile("OC_Sub_SignUp_StartSignUp StartAvailabilityCheck" + ex.Message, LoggingLevel.Error);
             }
         }
@@ -388,12 +389,15 @@ namespace DorteVan
                     }
                     else
                     {
+                        oC_SignUp.oC_UC_Login.uC_LoginScreen.MainFrameControl.Dispatcher.Invoke(new MainFrame.UpdateDelegate(oC_SignUp.UnBlockUI));
                         oC_SignUp.GenericErrorMessage();
                     }
                 }
             }
             catch (Exception ex)
             {
+                oC_SignUp.GenericErrorMessage();
+                oC_SignUp.oC_UC_Login.uC_LoginScreen.MainFrameControl.Dispatcher.Invoke(new MainFrame.UpdateDelegate(oC_SignUp.UnBlockUI));
                 Helper.WriteToLogFile("OC_Sub_SignUp_StartSignUp StartCreatingAccount" + ex.Message, LoggingLevel.Error);
             }
         }
@@ -511,12 +515,12 @@ namespace DorteVan
             {
                 // Does nothing when either value is empty. Otherwise it swaps the reset text for a
                 // progress bar until the callback swaps them back.
-                if (emailId != string.Empty && domainURL != string.Empty)
+                if (emailID != string.Empty && domainURL != string.Empty)
                 {
                     oC_SignUp.ProgressBarResetPassword.Visibility = Visibility.Visible;
                     oC_SignUp.txtResetPassword.Visibility = Visibility.Hidden;
                     CreateDomainDelegate urlProcessingDelegate = CallResertPassword;
-                    urlProcessingDelegate.BeginInvoke(domainURL, emailId, null, null);
+                    urlProcessingDelegate.BeginInvoke(domainURL, emailID, null, null);
                 }
             }
             catch (Exception ex)
@@ -558,9 +562,12 @@ namespace DorteVan
             }
             catch (Exception ex)
             {
-                oC_SignUp.ProgressBarResetPassword.Visibility = Visibility.Collapsed;
-                oC_SignUp.txtResetPassword.Visibility = Visibility.Visible;
                 Helper.WriteToLogFile("OC_Sub_SignUp_StartSignUp CallResertPassword" + ex.Message, LoggingLevel.Error);
+                oC_SignUp.oC_UC_Login.uC_LoginScreen.MainFrameControl.Dispatcher.Invoke(new MainFrame.UpdateDelegate(() =>
+                {
+                    oC_SignUp.ProgressBarResetPassword.Visibility = Visibility.Collapsed;
+                    oC_SignUp.txtResetPassword.Visibility = Visibility.Visible;
+                }));
             }
         }
 
