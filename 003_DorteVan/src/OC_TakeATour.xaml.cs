@@ -257,9 +257,9 @@ namespace DorteVan
                 // treated as no input.
                 if (txtEmail.Text.Length > 0 && txtEmail.Foreground!=Brushes.Gray)
                 {
-                    // The whole text must match. The classes list only lowercase letters and no
-                    // ignore-case option is given, so an address with capitals is rejected.
-                    if (System.Text.RegularExpressions.Regex.IsMatch(txtEmail.Text, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z"))
+                    // The whole text must match. The classes list only lowercase letters, and the
+                    // ignore-case option lets capitals match them as well.
+                    if (System.Text.RegularExpressions.Regex.IsMatch(txtEmail.Text, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                     {
                         ShowSignUpScreen();
                     }
