@@ -17,7 +17,27 @@ namespace DorteVan
                                     "Path",
                                     typeof(string),
                                     typeof(PathTrimmingTextBlock),
-                                    new UIPropertyMetadata(""));
+                                    new UIPropertyMetadata("", OnPathChanged));
+
+        private static void OnPathChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var block = (PathTrimmingTextBlock)d;
+            if (block._container == null)
+                return;
+            if (!string.IsNullOrEmpty(block.Path))
+            {
+                if (block.Tag != null && block.Tag.ToString() != "NoToolTip")
+                    block.ToolTip = block.Path;
+                else
+                    block.ToolTip = null;
+                block.Text = block.GetTrimmedPath(block._container.ActualWidth, block._container.MaxWidth);
+            }
+            else
+            {
+                block.ToolTip = null;
+                block.Text = "";
+            }
+        }
 
         private FrameworkElement _container;
 
