@@ -22,6 +22,7 @@ namespace DorteVan
 
         public const UInt32 DUPLEX = 0x00000003;
         public const UInt32 FILE_FLAG_OVERLAPPED = 0x40000000;
+        private const int ERROR_PIPE_CONNECTED = 535;
         /// <summary>
         /// Used both as the pipe's in/out buffer size and as the largest chunk one Read call
         /// returns.
@@ -197,7 +198,7 @@ namespace DorteVan
                     // create the named pipe instance and wait for a connection on it
                     clientHandle = CreateNamedPipe(
                        this.pipeName,
-                       DUPLEX | FILE_FLAG_OVERLAPPED,
+                       DUPLEX,
                        0,
                        255,
                        BUFFER_SIZE,
@@ -233,8 +234,9 @@ namespace DorteVan
                     // wait for a client to join, this is a blocking operation, will wait here forever until something occurs...
                     int success = ConnectNamedPipe(clientHandle, IntPtr.Zero);
                     // ConnectNamedPipe returns 0 on failure, which ends this loop; no further
-                    // instances are created until something restarts the listener.
-                    if(success == 0)
+                    // instances are created until something restarts the listener. A 0 with
+                    // ERROR_PIPE_CONNECTED means a client joined first and is accepted.
+                    if(success == 0 && Marshal.GetLastWin32Error() != ERROR_PIPE_CONNECTED)
                     {
                         //Failed
                         return; 
@@ -243,12 +245,13 @@ namespace DorteVan
                     //In the case that the connection succeed, create a new client object
                     clientse = new Client();
                     clientse.handle = clientHandle;
-                    // isAsync must be true to match the FILE_FLAG_OVERLAPPED handle; FileStream
-                    // rejects a sync/async mismatch.
-                    clientse.stream = new FileStream(clientse.handle, FileAccess.ReadWrite, BUFFER_SIZE, true);
+                    // isAsync must be false to match the handle, created without FILE_FLAG_OVERLAPPED;
+                    // FileStream rejects a sync/async mismatch.
+                    clientse.stream = new FileStream(clientse.handle, FileAccess.ReadWrite, BUFFER_SIZE, false);
 
                     //Invoke an background thread to start reading messages from a clients
-                    Thread thread = new Thread(new ThreadStart(Read))
+                    Client client = clientse;
+                    Thread thread = new Thread(new ThreadStart(delegate { Read(client); }))
                     {
                         IsBackground = true
                     };
@@ -263,7 +266,7 @@ namespace DorteVan
             }
         }
 
-        private void Read()
+        private void Read(Client client)
         {
             try
             {
@@ -271,19 +274,19 @@ namespace DorteVan
                 ASCIIEncoding encoder = new ASCIIEncoding();
                 Encoding.Default.GetDecoder();
 
+                //Create a Stringbuilder to store the incoming messages
+                StringBuilder msg = new StringBuilder();
+
                 while(true)
                 {
                     int bytesRead = 0;
-
-                    //Create a Stringbuilder to store the incoming messages
-                    StringBuilder msg = new StringBuilder();
 
                     try
                     {
                         buffer = new byte[BUFFER_SIZE];
                         // With a byte-mode pipe, one client write can come back split across reads
                         // or joined with the next.
-                        bytesRead = clientse.stream.Read(buffer, 0, BUFFER_SIZE);
+                        bytesRead = client.stream.Read(buffer, 0, BUFFER_SIZE);
                     }
                     catch
                     {
@@ -302,16 +305,18 @@ namespace DorteVan
                     msg.Append(thisText);
 
                     // A message counts as complete only when the chunk just read ends in a NUL.
-                    // msg is created anew on every pass, so text from a read without the NUL is
-                    // not carried into the next one.
+                    // msg is kept across passes, so text from a read without the NUL is
+                    // carried into the next one.
                     if (thisText.EndsWith("\0"))
                     {
+                        string data = msg.ToString();
+
+                        //Create a new Stringbuilder to store the incoming messages
+                        msg = new StringBuilder();
+
                         ThreadStart threadStart = new ThreadStart(delegate
                         {
-                            PipeLineServer_parseData(msg.ToString());
-
-                            //Create a new Stringbuilder to store the incoming messages
-                            msg = new StringBuilder();
+                            PipeLineServer_parseData(data);
                         });
 
                         Thread thrd = new Thread(threadStart);
@@ -323,8 +328,8 @@ namespace DorteVan
                 }
 
                 // Reached only when the client disconnects (0 bytes) or a read throws.
-                clientse.stream.Close();
-                clientse.handle.Close();
+                client.stream.Close();
+                client.handle.Close();
              }
 
             catch (Exception ex)
