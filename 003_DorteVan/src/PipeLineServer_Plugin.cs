@@ -28,6 +28,7 @@ namespace DorteVan
         public const UInt32 DUPLEX = 0x00000003;
         public const UInt32 FILE_FLAG_OVERLAPPED = 0x40000000;
         public const int BUFFER_SIZE = 256;
+        private const int ERROR_PIPE_CONNECTED = 535;
 
         private static NamedPipeServerStream pipeServer;
         private static readonly int BufferSize = 256;
@@ -135,7 +136,7 @@ namespace DorteVan
                     // each direction. The Win32 call expects a name in the \\.\pipe\ form.
                     clientHandle = CreateNamedPipe(
                    this.pipeName,
-                   PipeLineServer_Plugin.DUPLEX | FILE_FLAG_OVERLAPPED,
+                   PipeLineServer_Plugin.DUPLEX,
                    0,
                    255,
                    256,
@@ -165,9 +166,9 @@ namespace DorteVan
 
                     connected = ConnectNamedPipe(clientHandle, IntPtr.Zero);
 
-                    // A zero result ends the listen loop and its thread, so no further clients are
-                    // accepted.
-                    if (connected == 0)
+                    // A zero result, unless a client connected before the call, ends the listen loop
+                    // and its thread, so no further clients are accepted.
+                    if (connected == 0 && Marshal.GetLastWin32Error() != ERROR_PIPE_CONNECTED)
                     {
                         return;
                     }
@@ -176,10 +177,12 @@ namespace DorteVan
 
                     clientse.handle = clientHandle;
 
-                    // isAsync true matches the overlapped flag the handle was created with.
-                    clientse.stream = new FileStream(clientse.handle, FileAccess.ReadWrite, BufferSize, true);
+                    // isAsync false matches the handle, which was created without the overlapped flag.
+                    clientse.stream = new FileStream(clientse.handle, FileAccess.ReadWrite, BufferSize, false);
 
-                    Thread readThread = new Thread(Read) { IsBackground = true };
+                    Client client = clientse;
+
+                    Thread readThread = new Thread(() => ReadClient(client)) { IsBackground = true };
 
                     readThread.Start();
                 }
@@ -192,6 +195,11 @@ namespace DorteVan
         }
 
         private void Read()
+        {
+            ReadClient(clientse);
+        }
+
+        private void ReadClient(Client clientse)
         {
             try
             {
