@@ -373,8 +373,17 @@ namespace DorteVan
                     {
                         Helper.WriteToLogFile("PushEngine OnConnect---3:Subscribe Request Send Fail: " + updateInformation.NotificationMessage + "::" + MySocketEngine.currentSocketType.ToString(), LoggingLevel.Error);
                         // A failed subscribe send is treated as a disconnect, so the engine does
-                        // not wait for a connected push that cannot arrive.
-                        EventSocketSuccessfulltDISConnected();
+                        // not wait for a connected push that cannot arrive. Before a connected push
+                        // the engine is torn down and SocketNotConnecting raised, as for an attempt
+                        // that never got through, so a retry is scheduled.
+                        if (SocketEngineStatus.GetStatus())
+                            EventSocketSuccessfulltDISConnected();
+                        else
+                        {
+                            DisposeEngine();
+                            if (SocketNotConnecting != null)
+                                SocketNotConnecting();
+                        }
                     }
                 }
             }
