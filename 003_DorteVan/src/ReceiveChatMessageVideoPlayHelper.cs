@@ -174,7 +174,7 @@ namespace DorteVan
             catch (Exception ex)
             {
                 // An exception leaves Isdownloadsuccess false. Completion still runs and checks
-                // only whether the file exists.
+                // it along with whether the file exists.
                 Isdownloadsuccess = false;
                 Helper.WriteToLogFile("DownlodChatShareImage DowORK ex::" + ex.Message, LoggingLevel.Debug, null, true);
             }
@@ -222,9 +222,9 @@ namespace DorteVan
                     try
                     {
                      
-                        // Playback and caching depend only on DestiPath existing, not on
-                        // Isdownloadsuccess.
-                        if (File.Exists(DestiPath))
+                        // Playback and caching depend on Isdownloadsuccess and on DestiPath
+                        // existing.
+                        if (Isdownloadsuccess && File.Exists(DestiPath))
                         {
                             uC_ChatReceiveMessageControl.PlayVideo(DestiPath);
                             
@@ -238,6 +238,13 @@ namespace DorteVan
                                     
                                 }
                            
+                        }
+                        else
+                        {
+                            uC_ChatReceiveMessageControl.FilegridMoreMenuImage.Visibility = System.Windows.Visibility.Visible;
+                            uC_ChatReceiveMessageControl.SendProgressBar.Visibility = System.Windows.Visibility.Collapsed;
+                            uC_ChatReceiveMessageControl.imgVideoPlay.Visibility = System.Windows.Visibility.Visible;
+                            uC_ChatReceiveMessageControl.imageProgressBar.Visibility = System.Windows.Visibility.Collapsed;
                         }
                         
 
