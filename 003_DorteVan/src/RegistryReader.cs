@@ -139,7 +139,7 @@ namespace DorteVan
                     return Encoding.Unicode.GetString(lpData, 0, dataSize - 2);
 
                 case RegistryReader.REG_EXPAND_SZ:
-                    return Environment.ExpandEnvironmentVariables(Encoding.Unicode.GetString(lpData, 0, dataSize));
+                    return Environment.ExpandEnvironmentVariables(Encoding.Unicode.GetString(lpData, 0, dataSize - 2));
 
                 case RegistryReader.REG_MULTI_SZ:
                     {
