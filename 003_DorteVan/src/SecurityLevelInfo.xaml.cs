@@ -135,14 +135,14 @@ namespace DorteVan
 
             if (MainFrameControl.CurrentSite.Cookies == String.Empty || MainFrameControl.CurrentSite.Cookies == null)
             {
-                System.Diagnostics.Process.Start(url);
+                System.Diagnostics.Process.Start(URL.StartsWith("https://") || URL.StartsWith("http://") ? URL : "https://" + URL);
                 this.Close();
+                return;
             }
             else
             {
-                // In this constructor the cookie string travels in the query string instead of
-                // through InternetSetCookie.
-                url = URL + "?abc=y&" + MainFrameControl.CurrentSite.Cookies;
+                // The cookie string is set through InternetSetCookie before Navigate.
+                url = URL + "?abc=y";
             }
 
             if (!url.StartsWith("https://") && !url.StartsWith("http://"))
@@ -150,6 +150,7 @@ namespace DorteVan
                 url = "https://" + url;
             }
 
+            InternetSetCookie(url, null, MainFrameControl.CurrentSite.Cookies);
             MyWebBrowser1.Navigate(url, null, null, String.Empty);
             SeldaTra.GoogleAnalyticsLogger.LogScreen("Admin Portal Window");
         }
