@@ -742,9 +742,9 @@ namespace DorteVan
                     else
                     {
 
-                        // WebSocketState.None shows the resend icon. Any other state, Open
-                        // included, shows the close marker and logs a failed attachment send.
-                        if (ChatScreen.MySocketEngine.ConnectionStatus == System.Net.WebSockets.WebSocketState.None)
+                        // WebSocketState.Open shows the resend icon. Any other state shows the
+                        // close marker and logs a failed attachment send.
+                        if (ChatScreen.MySocketEngine.ConnectionStatus == System.Net.WebSockets.WebSocketState.Open)
                         {
                             pucChatMessageControl.imgRefreshSend.Visibility = System.Windows.Visibility.Visible;
                         }
@@ -772,7 +772,7 @@ namespace DorteVan
                     }
                     else
                     {
-                        if (ChatScreen.MySocketEngine.ConnectionStatus == System.Net.WebSockets.WebSocketState.None)
+                        if (ChatScreen.MySocketEngine.ConnectionStatus == System.Net.WebSockets.WebSocketState.Open)
                         {
                             pucChatMessageControl.imgRefreshSend.Visibility = System.Windows.Visibility.Visible;
                         }
