@@ -235,12 +235,17 @@ namespace DorteVan
         {
             try
             {
-                // The body goes into hand-built JSON. Only double quotes (as &#34;) and CRLF pairs
-                // (as a literal \n) are rewritten, so a\"b CRLF c becomes a&#34;b\nc. A lone \n or
-                // a backslash passes through unchanged.
+                // The body goes into hand-built JSON. Backslashes are escaped, double quotes become
+                // &#34;, CRLF pairs and lone \n become a literal \n, lone \r a literal \r and tabs a
+                // literal \t, so a"b CRLF c becomes a&#34;b\nc.
+                strBody = strBody.Replace("\\", "\\\\");
                 strBody = strBody.Replace("\"", "&#34;");
                 strBody = strBody.Replace("\r\n", "\\n");
+                strBody = strBody.Replace("\n", "\\n");
+                strBody = strBody.Replace("\r", "\\r");
+                strBody = strBody.Replace("\t", "\\t");
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Destination_API_Feed);
+                request.Headers = new WebHeaderCollection();
                 request.KeepAlive = true;
                 request.Timeout = 50000;
                 request.Method = "POST";
@@ -269,7 +274,6 @@ namespace DorteVan
 
                 request.ContentLength = Encoding.UTF8.GetBytes(body).Length;
                 request.ContentType = "application/json";
-                request.Headers = new WebHeaderCollection();
                 SetCookie(request, Destination_SessionCookie);
 
                 byte[] data = Encoding.UTF8.GetBytes(body);
@@ -417,9 +421,9 @@ namespace DorteVan
                 UTF8Encoding encoding = new UTF8Encoding();
                 byte[] bytes = encoding.GetBytes("");
 
+                request.Headers = new WebHeaderCollection();
                 request.ContentLength = bytes.Length;
                 request.ContentType = "application/json";
-                request.Headers = new WebHeaderCollection();
                 SetCookie(request, Cookie);
 
                 using (Stream requestStream = request.GetRequestStream())
@@ -547,9 +551,9 @@ namespace DorteVan
                     UTF8Encoding encoding = new UTF8Encoding();
                     byte[] bytes = encoding.GetBytes("");
 
+                    request.Headers = new WebHeaderCollection();
                     request.ContentLength = bytes.Length;
                     request.ContentType = "application/json";
-                    request.Headers = new WebHeaderCollection();
                     SetCookie(request, Cookie);
 
                     using (Stream requestStream = request.GetRequestStream())
