@@ -168,11 +168,25 @@ namespace DorteVan
                 // Request Method - GET, POST
                 lobjRequest.Method = pstrRequestMethod;
 
-                HttpWebResponse lobjResponse = (HttpWebResponse)lobjRequest.GetResponse();
-                if (lobjResponse != null)
+                if (pstrRequestMethod == POST_METHOD && pstrRequestText != null)
                 {
-                    StreamReader lobjStreamReader = new StreamReader(lobjResponse.GetResponseStream());
-                    pstrResponse = lobjStreamReader.ReadToEnd();
+                    byte[] lobjBytes = System.Text.Encoding.UTF8.GetBytes(pstrRequestText);
+                    lobjRequest.ContentLength = lobjBytes.Length;
+                    using (Stream lobjSendStream = lobjRequest.GetRequestStream())
+                    {
+                        lobjSendStream.Write(lobjBytes, 0, lobjBytes.Length);
+                    }
+                }
+
+                using (HttpWebResponse lobjResponse = (HttpWebResponse)lobjRequest.GetResponse())
+                {
+                    if (lobjResponse != null)
+                    {
+                        using (StreamReader lobjStreamReader = new StreamReader(lobjResponse.GetResponseStream()))
+                        {
+                            pstrResponse = lobjStreamReader.ReadToEnd();
+                        }
+                    }
                 }
             }
             catch
@@ -697,7 +711,7 @@ namespace DorteVan
             // Request Method - GET, POST
 
             lobjRequest.Method = pstrRequestMethod;
-            lobjRequest.ContentLength = pstrRequestText.Length;
+            lobjRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(pstrRequestText);
             HttpWebResponse lobjResponse;
             DateTime dtStart = new DateTime();
             DateTime dtStop = new DateTime();
@@ -773,7 +787,7 @@ namespace DorteVan
                         {
                             pintStatus = 0;
                             pintCurrentVersion = -1;
-                            string[] arrResponseURL = lobjResponse.ResponseUri.ToString().Trim().Split('&');
+                            string[] arrResponseURL = lobjResponse.ResponseUri.ToString().Trim().Split('?', '&');
                             for (int i = 0; i < arrResponseURL.Length; i++)
                             {
                                 if (arrResponseURL[i].ToString().Contains("file_version_no="))
