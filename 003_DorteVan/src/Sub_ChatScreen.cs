@@ -468,7 +468,7 @@ namespace DorteVan
 
                     // The remaining ids are removed from the chat list, and ids not shown in the
                     // list are ignored.
-                    DeleteMsgById(strList.ToArray());
+                    chatScreen.Dispatcher.Invoke(new UpdaterDelegate(() => DeleteMsgById(strList.ToArray())));
                     // Dispatcher.Invoke runs synchronously, so any reason assigned inside this
                     // lambda is already set when the method returns it below.
                     chatScreen.Dispatcher.Invoke(new UpdaterDelegate(() =>
@@ -1210,6 +1210,7 @@ namespace DorteVan
                 }
                 if (!hasTeamControlwithSameselecteduserID)
                 {
+                    selectedTeamControl = null;
                     FenroDorJsonConnector objJsonRandAConnector = null;
                     objJsonRandAConnector = new FenroDorJsonConnector(chatScreen.MainFrameControl.CurrentSite.URL);
                     string ActivityListJSON = objJsonRandAConnector.getUserInfo(chatScreen.MainFrameControl.domainID, selecteduserID);
