@@ -313,9 +313,8 @@ namespace DorteVan
                     
                     if (index > -1)
                     {
-                        // The index always refers to syncList's items, whichever list raised the
-                        // event.
-                        DataRowView gridRow = (DataRowView)syncList.Items[index];
+                        // The index refers to the items of the list that is shown.
+                        DataRowView gridRow = (DataRowView)ActiveList.Items[index];
                         DataRow row = gridRow.Row;
                         // Share is offered only on rows that are not deleted and whose error
                         // string is empty. These columns hold Visibility names as text, because
@@ -350,7 +349,7 @@ namespace DorteVan
                 int index = -1;
                 // Every item is scanned on each mouse event, so the cost grows with the length of
                 // the list.
-                for (int i = 0; i < syncList.Items.Count; ++i)
+                for (int i = 0; i < ActiveList.Items.Count; ++i)
                 {
                     ListViewItem item = GetListViewItem(i);
                     if (IsMouseOver(item))
@@ -365,6 +364,14 @@ namespace DorteVan
         }
 
         /// <summary>
+        /// Gets the list that is shown: the search results while a search is applied, else the full list.
+        /// </summary>
+        private ListView ActiveList
+        {
+            get { return IsFilterOn ? FilteredList : syncList; }
+        }
+
+        /// <summary>
         /// Gets the ListViewItem for the specified index.
         /// </summary>
         private ListViewItem GetListViewItem(int index)
@@ -372,11 +379,11 @@ namespace DorteVan
             // Before containers are generated this returns null, and IsMouseOver then reports
             // false, so the index is -1. With virtualization, items that are off screen also have
             // no container and are skipped.
-            if (syncList.ItemContainerGenerator.Status != System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
+            if (ActiveList.ItemContainerGenerator.Status != System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
             {
                 return null;
             }
-            return syncList.ItemContainerGenerator.ContainerFromIndex(index) as ListViewItem;
+            return ActiveList.ItemContainerGenerator.ContainerFromIndex(index) as ListViewItem;
         }
 
         private bool IsMouseOver(Visual target)
@@ -410,7 +417,7 @@ namespace DorteVan
                     }
                     if (index > -1)
                     {
-                        DataRowView gridRow = (DataRowView)syncList.Items[index];
+                        DataRowView gridRow = (DataRowView)ActiveList.Items[index];
                         DataRow row = gridRow.Row;
                         if (row["DeleteImageVisible"].ToString() != "Visible" && row["errorStringImage"].ToString() == "")
                         {
@@ -456,7 +463,7 @@ namespace DorteVan
             {
                 return;
             }
-            DataRowView gridRow = (DataRowView)syncList.Items[index];
+            DataRowView gridRow = (DataRowView)ActiveList.Items[index];
             DataRow row = gridRow.Row;
             string fullPath = row["path"].ToString();
             row["ShareBtnVisible"] = "Collapsed";
@@ -772,7 +779,7 @@ namespace DorteVan
                     if (thread != null)
                     {
                         // Abort raises ThreadAbortException in the search thread, and leaving the
-                        // lock block releases the lock. Search below runs on the UI thread and
+                        // lock block releases the lock. Search below runs on a new thread and
                         // waits on that same lock.
                         thread.Abort();
                         if (searchTimer != null && searchTimer.IsEnabled)
@@ -783,7 +790,9 @@ namespace DorteVan
                         // The text was cleared above, so this is always empty and Search takes the
                         // branch that restores the full list.
                         string txt = txtSearch.Text;
-                        Search(txt);
+                        thread = new Thread(() => Search(txt));
+                        thread.SetApartmentState(ApartmentState.MTA);
+                        thread.Start();
                     }
                 }
                 catch (Exception ex)
