@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -981,7 +982,7 @@ namespace DorteVan
                                 // The format is "Left,Top,Height,Width". Window_Loaded reads index
                                 // 2 as height and index 3 as width, so the two must change
                                 // together.
-                                string strChatWinPos = this.Left + "," + this.Top + "," + this.Height + "," + this.Width;
+                                string strChatWinPos = this.Left.ToString(CultureInfo.InvariantCulture) + "," + this.Top.ToString(CultureInfo.InvariantCulture) + "," + this.Height.ToString(CultureInfo.InvariantCulture) + "," + this.Width.ToString(CultureInfo.InvariantCulture);
                                 Constants.ChatWindowPos = strChatWinPos;
                             }
                         }
@@ -1602,10 +1603,10 @@ namespace DorteVan
                     string[] chatPos = strChatWinPos.Split(',');
                     double availableScreenHeight = System.Windows.SystemParameters.VirtualScreenHeight;
                     double availableScreenWidth = System.Windows.SystemParameters.VirtualScreenWidth;
-                    double left = Convert.ToDouble(chatPos[0]);
-                    double top = Convert.ToDouble(chatPos[1]);
-                    double width = Convert.ToDouble(chatPos[3]);
-                    double height = Convert.ToDouble(chatPos[2]);
+                    double left = Convert.ToDouble(chatPos[0], CultureInfo.InvariantCulture);
+                    double top = Convert.ToDouble(chatPos[1], CultureInfo.InvariantCulture);
+                    double width = Convert.ToDouble(chatPos[3], CultureInfo.InvariantCulture);
+                    double height = Convert.ToDouble(chatPos[2], CultureInfo.InvariantCulture);
                     // A saved position is restored only when neither left nor top is the text "0"
                     // and both saved dimensions are smaller than the virtual screen. Otherwise the
                     // window gets the default 60% height and 30% width and keeps its default
