@@ -291,7 +291,7 @@ namespace DorteVan
                         // when user_type is "S".
                         if (item.id == cretorId || item.user_role == "G")
                         {
-                            if (item.user_type.ToUpper() != "S")
+                            if (item.user_type == null || item.user_type.ToUpper() != "S")
                             {
                                 control.txtUserType.Text = "Group Admin";
                                 control.txtUserType.Visibility = Visibility.Visible;
@@ -302,7 +302,7 @@ namespace DorteVan
                        
                         // This check runs after the group-admin check, so Domain Admin takes
                         // precedence over it.
-                        if (item.user_type.ToUpper() == "S")
+                        if (item.user_type != null && item.user_type.ToUpper() == "S")
                         {
                             control.txtUserType.Text = "Domain Admin";
                             control.txtUserType.Visibility = Visibility.Visible;
