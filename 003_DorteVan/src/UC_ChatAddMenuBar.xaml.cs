@@ -426,7 +426,7 @@ namespace DorteVan
 
          mnuOnlinePresence.IsChecked = false;
          mnuLevelBadge.IsChecked = false;
-         saveMenuSettings(false, false, mnuOffline.IsChecked, false, psortChatListType,
+         saveMenuSettings(false, false, !mnuOffline.IsChecked, false, psortChatListType,
                                     MainFrameControl.chatSortOrder, false, false, false);
          mobjMainFrameControl.chatSortType = psortChatListType;
          string sortString = mobjMainFrameControl.chatColleaguesListControl.GetSortFilterToDataRowView();
@@ -449,7 +449,7 @@ namespace DorteVan
 
          mnuName.IsChecked = false;
          mnuLevelBadge.IsChecked = false;
-         saveMenuSettings(false, false, mnuOffline.IsChecked, false, psortChatListType,
+         saveMenuSettings(false, false, !mnuOffline.IsChecked, false, psortChatListType,
                                     MainFrameControl.chatSortOrder, false, false, false);
          mobjMainFrameControl.chatSortType = psortChatListType;
          string sortString = mobjMainFrameControl.chatColleaguesListControl.GetSortFilterToDataRowView();
@@ -504,7 +504,7 @@ namespace DorteVan
          }
          mnuName.IsChecked = false;
          mnuOnlinePresence.IsChecked = false;
-         saveMenuSettings(false, false, mnuOffline.IsChecked, false, psortChatListType,
+         saveMenuSettings(false, false, !mnuOffline.IsChecked, false, psortChatListType,
                                     MainFrameControl.chatSortOrder, false, false, false);
          mobjMainFrameControl.chatSortType = psortChatListType;
          string sortString = mobjMainFrameControl.chatColleaguesListControl.GetSortFilterToDataRowView();
