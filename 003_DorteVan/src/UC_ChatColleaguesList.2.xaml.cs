@@ -346,7 +346,7 @@ namespace DorteVan
 					}
 					for (int i = 0; i < item.Rows.Count; i++)
 					{
-						SeldaTra.Constants.LAST_MESSAGE_RECEIVE_TIME = item.Rows[0]["message_id"].ToString();
+						SeldaTra.Constants.LAST_MESSAGE_RECEIVE_TIME = item.Rows[0]["created_at"].ToString();
 						// Invoke is synchronous, so IsTabscreenOpen already holds the UI thread's
 						// result when it is read below.
 						bool IsTabscreenOpen = false;
