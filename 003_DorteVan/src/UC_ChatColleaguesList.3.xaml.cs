@@ -136,7 +136,7 @@ namespace DorteVan
                             // shown in its place.
                             if (userDT.Columns.Contains("custom_status"))
                             {
-                                if (userDT.Rows[i]["custom_status"] != null && (string)userDT.Rows[i]["custom_status"] != string.Empty)
+                                if (!string.IsNullOrEmpty(Convert.ToString(userDT.Rows[i]["custom_status"])))
                                 {
                                     ldrDataRow["customStatusText"] = Helper.GetSpecialCharactersFromString(System.Uri.UnescapeDataString(Convert.ToString(userDT.Rows[i]["custom_status"])));
                                 }
@@ -375,7 +375,7 @@ namespace DorteVan
                                     {
                                         try
                                         {
-                                            DataRow[] Exists = chatColleagueMasterList.Select("chatColleagueID='" + ldrDataRow["chatColleagueID"] + "' and chatconversation_type='groupchat'");
+                                            DataRow[] Exists = chatColleagueMasterList.Select("chatColleagueID='" + ldrDataRow["chatColleagueID"] + "' and chatconversation_type='" + ldrDataRow["chatconversation_type"] + "'");
                                             if (Exists.Count() == 0)
                                             {
                                                 SeldaTra.Helper.WriteToLogFile("Chat chatColleagueMasterList ADD", LoggingLevel.Error, null, true);
@@ -496,9 +496,12 @@ namespace DorteVan
                       // Both the work row and the first matching list row are switched from
                       // placeholder to picture, so the image shows instead of the placeholder.
                       ldrTempDataRow["has_default_photo"] = false;
-                      datarows[0]["has_default_photo"] = false;
-                      datarows[0]["gridProfileImageVisibility"] = "Visible";
-                      datarows[0]["gridProfilePlaceHolderVisibility"] = "Collapsed";
+                      this.Dispatcher.Invoke(new Action(() =>
+                      {
+                          datarows[0]["has_default_photo"] = false;
+                          datarows[0]["gridProfileImageVisibility"] = "Visible";
+                          datarows[0]["gridProfilePlaceHolderVisibility"] = "Collapsed";
+                      }));
 
                       ldrTempDataRow["gridProfileImageVisibility"] = "Visible";
                       ldrTempDataRow["gridProfilePlaceHolderVisibility"] = "Collapsed";
