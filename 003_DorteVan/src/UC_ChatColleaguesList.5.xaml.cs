@@ -18,6 +18,7 @@ namespace DorteVan
     {
     public partial class UC_ChatColleaguesList : UserControl
         {
+        private readonly object imageRefreshLock = new object();
         /// <summary>
         /// Copies same-domain Google contacts into the master list and records same- and
         /// other-domain counts for analytics. Does nothing when the Google table is null or has no
@@ -153,12 +154,12 @@ namespace DorteVan
         /// </summary>
         private void RefreshImageThumbnail_Linkedin(DataTable prefresh_previewURL_dataTable)
         {
+            bool imageRefreshLockTaken = false;
             try
             {
-                // Waits for a running Google image download to finish, so this refresh does not
-                // overlap it while both update the master and displayed lists.
-                if (GoogleImagethread != null && GoogleImagethread.IsAlive)
-                    GoogleImagethread.Join();
+                // Takes the shared image refresh lock, so this refresh does not overlap a Google
+                // image download while both update the master and displayed lists.
+                System.Threading.Monitor.Enter(imageRefreshLock, ref imageRefreshLockTaken);
                 int count = prefresh_previewURL_dataTable.Rows.Count;
                 for (int index = 0; index < count; ++index)
                 {
@@ -245,6 +246,11 @@ namespace DorteVan
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("RefreshImageThumbnail_Linkedin Ex_" + ex.Message.ToString(), LoggingLevel.Error);
+            }
+            finally
+            {
+                if (imageRefreshLockTaken)
+                    System.Threading.Monitor.Exit(imageRefreshLock);
             }
 
         }
@@ -343,12 +349,12 @@ namespace DorteVan
         /// </summary>
         private void RefreshImageThumbnail_Google(DataTable prefresh_previewURL_dataTable)
         {
+            bool imageRefreshLockTaken = false;
             try
             {
-                // Mirrors the LinkedIn refresh: a running LinkedIn image download is allowed to
-                // finish first.
-                if (LinkedinImagethread != null && LinkedinImagethread.IsAlive)
-                    LinkedinImagethread.Join();
+                // Mirrors the LinkedIn refresh: a running LinkedIn image download holding the
+                // shared lock is allowed to finish first.
+                System.Threading.Monitor.Enter(imageRefreshLock, ref imageRefreshLockTaken);
                 int count = prefresh_previewURL_dataTable.Rows.Count;
                 string str_colleagueImageName = string.Empty;
                 string filepath = string.Empty;
@@ -435,6 +441,11 @@ namespace DorteVan
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("RefreshImageThumbnail_Google Chat CollegueList ex::" + ex.Message, LoggingLevel.Error);
+            }
+            finally
+            {
+                if (imageRefreshLockTaken)
+                    System.Threading.Monitor.Exit(imageRefreshLock);
             }
         }
         /// <summary>
