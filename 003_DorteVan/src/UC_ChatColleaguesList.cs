@@ -154,7 +154,7 @@ namespace DorteVan
                                 {
                                     chatColleagueName = Helper.GetSpecialCharactersFromString(System.Uri.UnescapeDataString(Convert.ToString(dt.Rows[i]["name"])));
                                     ldrDataRow["chatScreenname"] = chatColleagueName;
-                                    screenName = chatColleagueName.Substring(0, 1);
+                                    screenName = chatColleagueName.Length > 0 ? chatColleagueName.Substring(0, 1) : string.Empty;
                                 }
 
                                 // has_default_photo defaults to the string "False" when the column
@@ -203,7 +203,7 @@ namespace DorteVan
                                 //START CUSTOM STATUS
                                 if (dt.Columns.Contains("custom_status"))
                                 {
-                                    if ((dt.Rows[i]["custom_status"] != null) && ((String)dt.Rows[i]["custom_status"] != String.Empty))
+                                    if ((dt.Rows[i]["custom_status"] != null) && (Convert.ToString(dt.Rows[i]["custom_status"]) != String.Empty))
                                     {
                                         ldrDataRow["customStatusText"] = Helper.GetSpecialCharactersFromString(System.Uri.UnescapeDataString(Convert.ToString(dt.Rows[i]["custom_status"])));
                                     }
@@ -399,7 +399,7 @@ namespace DorteVan
                                 {
                                     chatColleagueName = Helper.GetSpecialCharactersFromString(System.Uri.UnescapeDataString(Convert.ToString(dt.Rows[i]["name"])));
                                     ldrDataRow["chatScreenname"] = chatColleagueName;
-                                    screenName = chatColleagueName.Substring(0, 1);
+                                    screenName = chatColleagueName.Length > 0 ? chatColleagueName.Substring(0, 1) : string.Empty;
                                 }
 
                                 var is_hasdefault_photo = "False";
