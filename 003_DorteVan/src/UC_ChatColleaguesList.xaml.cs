@@ -329,7 +329,7 @@ namespace DorteVan
                             if (presenceString == string.Empty) { presenceString = "Offline"; }
                             if (user_table.Columns.Contains("custom_status"))
                             {
-                                if (user_table.Rows[i]["custom_status"] != null && ((string)user_table.Rows[i]["custom_status"]) != string.Empty)
+                                if (user_table.Rows[i]["custom_status"] != null && Convert.ToString(user_table.Rows[i]["custom_status"]) != string.Empty)
                                 {
                                     ldrDataRow["customStatusText"] = SeldaTra.Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(Convert.ToString(user_table.Rows[i]["custom_status"])));
                                 }
