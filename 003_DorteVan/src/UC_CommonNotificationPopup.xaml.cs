@@ -408,7 +408,7 @@ namespace DorteVan
                     if (ds.Tables.Contains("param"))
                     {
                         dr = ds.Tables["param"].Select("name = 'from_user_name'");
-                        if (dr != null)
+                        if (dr != null && dr.Length > 0)
                         {
                             pstruserName = dr[0]["value"].ToString();
                         }
@@ -418,7 +418,7 @@ namespace DorteVan
                     if (ds.Tables.Contains("param"))
                     {
                         dr1 = ds.Tables["param"].Select("name = 'from_user_photo_medium'");
-                        if (dr1 != null)
+                        if (dr1 != null && dr1.Length > 0)
                         {
                             strAbsPath = dr1[0]["value"].ToString();
                         }
