@@ -3023,7 +3023,6 @@ namespace DorteVan
                                 // "C:\Sync\Docs\a.txt" but not "C:\Sync\Docs2\a.txt".
                                 string path = Utility.DocUserConfig.document.SyncFilterOnFolder + "\\";
                                 path = EscapeLikeValueString(path);
-                                path = path.Replace("'", "''");
                                 query = "path like '" + path + "*'";
                             }
                         }
@@ -3088,7 +3087,6 @@ namespace DorteVan
                                         // path already ended with one.
                                         string testpath = path.Replace(@"\\", @"\");
                                         testpath = EscapeLikeValueString(testpath);
-                                        testpath = testpath.Replace("'", "''");
                                         if (query == string.Empty)
                                         {
                                             query = "path Not like '" + testpath + "%'";
@@ -3151,15 +3149,12 @@ namespace DorteVan
                             Helper.WriteToLogFile("UC_FileSyncSummary.cs  GetScrollNextData Ex1_" + Ex.Message, LoggingLevel.Error, null, false);
                         }
                     }));
-                // The activity table stays locked from reading the rows to appending them, so code
-                // that also locks it cannot shift rows between computing the range and copying by
-                // index.
+                // The activity table is locked only while its rows are selected and copied on this
+                // thread. The copy is appended on the UI thread after the lock is released, so the
+                // UI thread never waits on a lock held by a thread that waits for it.
+                System.Data.DataTable TabSelectedMainDataTable = null;
                 lock (Utility.Constants.FENRODORSYNC_ACTIVITY)
                 {
-                    System.Data.DataTable TabSelectedMainDataTable = null;
-                    MainFrameControl.Dispatcher.Invoke(
-                        new Action(() =>
-                        {
                             try
                             {
                                 System.Data.DataTable dt = new System.Data.DataTable();
@@ -3174,7 +3169,7 @@ namespace DorteVan
                             {
                                 Helper.WriteToLogFile("UC_FileSyncSummary.cs  GetScrollNextData Ex2_" + Ex.Message, LoggingLevel.Error, null, false);
                             }
-                        }));
+                }
                     if (TabSelectedMainDataTable != null)
                     {
                         // The caller starts this only when the list has a DataContext, so the
@@ -3239,7 +3234,6 @@ namespace DorteVan
                             }
                         }
                     }
-                }
             }
             catch (Exception Ex)
             {
