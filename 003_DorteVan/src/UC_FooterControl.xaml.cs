@@ -49,6 +49,7 @@ namespace DorteVan
         public bool searchProcessStarted = false;
         public bool isNextCharacterType = false;
         Thread lthrThread;
+        private bool ysnLogoutRaised = false;
 
         /// <summary>
         /// Assign this before any handler runs. Most handlers dereference it without a check; only
@@ -165,6 +166,7 @@ namespace DorteVan
                 // This stays true until the deferred cleanup or OnLogoutResponse sets it back to
                 // false.
                 MainFrameControl.isInLogoutProcess = true;
+                ysnLogoutRaised = false;
                 MainFrameControl.gridHeaderTabs.Visibility = Visibility.Collapsed;
                 MainFrameControl.LogoutUI("OK");
                 MainFrameControl.gridFooter.Visibility = Visibility.Collapsed;
@@ -176,6 +178,7 @@ namespace DorteVan
                 if (_logout != null)
                 {
                     _logout();
+                    ysnLogoutRaised = true;
                 }
             }
             catch (Exception ex)
@@ -257,7 +260,7 @@ namespace DorteVan
 
         /// <summary>
         /// This records the logged-out state in memory and in the saved user config, then raises
-        /// _logout.
+        /// _logout unless LogoutProcess has already raised it for this sign-out.
         /// </summary>
         void StartLogouUiChanges()
         {
@@ -278,7 +281,7 @@ namespace DorteVan
                     MainFrameControl.SyncTaskBarIconHandle = null;
                 }
 
-                if (_logout != null)
+                if (_logout != null && !ysnLogoutRaised)
                 {
                     _logout();
                 }
