@@ -2020,7 +2020,10 @@ namespace DorteVan
                 }
                 // Runs after the try block, so the message list is updated even when this list's
                 // update fails.
-                MainFrameControl.NotificationControlMessage.UpdateUserImage(id, imageurl, pDownloadImageFlag);
+                if (MainFrameControl.NotificationControlMessage != null)
+                {
+                    MainFrameControl.NotificationControlMessage.UpdateUserImage(id, imageurl, pDownloadImageFlag);
+                }
             }));
         }
 
