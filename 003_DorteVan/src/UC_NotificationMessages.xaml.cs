@@ -50,9 +50,8 @@ namespace DorteVan
         object lockMouseEnter = new object();
         string request = string.Empty;
         /// <summary>
-        /// Guards only RefreshList; the scroll path calls GetData without checking it. The response
-        /// handler, UnblockUI and any caught fetch error clear it, and it is also cleared six
-        /// seconds after each refresh starts.
+        /// Guards RefreshList and the scroll path. The response handler, UnblockUI and any caught
+        /// fetch error clear it, and it is also cleared six seconds after each fetch starts.
         /// </summary>
         private bool fetchingIsInProgress = false;
         object lockTheard = new object();
@@ -236,10 +235,12 @@ namespace DorteVan
             if (scrollViewer != null && ((scrollViewer.VerticalOffset == scrollViewer.ScrollableHeight && scrollViewer.VerticalOffset != 0 && scrollViewer.ScrollableHeight != 0)|| scrollViewer.VerticalOffset == scrollViewer.ScrollableHeight - 1))
             {
                 // NoMore stops paging once the server reports no further rows.
-                if (NotificationControlCollection != null && !NoMore)
+                if (NotificationControlCollection != null && !NoMore && !fetchingIsInProgress)
                 {
                     lblFetching.Visibility = Visibility.Visible;
-                    // Unlike RefreshList, this path neither checks nor sets fetchingIsInProgress.
+                    // Like RefreshList, this path checks and sets fetchingIsInProgress.
+                    fetchingIsInProgress = true;
+                    Task.Delay(6000).ContinueWith(t => ResetRefresh());
                     GetData();
                 }
             }
