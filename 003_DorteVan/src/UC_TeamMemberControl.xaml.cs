@@ -116,7 +116,7 @@ namespace DorteVan
                         Valid = false;
                     }
                     // In a default group, members with role "S" also get no menu.
-                    if (activeUser.user_role == "S" && teamMemberWindow.IsDefaultGroup)
+                    if (activeUser.user_role == "S" && teamMemberWindow != null && teamMemberWindow.IsDefaultGroup)
                     {
                         Valid = false;
                     }
@@ -426,10 +426,13 @@ namespace DorteVan
             {
                 DorteVan.Data.UserData userObject = this.DataContext as DorteVan.Data.UserData;
 
-                // The window is disabled and the spinner shown while the request runs. This needs
-                // the TeamMemberWindow constructor, since the window is used directly.
-                teamMemberWindow.IsEnabled = false;
-                teamMemberWindow.circularProgressBar.Visibility = System.Windows.Visibility.Visible;
+                // The window is disabled and the spinner shown while the request runs. Skipped when
+                // the control was built without a TeamMemberWindow.
+                if (teamMemberWindow != null)
+                {
+                    teamMemberWindow.IsEnabled = false;
+                    teamMemberWindow.circularProgressBar.Visibility = System.Windows.Visibility.Visible;
+                }
 
                 // Taken from the header: "REMOVE ADMIN PRIVILEGES" sends "B", anything else sends
                 // "G". So a "G" member is made "B" and a "B" member is made "G".
@@ -447,6 +450,8 @@ namespace DorteVan
 
                 Thread thread = new Thread(() =>
                 {
+                  try
+                  {
                     FenroDorJsonConnector json = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
                     string strJsonErrorMessage = json.MemberAdminRightsChanges(conversationId, userObject.id, Setting);
                     if (strJsonErrorMessage != string.Empty)
@@ -477,8 +482,21 @@ namespace DorteVan
                         }
                         // Runs on the background thread after any non-empty reply, success or
                         // error. An empty reply skips the refresh.
-                        teamMemberWindow.Refresh();
+                        if (teamMemberWindow != null)
+                        {
+                            teamMemberWindow.Refresh();
+                        }
                     }
+                    else
+                    {
+                        RestoreTeamMemberWindow();
+                    }
+                  }
+                  catch (Exception threadEx)
+                  {
+                      Helper.WriteToLogFile("mnuAdminChangesGroup_Click " + threadEx.Message.ToString(), LoggingLevel.Error, null, true);
+                      RestoreTeamMemberWindow();
+                  }
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
@@ -487,6 +505,18 @@ namespace DorteVan
             {
                 Helper.WriteToLogFile("mnuAdminChangesGroup_Click " + ex.Message.ToString(), LoggingLevel.Error, null, true);
             }
+        }
+
+        private void RestoreTeamMemberWindow()
+        {
+            this.Dispatcher.BeginInvoke(new System.Action(() =>
+            {
+                if (teamMemberWindow != null)
+                {
+                    teamMemberWindow.IsEnabled = true;
+                    teamMemberWindow.circularProgressBar.Visibility = System.Windows.Visibility.Collapsed;
+                }
+            }));
         }
     }
 }
