@@ -51,7 +51,10 @@ namespace DorteVan
 
         ~UC_TeamMemberList()
         {
-            Dispose();
+            if (CheckAccess())
+            {
+                Dispose();
+            }
         }
 
         /// <summary>
