@@ -673,6 +673,8 @@ namespace DorteVan
         /// </summary>
         internal void ClearMentionsData()
         {
+            try
+            {
             // Rewrites the stored account with every field unchanged except cookie and session,
             // which come from the now-empty Constants. CurrentSite is then reloaded from that
             // rewritten document.
@@ -711,6 +713,11 @@ namespace DorteVan
                 mainFrame.MentionTags.Rows.Clear();
                 mainFrame.MentionTags.Clear();
                 mainFrame.MentionTags = null;
+            }
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("UpdateUI_Login_Logout.cs ClearMentionsData= " + ex.Message, LoggingLevel.Level2);
             }
         }
 
