@@ -101,7 +101,7 @@ namespace DorteVan.WPFWindow
         {
             // Accounts marked auto-destruct have the download folder deleted before the app shuts
             // down.
-            if (SeldaTra.DocUserConfig.document.IsAutoDestructAccount)
+            if (SeldaTra.DocUserConfig.document != null && SeldaTra.DocUserConfig.document.IsAutoDestructAccount)
             {
                 SeldaTra.Helper.DeleteDownloadFolder(SeldaTra.Constants.STR_DEFAULT_DOWNLOAD_LOCATION);
             }
