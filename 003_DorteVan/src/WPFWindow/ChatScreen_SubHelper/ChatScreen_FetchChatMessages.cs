@@ -198,7 +198,7 @@ namespace DorteVan.WPFWindow.ChatScreen_SubHelper
 
                                 this.chatScreen.conversation.messageList.Clear();
                                 this.chatScreen.conversation.messageListDictionary.Clear();
-                                this.chatScreen.Dispatcher.BeginInvoke(new Action(() =>
+                                this.chatScreen.Dispatcher.Invoke(new Action(() =>
                                 {
                                     try
                                     {
