@@ -38,9 +38,13 @@ namespace DorteVan.WPFWindow.ChatScreen_SubHelper
                             site_url = "https://" + site_url;
                         }
                         string URL = string.Empty;
-                        // The bar opens with the placeholder "Search", which is not empty. Unless
-                        // the user edits it, that placeholder is sent as q.
+                        // The bar opens with the placeholder "Search", which is not empty. While
+                        // it is still shown, it is treated as no query.
                         string qString = this.chatScreen.txtSearch.Text;
+                        if (qString == "Search" && this.chatScreen.txtSearch.Foreground == Brushes.Gray)
+                        {
+                            qString = string.Empty;
+                        }
                         // One-to-one chats are addressed by userID and group chats by conversation
                         // id. Any other type leaves URL empty, so Process.Start throws and the
                         // inner catch logs it.
