@@ -63,10 +63,10 @@ namespace DorteVan.WPFWindow
                         chatScreen.Dispatcher.Invoke(new UpdaterDelegate(delegate
                         {
                             // With no "integrations" table, the empty list is shown only if the
-                            // raw response still names it. Otherwise the progress bar stays up.
+                            // raw response still names it. Otherwise the list stays hidden.
+                            progressBar.Visibility = Visibility.Collapsed;
                             if (deleteFileResponse.Contains("integrations"))
                             {
-                                progressBar.Visibility = Visibility.Collapsed;
                                 gridIntegration.Visibility = Visibility.Visible;
                             }
                         }));
@@ -87,6 +87,7 @@ namespace DorteVan.WPFWindow
                         // again.
                         if (SuccessorErrormsg != string.Empty)
                         {
+                            progressBar.Visibility = Visibility.Collapsed;
                             chatScreen.gridChatMessage.Visibility = Visibility.Visible;
                             chatScreen.txtChatMessage.Text = SuccessorErrormsg;
                             chatScreen.ChatMessageGridHideTimer.Start();
@@ -101,6 +102,10 @@ namespace DorteVan.WPFWindow
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("Intergrations.cs GetInterations :: " + ex.Message, LoggingLevel.LoginError, null, true);
+                Dispatcher.BeginInvoke(new UpdaterDelegate(delegate
+                {
+                    progressBar.Visibility = Visibility.Collapsed;
+                }));
             }
         }
         #endregion
