@@ -232,6 +232,16 @@ namespace DorteVan.WPFWindow
                         MainFrameControl.CreateSyncFolderListForExplorerOperationUsingDataSet(ldsListData);
 
                         DataTable tblchildren = ldsListData.Tables["children"];
+                        if (tblchildren == null)
+                        {
+                            MainFrameControl.Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                this.Cursor = Cursors.Arrow;
+                                ShowDispatcherMsg("No Folders Found", true);
+                            }));
+                            requestData.nullifySoldaFenDataObject(requestData);
+                            return;
+                        }
                         // The column must exist before CreateHierarchyForFolderPath marks rows.
                         tblchildren.Columns.Add("isExpanded", typeof(bool));
 
@@ -956,10 +966,11 @@ namespace DorteVan.WPFWindow
                     foreach (string str in tempMangoappsSyncFolderList.Keys)
                     {
                         // Each dropped folder gets a tag. It is "ChildFolderSelected" when a
-                        // longer selected path contains it, meaning a subfolder stays selected. It
-                        // is "RootFolderSelected" when it contains a shorter selected path,
-                        // meaning a parent is selected. Otherwise it is empty. Example: dropped
-                        // "/A" with "/A/B" selected becomes "ChildFolderSelected".
+                        // selected path lies under it, meaning a subfolder stays selected. It is
+                        // "RootFolderSelected" when it lies under a selected path, meaning a
+                        // parent is selected. Otherwise it is empty. Example: dropped "/A" with
+                        // "/A/B" selected becomes "ChildFolderSelected", but with "/AB" selected
+                        // it stays empty.
                         childFolderSelected = checkChildFolderSelected(str,selectedList);
 
                         if (!childFolderSelected)
@@ -1134,9 +1145,9 @@ namespace DorteVan.WPFWindow
             foreach (DataRow dr in selectedList.Rows)
             {
                 strRemotePath = dr["path"].ToString().ToUpper();
-                // The match is case-insensitive containment in either direction, and the lengths
+                // The match is a case-insensitive ancestor path in either direction, and the lengths
                 // must differ. Equal paths never count as parent or child.
-                if (pstrKey.ToUpper().Contains(strRemotePath.ToUpper()) && strRemotePath.Length < pstrKey.Length)
+                if (pstrKey.ToUpper().StartsWith(strRemotePath.TrimEnd('/') + "/") && strRemotePath.Length < pstrKey.Length)
                 {
                     folderSelected = true;
                     break;
@@ -1153,7 +1164,7 @@ namespace DorteVan.WPFWindow
             foreach (DataRow dr in selectedList.Rows)
             {
                 strRemotePath = dr["path"].ToString().ToUpper();
-                if (strRemotePath.ToUpper().Contains(pstrKey.ToUpper()) && strRemotePath.Length > pstrKey.Length)
+                if (strRemotePath.StartsWith(pstrKey.ToUpper().TrimEnd('/') + "/") && strRemotePath.Length > pstrKey.Length)
                 {
                     folderSelected = true;
                     break;
@@ -1258,7 +1269,7 @@ namespace DorteVan.WPFWindow
 
             foreach (string str in FileUtilities.FenrodorSyncedFolderList.Keys)
             {
-                if (str.ToUpper().Contains(pstrKey.ToUpper()) && str.Length > pstrKey.Length)
+                if (str.ToUpper().StartsWith(pstrKey.ToUpper().TrimEnd('/') + "/") && str.Length > pstrKey.Length)
                 {
                     folderSelected = true;
                     break;
@@ -1704,7 +1715,7 @@ namespace DorteVan.WPFWindow
 
             foreach (string str in FileUtilities.FenrodorSyncedFolderList.Keys)
             {
-                if (pstrKey.ToUpper().Contains(str.ToUpper()) && str.Length < pstrKey.Length)
+                if (pstrKey.ToUpper().StartsWith(str.ToUpper().TrimEnd('/') + "/") && str.Length < pstrKey.Length)
                 {
                     folderSelected = true;
                     break;
