@@ -65,6 +65,7 @@ namespace DorteVan.WPFWindow.Sync_SubHelper
 
 
                             }
+                            lastRefreshQuery = atLastRefreshQuery;
                             DataRow[] atLastRefreshRows = SeldaTra.Constants.FENRODORSYNC_ACTIVITY.Select(atLastRefreshQuery);
                             // Select can return no rows, and CopyToDataTable throws on an empty
                             // sequence, so the empty table is kept instead.
@@ -98,6 +99,7 @@ namespace DorteVan.WPFWindow.Sync_SubHelper
 
 
         DataTable mdtSyncDirectoryListing = null;
+        private string lastRefreshQuery = null;
 
         public DataTable GetNRowsFromDataTable(DataTable MainDataTable, DataTable ListboxDataTable, int startRow, int EndRow, ListBox TabListbox)
         {
@@ -456,11 +458,13 @@ namespace DorteVan.WPFWindow.Sync_SubHelper
                 int StartRow = 0;
                 int EndRow = 0;
                     DataTable ListboxDataTable = null;
+                    string nextPageQuery = null;
                     syncSummaryHistoryWindow.MainFrameControl.Dispatcher.Invoke(new Action(() =>
                     {
                         try
                         {
                             ListboxDataTable = TabListbox.DataContext as DataTable;
+                            nextPageQuery = lastRefreshQuery ?? syncSummaryHistoryWindow.MainFrameControl.fileSyncControl.GetQuery();
                         }
                         catch (Exception ex)
                         {
@@ -471,16 +475,14 @@ namespace DorteVan.WPFWindow.Sync_SubHelper
 
                     // The shared activity table is locked while its rows are selected and copied,
                     // the same lock CreateDataTable takes.
+                    DataTable TabSelectedMainDataTable = null;
                     lock (SeldaTra.Constants.FENRODORSYNC_ACTIVITY)
                     {
 
-                        DataTable TabSelectedMainDataTable = null;
-                        syncSummaryHistoryWindow.MainFrameControl.Dispatcher.Invoke(new Action(() =>
-                        {
                             try
                             {
                                 DataTable dt = new DataTable();
-                                DataRow[] dr = SeldaTra.Constants.FENRODORSYNC_ACTIVITY.Select(syncSummaryHistoryWindow.MainFrameControl.fileSyncControl.GetQuery());
+                                DataRow[] dr = SeldaTra.Constants.FENRODORSYNC_ACTIVITY.Select(nextPageQuery);
                                 if (dr != null && dr.Length > 0)
                                     dt = dr.CopyToDataTable();
                                 TabSelectedMainDataTable = dt;
@@ -490,7 +492,7 @@ namespace DorteVan.WPFWindow.Sync_SubHelper
 
                                 Helper.WriteToLogFile("UC_FileSyncSummary.cs  GetScrollNextData Ex2_" + ex.Message);
                             }
-                        }));
+                    }
                         if (TabSelectedMainDataTable != null)
                         {
                             lock (ListboxDataTable)
@@ -532,7 +534,6 @@ namespace DorteVan.WPFWindow.Sync_SubHelper
                                 }
                             }
                         }
-                    }
             }
             catch (Exception ex)
             {
@@ -871,12 +872,10 @@ namespace DorteVan.WPFWindow.Sync_SubHelper
                 if (SyncFilterOnFolder != "All Synced Folders" && SeldaTra.Constants.FENRODORSYNC_ACTIVITY != null && SeldaTra.Constants.FENRODORSYNC_ACTIVITY.Columns != null && SeldaTra.Constants.FENRODORSYNC_ACTIVITY.Columns.Contains("path"))
                 {
                     // The trailing backslash keeps a folder such as "Docs" from also matching
-                    // "Docs2". LIKE wildcards are escaped first, and quotes are doubled afterwards
+                    // "Docs2". EscapeLikeValueString escapes the LIKE wildcards and doubles quotes
                     // for the string literal.
                     string searchFilter = SyncFilterOnFolder + "\\";
                     searchFilter = syncSummaryHistoryWindow.MainFrameControl.fileSyncControl.EscapeLikeValueString(searchFilter);
-
-                    searchFilter = searchFilter.Replace("'", "''");
 
                     Filterquery = "path like '" + searchFilter + "*'";
                 }
