@@ -147,17 +147,21 @@ namespace DorteVan
                         else
                         {
                             Error();
+                            this.IsEnabled = true;
                         }
                     }
                 }
                 else
                 {
                     SeldaTra.ConnectorHelper.ShowMessage("Empty query, Please try again.", "OfficeChat", "OK", "Error", this, "", false, false, false);
+                    this.IsEnabled = true;
                 }
             }
             catch (Exception ex)
             {
                 Error();
+                this.txtpleasewait.Visibility = Visibility.Collapsed;
+                this.IsEnabled = true;
             }
         }
 
@@ -166,7 +170,7 @@ namespace DorteVan
             try
             {
 
-                Regex regex = new Regex(@"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z");
+                Regex regex = new Regex(@"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase);
                 if (email.Length > 0 && regex.IsMatch(email))
                 {
                     return true;
