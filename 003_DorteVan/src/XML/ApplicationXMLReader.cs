@@ -61,8 +61,11 @@ namespace DorteVan.XML
         public static Dictionary<string, string> ReteriveDictionaryFromXML(string filePath)
         {
             Dictionary<string, string> executedMacroCommandDictionary = new Dictionary<string, string>();
-            XmlReader reader = XmlReader.Create(filePath);
-            XDocument xmlDocument = XDocument.Load(reader);
+            XDocument xmlDocument;
+            using (XmlReader reader = XmlReader.Create(filePath))
+            {
+                xmlDocument = XDocument.Load(reader);
+            }
 
             foreach (var xmlElement in xmlDocument.Root.Descendants())
             {
