@@ -250,7 +250,7 @@ namespace DorteVan
                 try
                 {
                     TabItem tabItem = chatScreen.Parent as TabItem;
-                    TabScreenHeader txtTabHeader = tabItem.Header as TabScreenHeader;
+                    TabScreenHeader txtTabHeader = tabItem != null ? tabItem.Header as TabScreenHeader : null;
                     if (chatScreen.conversation.has_default_photo == false && txtTabHeader != null && chatScreen.txtuserorgroupname != string.Empty)
                     {
                         imgUser.Source = txtTabHeader.imgchatUserPhoto.Source;
@@ -481,8 +481,8 @@ namespace DorteVan
                         var doc = JsonConvert.DeserializeXmlNode(responce, "root");
 
                         XmlElement root = doc.DocumentElement;
-                        var nodeStatus = root["SUCCESS"].InnerText;
-                        string imageURL = root["IMG_URL"].InnerText;
+                        var nodeStatus = root["SUCCESS"] != null ? root["SUCCESS"].InnerText : string.Empty;
+                        string imageURL = root["IMG_URL"] != null ? root["IMG_URL"].InnerText : string.Empty;
                         // The server sends SUCCESS as the lowercase text "true". Any other value
                         // falls through to the error handling.
                         if (nodeStatus == "true")
@@ -735,6 +735,14 @@ namespace DorteVan
                                 this.Close();
                             }
 
+                        }), DispatcherPriority.Background, null);
+                    }
+                    else
+                    {
+                        this.Dispatcher.BeginInvoke((Action)(() =>
+                        {
+                            gridAction.IsEnabled = true;
+                            ProgressBarUpload.Visibility = Visibility.Collapsed;
                         }), DispatcherPriority.Background, null);
                     }
 
