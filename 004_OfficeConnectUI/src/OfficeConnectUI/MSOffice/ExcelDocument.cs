@@ -63,6 +63,7 @@ namespace OfficeConnectUI.MSOffice
 
             Microsoft.Office.Interop.Excel.Application application = null;
             Microsoft.Office.Interop.Excel.Workbook workbook = null;
+            string stpath = string.Empty;
 
             try
             {
@@ -82,7 +83,7 @@ namespace OfficeConnectUI.MSOffice
                     mblnIsSaveRibbonClicked = false;
 
                     application.DisplayAlerts = false;
-                    string stpath = string.Empty;
+                    stpath = string.Empty;
                     // This keeps the folder of LocalFileURL, up to and including its last
                     // backslash. For example, "C:\A\B\Book.xlsx" gives "C:\A\B\".
                     stpath = base.mobjProperties.LocalFileURL.ToString().Trim().Remove(base.mobjProperties.LocalFileURL.ToString().Trim().LastIndexOf('\\') + 1);
@@ -101,6 +102,7 @@ namespace OfficeConnectUI.MSOffice
                     workbook.ExportAsFixedFormat(XlFixedFormatType.xlTypeXPS, pstrTempXPS, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
                     workbook.Close(Missing.Value, Missing.Value, Missing.Value);
+                    workbook = null;
                     // The incoming file is consumed here and is deleted once the preview has been
                     // written.
                     File.Delete(pobjFileToOpen.ToString());
@@ -116,6 +118,26 @@ namespace OfficeConnectUI.MSOffice
                 {
                     // Any failure is logged and reported as false to the caller.
                     Helper.WriteToLogFile("ExcelDocument.cs -  Preview " + exception.Message + ": :" + exception.StackTrace, LoggingLevel.ErrorLevel, null, isProduction: true);
+                    try
+                    {
+                        if (workbook != null)
+                        {
+                            workbook.Close(false, Missing.Value, Missing.Value);
+                        }
+                        if (application != null)
+                        {
+                            application.DisplayAlerts = true;
+                            application.Quit();
+                        }
+                        if (stpath != string.Empty && File.Exists(stpath.Trim()))
+                        {
+                            File.Delete(stpath.Trim());
+                        }
+                    }
+                    catch (Exception cleanupException)
+                    {
+                        Helper.WriteToLogFile("ExcelDocument.cs -  Preview " + cleanupException.Message + ": :" + cleanupException.StackTrace, LoggingLevel.ErrorLevel, null, isProduction: true);
+                    }
                     return false;
                 }
             }
@@ -357,6 +379,7 @@ namespace OfficeConnectUI.MSOffice
                 workbook = application.Workbooks.Open(pobjFileToOpen, value, value2, value, value, value, true, value, value, true, value, value, value, value, value);
 
                 workbook.MergeWorkbook(strFileCopyPath);
+                workbook.Save();
                 base.mobjProperties.isOpenAfterMerge = true;
                 // The user's workbook must be closed before its file on disk can be deleted and
                 // replaced.
