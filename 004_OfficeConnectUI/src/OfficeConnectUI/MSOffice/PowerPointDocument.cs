@@ -148,7 +148,7 @@ namespace OfficeConnectUI.MSOffice
                 Helper.WriteToLogFile("PowerPointDocument.cs -  Save end", LoggingLevel.Debug);
             }
 
-            return true;
+            return false;
 
 
         }
