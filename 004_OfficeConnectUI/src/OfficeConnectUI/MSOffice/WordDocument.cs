@@ -60,13 +60,13 @@ namespace OfficeConnectUI.MSOffice
 
                         if (docClosed != null)
                         {
-                            if (((WordApplication)mobjApplication).CurrentDocument.mobjProperties != null && ((WordApplication)mobjApplication).CurrentDocument.mobjProperties.isChecked)
+                            if (docClosed.mobjProperties != null && docClosed.mobjProperties.isChecked)
                             {
                                 // Unlock only when the lock holder id matches the site id, so a
                                 // lock held by someone else is left alone.
-                                if (((WordApplication)mobjApplication).CurrentDocument.mobjProperties.CheckedOutUser.id.ToString() == ((WordApplication)mobjApplication).CurrentDocument.mobjProperties.objSite.ID)
+                                if (docClosed.mobjProperties.CheckedOutUser.id.ToString() == docClosed.mobjProperties.objSite.ID)
                                 {
-                                    ((WordApplication)mobjApplication).CurrentDocument.UnLockDocument(false, false);
+                                    docClosed.UnLockDocument(false, false);
                                 }
                             }
 
