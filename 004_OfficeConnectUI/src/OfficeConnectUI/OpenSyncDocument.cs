@@ -227,6 +227,11 @@ namespace OfficeConnectUI
                                 catch (Exception ex)
                                 {
                                     Helper.WriteToLogFile("DownloadFile from SYNC Thread officeplugin" + ex.Message + "::" + ex.StackTrace, LoggingLevel.Error);
+                                    currentDispatcher.Invoke(new UpdaterDelegate(delegate
+                                    {
+                                        mobjProgressBarWindow.IsCloseEnable = true;
+                                        mobjProgressBarWindow.Close();
+                                    }), null);
                                 }
                             }));
 
