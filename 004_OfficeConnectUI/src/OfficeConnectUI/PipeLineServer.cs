@@ -33,6 +33,8 @@ namespace OfficeConnectUI
 
                 while (true)
                 {
+                    try
+                    {
                     pipeServer.WaitForConnection();
 
                     do
@@ -53,6 +55,14 @@ namespace OfficeConnectUI
                             Invoke(messageBuilder.ToString());
                     } while (bytesRead != 0);
                     pipeServer.Disconnect();
+                    }
+                    catch (IOException ex)
+                    {
+                        Helper.WriteToLogFile("createPipeServer = " + ex.Message, LoggingLevel.Error);
+                        decoder.Reset();
+                        pipeServer.Dispose();
+                        pipeServer = new NamedPipeServerStream(Constants.FENRODORSERVERPLUGINPIPE + Process.GetCurrentProcess().SessionId, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                    }
                 }
             }
             catch (Exception ex)
