@@ -204,6 +204,24 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void PowerPointSave_WhoseFolderIsGone_AnswersFalse()
+        {
+            using (var temp = new TempAppData())
+            {
+                string folder = temp.Root + "\\Docs";
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(folder + "\\slides.pptx", "slides");
+                var addin = new ThisAddIn();
+                addin.OnConnection(new Microsoft.Office.Interop.PowerPoint.Application());
+                addin.mobjApplication.Open(folder + "\\slides.pptx", new DocumentProperties { ID = "7", FileName = "slides.pptx", LocalFileURL = folder + "\\slides.pptx", LastFolderID = "9", VersionNo = "2", objSite = new SiteOffice { Name = "site" } });
+                Directory.Delete(folder, true);
+                BackgroundWorker worker = null;
+
+                Assert.False(addin.mobjApplication.CurrentDocument.Save("", "", new SiteOffice { Name = "site" }, ref worker));
+            }
+        }
+
+        [Fact]
         public void WordSave_WritesDatedCopy_AndSendsUploadFileToDesktopProgram()
         {
             using (var temp = new TempAppData())
