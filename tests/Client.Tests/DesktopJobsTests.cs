@@ -277,5 +277,24 @@ namespace Client.Tests
                 Constants.FENRODOR_APPDATA_PATH = appData;
             }
         }
+
+        [Fact]
+        public void Database_MovingTheSyncFolder_LeavesAFolderWithALongerNameAlone()
+        {
+            string appData = Constants.FENRODOR_APPDATA_PATH;
+            using (var temp = new TempAppData())
+            try
+            {
+                Constants.FENRODOR_APPDATA_PATH = Path.GetDirectoryName(Helper.GetFenroDorDataPath());
+                DatabaseManager.AddToIgnoreDB(new List<string> { "C:\\Sync\\a.txt", "C:\\SyncOld\\b.txt" });
+                // As ChangeSyncConfigurePath rewrites the stored paths once the folder is moved.
+                DatabaseManager.ChangeConfigPathProcessForDB("C:\\Sync", "C:\\Sync", "D:\\Sync");
+                Assert.Equal(new[] { "C:\\SyncOld\\b.txt", "D:\\Sync\\a.txt" }, StoredPaths());
+            }
+            finally
+            {
+                Constants.FENRODOR_APPDATA_PATH = appData;
+            }
+        }
     }
 }
