@@ -175,8 +175,8 @@ namespace DorteVan
             }
             catch (Exception ex)
             {
-                // After an exception Isdownloadsuccess is false, but completion still runs and
-                // looks only at whether the file exists.
+                // After an exception Isdownloadsuccess is false. Completion still runs and looks
+                // at it along with whether the file exists.
                 Isdownloadsuccess = false;
                 Helper.WriteToLogFile("DownlodChatShareImage DowORK ex::" + ex.Message, LoggingLevel.Debug, null, true);
             }
@@ -224,9 +224,9 @@ namespace DorteVan
                     try
                     {
                      
-                        // Whether to play and cache depends only on DestiPath existing, not on
-                        // Isdownloadsuccess.
-                        if (File.Exists(DestiPath))
+                        // Whether to play and cache depends on Isdownloadsuccess and on DestiPath
+                        // existing.
+                        if (Isdownloadsuccess && File.Exists(DestiPath))
                         {
                             uC_ChatSendMessageControl.PlayVideo(DestiPath);
                             
@@ -240,6 +240,13 @@ namespace DorteVan
                                     
                                 }
                            
+                        }
+                        else
+                        {
+                            uC_ChatSendMessageControl.FilegridMoreMenuImage.Visibility = System.Windows.Visibility.Visible;
+                            uC_ChatSendMessageControl.SendProgressBar.Visibility = System.Windows.Visibility.Collapsed;
+                            uC_ChatSendMessageControl.imgVideoPlay.Visibility = System.Windows.Visibility.Visible;
+                            uC_ChatSendMessageControl.imageProgressBar.Visibility = System.Windows.Visibility.Collapsed;
                         }
                         
 
