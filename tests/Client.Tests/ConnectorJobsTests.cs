@@ -152,6 +152,21 @@ namespace Client.Tests
             }
         }
 
+        /// <summary>The compose window's team update (postNewFeed_grouporProj); its post is queued with no answer event, so the team feed is read until it shows.</summary>
+        [Fact]
+        public void TeamUpdate_WithAWindowsPath_ReachesTheTeamFeedUnchanged()
+        {
+            using (var env = new ServiceEnv())
+            {
+                env.LogIn("ann@corp.example", "pw-ann");
+                FenroDorJsonConnector connector = env.Connector();
+                connector.postNewFeed_grouporProj(string.Empty, "Notes are in C:\\share\\plan.docx", "team", "459576", string.Empty, "False");
+                for (int i = 0; i < 100 && env.Service.TeamFeed("459576").Count == 0; i++)
+                    System.Threading.Thread.Sleep(100);
+                Assert.Equal("Notes are in C:\\share\\plan.docx", (string)Assert.Single(env.Service.TeamFeed("459576"))["body"]);
+            }
+        }
+
         /// <summary>checkForClientUpdates stops at its WMI read of the MAC address under Mono, so its request is sent here as it sends it.</summary>
         private static RequestData CheckForUpgrade(ServiceEnv env, string version)
         {
