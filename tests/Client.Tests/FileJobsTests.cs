@@ -110,6 +110,23 @@ namespace Client.Tests
             }
         }
 
+        /// <summary>OfficeDocumentDownload's download of a file whose URL carries its version first in the query (the stand-in serves the bytes at its setup path).</summary>
+        [Fact]
+        public void Download_OfAURLWithTheVersionFirstInItsQuery_SavesTheFile_AndReadsTheVersion()
+        {
+            using (var env = new ServiceEnv())
+            {
+                env.LogIn("ann@corp.example", "pw-ann");
+                env.Service.OfferUpgrade("2.5.0.0", LocalFile(env, "Budget.xlsx", "v3 bytes"));
+                string saved = Path.Combine(env.Temp.Root, "Budget (downloaded).xlsx");
+                BackgroundWorker worker = Worker();
+                int version;
+                Assert.Equal(string.Empty, env.Connector().DownloadFile(env.Url + "/setup/Budget.xlsx?file_version_no=3", saved, out version, ref worker));
+                Assert.Equal(3, version);
+                Assert.Equal("v3 bytes", File.ReadAllText(saved));
+            }
+        }
+
         /// <summary>FenroDorSyncSetupWindow.AddChildFoldersToDataSet's read of a PROPFIND answer.</summary>
         private static DataSet Propfind(FenroDorJsonConnector connector, string path)
         {
