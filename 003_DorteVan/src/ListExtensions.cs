@@ -30,7 +30,7 @@ namespace DorteVan
     /// <summary>
     /// Holds extension methods.
     /// </summary>
-    internal static class Extensions_c
+    internal static class ListExtensions
     {
         /// <summary>
         /// Returns a new List&lt;T&gt; that holds Clone() of every item, whatever the concrete type
