@@ -1,98 +1,71 @@
 namespace DorteVan.Data
 {
     /// <summary>
-    /// Field names mirror the JSON keys, so renaming a field stops it from being read or written.
+    /// A chat message as the program shows and passes it on: from the server's JSON, from a push
+    /// message or typed by the user. Text fields start empty, never null.
     /// </summary>
-    public class JSONMessageData
+    public class MessageData : System.ICloneable
     {
-        /// <summary>
-        /// Starts with an empty attachment, so a reply without an attachment field still leaves it
-        /// non-null.
-        /// </summary>
-        public JSONMessageData()
+        public MessageData Clone()
         {
-            attachment = new JSONAttachmentData();
+            return (MessageData)MemberwiseClone();
         }
-        //information that should be used in "send_message" call - [start]
-        public string user_name;
-        public string user_id;
-        public string custom_presence;
-        public string message;
-        public string message_type;
-        public string message_sub_type;
-        public string created_at;
-        public string updated_at;
-        public string to_user_name;
-        public string platform;
-        public string team_id;
-        public string team_name;
-        public string is_team_chat;
-        public JSONAttachmentData attachment;
 
-        //information that should be used in "send_message" call - [end]
-        public string msg_delivery_status;
-
-        // expert : Receive Messages When Offline
-        public string is_ack_required;
-        // expert : Acknowledge Messages
-        public string ack_type; // what type of Ack
-        /// <summary>
-        /// Flags and counts are kept as strings; callers parse them and get null when the key is
-        /// absent.
-        /// </summary>
-        public string is_acked;
-        public string conversation_members_count;
-        public string workflow_participants_count;
-        public string external_image_url;
-        public string external_title;
-    }
-
-    public class MSResponseMessages
-    {
-        public MSResponseMessages()
+        object System.ICloneable.Clone()
         {
-            // Empty rather than null when the reply has no messages.
-            messages = new System.Collections.Generic.List<JSONMessageData>();
+            return Clone();
         }
-        public System.Collections.Generic.List<JSONMessageData> messages;
-    }
-    public class MSResponse
-    {
-        public MSResponse()
-        {
-            ms_response = new MSResponseMessages();
-        }
-        public MSResponseMessages ms_response;
-    }
 
-    public class JSONAttachmentData
-    {
-        public string id = string.Empty;
-        public string filename;
-        public string content_type;
-        public string short_url;
-        public string mlink;
-        public string preview_url2;
-        public string size;
-        public string video_url;
+        public string msgID { get; set; } = string.Empty;
+        public string id { get; set; } = string.Empty;
+        public string type { get; set; } = string.Empty;
+        public string subType { get; set; } = string.Empty;
+        public string contentType { get; set; } = string.Empty;
+        public string message_sub_type { get; set; } = string.Empty;
+        public string body { get; set; } = string.Empty;
+        public string from { get; set; } = string.Empty;
+        public string to { get; set; } = string.Empty;
+        public string userName { get; set; } = string.Empty;
+        public string userImage { get; set; } = string.Empty;
+        public string convName { get; set; } = string.Empty;
+        public string groupImage { get; set; } = string.Empty;
+        public string jid { get; set; } = string.Empty;
+        public string guid { get; set; } = string.Empty;
+        public string platform { get; set; } = string.Empty;
+        public string count { get; set; } = string.Empty;
+        public string isRealUser { get; set; } = string.Empty;
+        public string otherUserId { get; set; } = string.Empty;
+        public string otherUserName { get; set; } = string.Empty;
+        public string addedUserIds { get; set; } = string.Empty;
+        public string removedUserIds { get; set; } = string.Empty;
+        public string muteEndTime { get; set; } = string.Empty;
+        public string msg_delivery_status { get; set; } = string.Empty;
+        public string is_ack_required { get; set; } = string.Empty;
+        public string ack_type { get; set; } = string.Empty;
+        public string is_acked { get; set; } = string.Empty;
+        public string is_team_chat { get; set; } = string.Empty;
+        public string conversation_members_count { get; set; } = string.Empty;
+        public string workflow_participants_count { get; set; } = string.Empty;
+        public string attachmentId { get; set; } = string.Empty;
+        public string attachmentName { get; set; } = string.Empty;
+        public string contentId { get; set; } = string.Empty;
+        public string size { get; set; } = string.Empty;
+        public string download_url { get; set; } = string.Empty;
+        public string preview_small { get; set; } = string.Empty;
+        public string preview_medium { get; set; } = string.Empty;
+        public string videoURL { get; set; } = string.Empty;
+        public string videoURLMobile { get; set; } = string.Empty;
+        public string mlink { get; set; } = string.Empty;
+        public string error_code { get; set; } = string.Empty;
+        public string error_message { get; set; } = string.Empty;
+        public string hyper_action { get; set; } = string.Empty;
+        public string hyper_changeSet { get; set; } = string.Empty;
+        public bool isCompose { get; set; }
+        public bool isPaused { get; set; }
+        public bool isInactive { get; set; }
+        public int hyper_revision { get; set; }
+        public int hyper_from_offset { get; set; }
+        public int hyper_to_offset { get; set; }
+        public int hyper_delete_offset { get; set; }
     }
-
-    /// <summary>
-    /// Reply of /api/chats.json: the conversation and its members.
-    /// </summary>
-    public class MSResponseConversationData
-    {
-        public string group_id;
-        public string group_state;
-        public System.Collections.Generic.List<UserData> members = new System.Collections.Generic.List<UserData>();
-    }
-
-    /// <summary>
-    /// Reply of the members calls (GetMembersData).
-    /// </summary>
-    public class MSResponseMembersData
-    {
-        public System.Collections.Generic.List<UserData> members = new System.Collections.Generic.List<UserData>();
-    }
-
 }
