@@ -63,9 +63,9 @@ namespace DorteVan
 
             string url = mstrServerURL + "/api/users.json";
 
-            SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-            mgrc.mstrFormName = FormName;
-            string response = mgrc.GetResponse(POST_METHOD, post, out serverError, false);
+            SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+            loSoldaFen.mstrFormName = FormName;
+            string response = loSoldaFen.GetResponse(POST_METHOD, post, out serverError, false);
 
             return response;
         }
@@ -84,9 +84,9 @@ namespace DorteVan
                 // "true".
                 string url = mstrServerURL + "/api/domain/available.json?send_suspended=" + send_suspended;
 
-                SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-                mgrc.mstrFormName = FormName;
-                response = mgrc.GetResponse(POST_METHOD, post, out serverError, false).Trim();
+                SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+                loSoldaFen.mstrFormName = FormName;
+                response = loSoldaFen.GetResponse(POST_METHOD, post, out serverError, false).Trim();
             }
             catch (Exception ex)
             {
@@ -116,9 +116,9 @@ namespace DorteVan
 
                 string url = string.Format("{0}/api/domain/signup.json", mstrServerURL);
 
-                SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-                mgrc.mstrFormName = FormName;
-                response = mgrc.GetResponse(POST_METHOD, post, out serverError, false).Trim();
+                SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+                loSoldaFen.mstrFormName = FormName;
+                response = loSoldaFen.GetResponse(POST_METHOD, post, out serverError, false).Trim();
             }
             catch (Exception ex)
             {
@@ -146,9 +146,9 @@ namespace DorteVan
                 // Unlike the public string overload, this one sends no send_suspended parameter.
                 string url = mstrServerURL + "/api/domain/available.json";
 
-                SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-                mgrc.mstrFormName = FormName;
-                response = mgrc.GetResponse(POST_METHOD, post, out serverError, false).Trim();
+                SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+                loSoldaFen.mstrFormName = FormName;
+                response = loSoldaFen.GetResponse(POST_METHOD, post, out serverError, false).Trim();
                 // The match is case-insensitive and can be anywhere in the body, so a field value
                 // containing "error" also takes this branch. If no ms_errors.error can be read
                 // from it, nothing is parsed and null is returned.
@@ -197,9 +197,9 @@ namespace DorteVan
 
                     string url = string.Format("{0}/api/domain/signup.json", mstrServerURL);
 
-                    SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-                    mgrc.mstrFormName = FormName;
-                    response = mgrc.GetResponse(POST_METHOD, post, out serverError, false).Trim();
+                    SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+                    loSoldaFen.mstrFormName = FormName;
+                    response = loSoldaFen.GetResponse(POST_METHOD, post, out serverError, false).Trim();
                     // Same error handling as the domain check. A server error message becomes the
                     // exception text, and a body that fails to parse becomes the exception text
                     // itself. A body mentioning "error" without ms_errors.error returns null.
@@ -242,9 +242,9 @@ namespace DorteVan
 
             string url = string.Format("{0}/api/domain/available_domain_for_email.json", mstrServerURL);
 
-            SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-            mgrc.mstrFormName = FormName;
-            string response = mgrc.GetResponse(POST_METHOD, post, out serverError, false);
+            SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+            loSoldaFen.mstrFormName = FormName;
+            string response = loSoldaFen.GetResponse(POST_METHOD, post, out serverError, false);
             return response.Trim();
         }
 
@@ -253,11 +253,11 @@ namespace DorteVan
         {
             string url = string.Format("{0}/api/feeds/update_feed_settings.json", mstrServerURL);
 
-            SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-            mgrc.mstrFormName = FormName;
+            SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+            loSoldaFen.mstrFormName = FormName;
             TransactionType transactionType = TransactionType.ETransUpdateFeedSettings;
             // updateUI is set from flag, so it is true only when push is being turned on.
-            mgrc.updateUI = flag;
+            loSoldaFen.updateUI = flag;
             // push_on_desktop is sent as the string "true" or "false", not as a JSON boolean.
             string post = "{\"ms_request\":{\"transaction_id\":\"\", \"push_on_desktop\":\"true\"}}";
 
@@ -267,7 +267,7 @@ namespace DorteVan
             }
             // The request is queued and tagged ETransUpdateFeedSettings; this method always
             // returns an empty string, never the server reply.
-            mgrc.GetResponseUsingQueue(PUT_METHOD, post, serverError, transactionType, false);
+            loSoldaFen.GetResponseUsingQueue(PUT_METHOD, post, serverError, transactionType, false);
             return string.Empty;
         }
 
@@ -277,11 +277,11 @@ namespace DorteVan
 
             string post = "{\"ms_request\":{\"web_sync\":{\"attachment_id\":\"" + EscapeJsonValue(attachmentID) + "\",\"platform\":\"Windows\"}}}";
 
-            SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-            mgrc.mstrFormName = FormName;
+            SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+            loSoldaFen.mstrFormName = FormName;
             // Queued under ETransMarkFolderSynched with the platform fixed to Windows. The caller
             // gets an empty string, not the server reply.
-            mgrc.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransMarkFolderSynched, false);
+            loSoldaFen.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransMarkFolderSynched, false);
             return string.Empty;
         }
 
@@ -291,12 +291,12 @@ namespace DorteVan
 
             string post = string.Empty;
 
-            SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-            mgrc.mstrFormName = FormName;
+            SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+            loSoldaFen.mstrFormName = FormName;
             // A GET with an empty body and the platform fixed to Windows in the query string. The
             // list arrives through the queue under ETransGetPendingSyncFoldersList, and this
             // method returns an empty string.
-            mgrc.GetResponseUsingQueue(GET_METHOD, post, serverError, TransactionType.ETransGetPendingSyncFoldersList, false);
+            loSoldaFen.GetResponseUsingQueue(GET_METHOD, post, serverError, TransactionType.ETransGetPendingSyncFoldersList, false);
             return string.Empty;
         }
 
@@ -306,10 +306,10 @@ namespace DorteVan
 
             string post = string.Empty;
 
-            SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-            mgrc.mstrFormName = FormName;
+            SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+            loSoldaFen.mstrFormName = FormName;
             // Queued under ETransGetHashTagList; the tags are not returned here.
-            mgrc.GetResponseUsingQueue(GET_METHOD, post, serverError, TransactionType.ETransGetHashTagList, false);
+            loSoldaFen.GetResponseUsingQueue(GET_METHOD, post, serverError, TransactionType.ETransGetHashTagList, false);
             return string.Empty;
         }
 
@@ -338,19 +338,19 @@ namespace DorteVan
 
             string url = mstrServerURL + "/api/feeds/ask_question.json";
 
-            SoldaFenWrapper mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-            mgrc.mstrFormName = FormName;
+            SoldaFenWrapper loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+            loSoldaFen.mstrFormName = FormName;
 
             // The reply is not returned. response is always empty, and the outcome is tagged
             // ETransPostNewFeed in the queue.
-            mgrc.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransPostNewFeed, false);
+            loSoldaFen.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransPostNewFeed, false);
 
             return response;
         }
         public string postAQuestionInGrouporProject(string pstrAttachmentIDs, string pstrcomment, string GroupType, string pstrProjorGroupIds, string privacyType)
         {
             string response = string.Empty;
-            SoldaFenWrapper mgrc;
+            SoldaFenWrapper loSoldaFen;
             string post = string.Empty;
 
             pstrcomment = pstrcomment.Replace("\"", "&#34;");
@@ -369,11 +369,11 @@ namespace DorteVan
             if (post != string.Empty)
             {
                 string url = mstrServerURL + "/api/feeds/ask_question.json";
-                mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-                mgrc.mstrFormName = FormName;
+                loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+                loSoldaFen.mstrFormName = FormName;
 
                 // Tagged ETransPostNewFeedInGroup; the returned string is always empty.
-                mgrc.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransPostNewFeedInGroup, false);
+                loSoldaFen.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransPostNewFeedInGroup, false);
                 return response;
             }
             return string.Empty;
@@ -382,7 +382,7 @@ namespace DorteVan
         public string postAPollFeed(string pstrAttachmentIDs, string pstrcomment, string GroupType, string pstrProjorGroupIds, string pstrallowmultiplevote, string pstrClosePollTime, string pstrisCustomLabel, string pstrCustomLabels, string allowComment, string privacyType)
         {
             string response = string.Empty;
-            SoldaFenWrapper mgrc;
+            SoldaFenWrapper loSoldaFen;
             string post = string.Empty;
 
             pstrcomment = pstrcomment.Replace("\"", "&#34;");
@@ -403,12 +403,12 @@ namespace DorteVan
             if (post != string.Empty)
             {
                 string url = mstrServerURL + "/api/feeds/poll.json";
-                mgrc = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
-                mgrc.mstrFormName = FormName;
+                loSoldaFen = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, url);
+                loSoldaFen.mstrFormName = FormName;
 
                 // Polls share the ETransPostNewFeedInGroup tag with group questions, so the tag
                 // alone does not tell the two replies apart.
-                mgrc.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransPostNewFeedInGroup, false);
+                loSoldaFen.GetResponseUsingQueue(POST_METHOD, post, serverError, TransactionType.ETransPostNewFeedInGroup, false);
                 return response;
             }
             return string.Empty;
