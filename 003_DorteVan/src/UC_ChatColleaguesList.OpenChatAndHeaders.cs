@@ -735,12 +735,12 @@ namespace DorteVan
                     content = string.Format(content, LinkedinPersonName, "http://messenger.example", MainFrameControl.CurrentSite.UserName);
                     string postdata = String.Format("<?xml version='1.0' encoding='UTF-8'?><mailbox-item><recipients>{0}</recipients><subject>{1}</subject><body>{2}</body></mailbox-item>", strReceipentdata, subject, content);
                     HelperClasses.AuthenticationAccesstoken authenication = new HelperClasses.AuthenticationAccesstoken(MainFrameControl);
-                    var dhhdh = authenication.LinkedinWebRequest("POST", "https://api.linkedin.com/v1/people/~/mailbox?oauth2_access_token=" + MainFrameControl.Linkedin_AccessToken, postdata, string.Empty);
+                    var response = authenication.LinkedinWebRequest("POST", "https://api.linkedin.com/v1/people/~/mailbox?oauth2_access_token=" + MainFrameControl.Linkedin_AccessToken, postdata, string.Empty);
                     // Only the exact response "Created" counts as success; anything else shows the
                     // retry message.
-                    if (dhhdh == "Created")
+                    if (response == "Created")
                     {
-                        dhhdh = "Success";
+                        response = "Success";
                         MainFrameControl.txtMessageinvite.Text = "Invitation Sent";
                         this.MainFrameControl.gridInviteCollMessage.Visibility = Visibility.Visible;
                         this.MainFrameControl.MessageInvitecollGridHideTimer.Start();
@@ -748,7 +748,7 @@ namespace DorteVan
                     else
                     {
                         ConnectorHelper.ShowMessage("Invitation did not send. Please wait a minute and try again.", "Error", "OK", "Error", null, string.Empty, false, false, false);
-                        dhhdh = "#error";
+                        response = "#error";
                     }
                 }
             }
