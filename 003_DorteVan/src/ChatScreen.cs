@@ -855,7 +855,6 @@ namespace DorteVan
             }
         }
 
-        //#2734
         public List<DataRow> GetDataRowfromMasterorColleaguesList()
         {
             if (sub_ChatScreen != null)
@@ -972,7 +971,6 @@ namespace DorteVan
             }
         }
 
-        //#2734
         public void imgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (sub_ChatScreen != null)
@@ -1019,7 +1017,6 @@ namespace DorteVan
             return false;
         }
 
-        //#3116
         public bool IsDateSepratorPresent(string Date, bool IsSendorReceive)
         {
             for (int i = 0; i < ChatListBox.Items.Count; i++)
