@@ -657,7 +657,7 @@ namespace DorteVan
                             Uri linkUri;
                             if (Uri.TryCreate(strLink, UriKind.Absolute, out linkUri) && (linkUri.Scheme == Uri.UriSchemeHttp || linkUri.Scheme == Uri.UriSchemeHttps))
                             {
-                                System.Diagnostics.Process.Start(strLink + "?&request_token=" + SeldaTra.Constants.SESSION_ID);
+                                System.Diagnostics.Process.Start(string.Equals(linkUri.Host, new UriBuilder(MainFrameControl.CurrentSite.URL).Host, StringComparison.OrdinalIgnoreCase) ? strLink + "?&request_token=" + SeldaTra.Constants.SESSION_ID : strLink);
                             }
                             else
                             {

@@ -565,7 +565,7 @@ namespace DorteVan
                 {
                     if (!string.IsNullOrEmpty(FeedId))
                     {
-                        FlyOutUrl = FeedMLink + "?request_token=" + Constants.SESSION_ID;
+                        FlyOutUrl = FeedMLink + (string.Equals(new UriBuilder(FeedMLink).Host, new UriBuilder(MainFrameControl.CurrentSite.URL).Host, StringComparison.OrdinalIgnoreCase) ? "?request_token=" + Constants.SESSION_ID : string.Empty);
                         if (!FlyOutUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
                             && !FlyOutUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                         {
