@@ -1490,6 +1490,7 @@ namespace DorteVan
                         else
                         {
                             ClearDomianUrls();
+                            allDomains = string.Empty;
                             strdomainURL = oC_UC_Login.uC_LoginScreen.MainFrameControl.CurrentSite.URL;
                             string SelectedDomain = strdomainURL.Replace("http://", "");
                             SelectedDomain = SelectedDomain.Replace("https://", "");
