@@ -1611,10 +1611,14 @@ namespace DorteVan
             {
                 if (domainURLS.Visibility != System.Windows.Visibility.Visible)
                 {
-                    if (!CheckAldap())
+                    if (!IsAldapId(txtboxEmailId.Text.Trim()))
                     {
                         btnLogin.IsEnabled = false;
                         GetDomains();
+                    }
+                    else if (griddomainURL.Visibility != System.Windows.Visibility.Visible)
+                    {
+                        CheckAldap();
                     }
                 }
             }
