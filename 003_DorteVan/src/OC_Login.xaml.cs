@@ -1658,9 +1658,14 @@ namespace DorteVan
                     objResponse = connection.GetDataSetFromJSON(strResponse);
                     RetriveData_DomainAvailabilityCheck(objResponse);
                 }
+                else
+                {
+                    RetriveData_DomainAvailabilityCheck(null);
+                }
             }
             catch (Exception ex)
             {
+                this.Dispatcher.BeginInvoke(new Action(delegate() { btnLogin.IsEnabled = true; }));
                 Helper.WriteToLogFile("OC_Sub_SignUp_StartSignUp StartAvailabilityCheck" + ex.Message, LoggingLevel.Error, null, true);
             }
         }
