@@ -1882,6 +1882,7 @@ namespace DorteVan
                       {
                           try
                           {
+                              UnBlockUI();
                               //To set the network unavailable grid
                               oC_UC_Login.uC_LoginScreen.MainFrameControl.gridMessage.Visibility = System.Windows.Visibility.Collapsed;
                               oC_UC_Login.uC_LoginScreen.MainFrameControl.MessageGridHideTimer.Stop();
