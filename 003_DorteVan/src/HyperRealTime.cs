@@ -54,10 +54,10 @@ namespace DorteVan
                         message.to = conversation.id;
                         message.hyper_action = change.RemovedLength == 0 ? "insert" : change.AddedLength == 0 ? "delete" : "replace";
                         message.hyper_changeSet = change.AddedLength > 0 && change.Offset + change.AddedLength <= text.Length ? text.Substring(change.Offset, change.AddedLength) : string.Empty;
-                        message.hyper_from_offset = (short)change.Offset;
-                        message.hyper_to_offset = (short)(change.Offset + change.AddedLength);
-                        message.hyper_delete_offset = (short)change.RemovedLength;
-                        message.hyper_revision = (short)(++chatScreen.revisionCount);
+                        message.hyper_from_offset = change.Offset;
+                        message.hyper_to_offset = change.Offset + change.AddedLength;
+                        message.hyper_delete_offset = change.RemovedLength;
+                        message.hyper_revision = ++chatScreen.revisionCount;
                         string request = PulseRequestEncoder.CreateComposeMessageRequest(message);
                         if (request != null)
                         {

@@ -55,18 +55,17 @@ namespace DorteVan
 
                             node = root.SelectSingleNode("from");
                             string value = node.InnerText;
-                            // Offsets and revision must be whole numbers within -32768..32767. A
-                            // value of 40000 throws OverflowException and non-numeric text throws
-                            // FormatException; either ends the decode.
-                            messageData.hyper_from_offset = Convert.ToInt16(value);
+                            // Offsets and revision must be whole numbers within the Int32 range;
+                            // non-numeric text throws FormatException and ends the decode.
+                            messageData.hyper_from_offset = Convert.ToInt32(value);
 
                             node = root.SelectSingleNode("to");
                             value = node.InnerText;
-                            messageData.hyper_to_offset = Convert.ToInt16(value);
+                            messageData.hyper_to_offset = Convert.ToInt32(value);
 
                             node = root.SelectSingleNode("rev");
                             value = node.InnerText;
-                            messageData.hyper_revision = Convert.ToInt16(value);
+                            messageData.hyper_revision = Convert.ToInt32(value);
 
                             // delete is optional; without it, hyper_delete_offset keeps its
                             // default.
@@ -74,7 +73,7 @@ namespace DorteVan
                             if (node != null)
                             {
                                 value = node.InnerText;
-                                messageData.hyper_delete_offset = Convert.ToInt16(value);
+                                messageData.hyper_delete_offset = Convert.ToInt32(value);
                             }
                         }
                     }

@@ -84,6 +84,21 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void PushHyperEdit_InADocumentPastShortRange_KeepsItsOffsetsAndRevision()
+        {
+            using (new TempAppData())
+            using (var push = new PushServer())
+            {
+                push.Send("<connected/>\0<data to=\"c7\" from=\"u2\" jid=\"sess-2\"><data>{\"type\":\"replace\",\"changeset\":\"ab\",\"from\":40000,\"to\":40002,\"rev\":32768,\"delete\":33000}</data></data>\0");
+                push.Send("<message to=\"c7\" type=\"chat\"><body>last</body></message>\0");
+                Assert.True(push.WaitFor("last"));
+                MessageData edit = push.Received.First();
+                Assert.Equal(new object[] { "c7", "u2", "replace", "ab", 40000, 40002, 32768, 33000 },
+                    new object[] { edit.to, edit.from, edit.hyper_action, edit.hyper_changeSet, edit.hyper_from_offset, edit.hyper_to_offset, edit.hyper_revision, edit.hyper_delete_offset });
+            }
+        }
+
+        [Fact]
         public void PushFrames_SplitAndJoined_AndOnlyMessagesWithContentOrKnownNoticesReachTheHandlers()
         {
             using (new TempAppData())
