@@ -359,9 +359,9 @@ namespace DorteVan
                     }
 
                     // A msgID column in "info" row 0 wins. Otherwise creationdate comes from
-                    // allProperties row 3 when that table has more than two rows, or from row 0
-                    // when it has one or two. With no rows, msgID is left unchanged.
-                    if (ds.Tables["allProperties"].Rows.Count > 2)
+                    // allProperties row 3 when that table has more than three rows, or from row 0
+                    // when it has one to three. With no rows, msgID is left unchanged.
+                    if (ds.Tables["allProperties"].Rows.Count > 3)
                     {
                         data.msgID = Convert.ToString(ds.Tables["info"].Columns.Contains("msgID") ? ds.Tables["info"].Rows[0]["msgID"] : ds.Tables["allProperties"].Rows[3]["creationdate"]);
                     }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using DorteVan;
@@ -95,6 +96,27 @@ namespace Client.Tests
                 MessageData edit = push.Received.First();
                 Assert.Equal(new object[] { "c7", "u2", "replace", "ab", 40000, 40002, 32768, 33000 },
                     new object[] { edit.to, edit.from, edit.hyper_action, edit.hyper_changeSet, edit.hyper_from_offset, edit.hyper_to_offset, edit.hyper_revision, edit.hyper_delete_offset });
+            }
+        }
+
+        [Fact]
+        public void UploadReply_Successful_WithThreeAllPropertiesRows_IsReadAsAFileShare()
+        {
+            using (new TempAppData())
+            {
+                // The program's frame without its window (WPF does not run here): the decoder reads only its site.
+                var frame = (MainFrame)FormatterServices.GetUninitializedObject(typeof(MainFrame));
+                GC.SuppressFinalize(frame);
+                frame.CurrentSite = new Site { URL = "https://team.example" };
+                string reply = "{\"info\":[{\"SUCCESS\":\"true\",\"CONTENT_ID\":\"k9\",\"IMG_URL\":\"https://team.example/f/9\"}," +
+                    "{\"convid\":\"c7\",\"userId\":\"u2\",\"editorname\":\"Bo%20Lee\",\"id\":\"a9\",\"filename\":\"a%26b.pdf\",\"size\":\"12\",\"contentType\":\"application/pdf\",\"mlink\":\"m\",\"previewURL2\":\"p\",\"videoURL\":\"\",\"videoURLMobile\":\"\"," +
+                    "\"allProperties\":[{\"creationdate\":\"1700000000001\"},{\"creationdate\":\"1700000000002\"},{\"creationdate\":\"1700000000003\"}]}]}";
+                var data = new MessageData();
+                string error;
+                Assert.Same(data, PulseMessageDecoder.DecodeIQJsonMessage(reply, frame, data, out error));
+                Assert.Equal(string.Empty, error);
+                Assert.Equal(new[] { "UFO", "c7", "u2", "Bo Lee", "k9", "1700000000001", "a&b.pdf", "https://team.example/f/9" },
+                    new[] { data.subType, data.to, data.from, data.userName, data.contentId, data.msgID, data.attachmentName, data.download_url });
             }
         }
 
