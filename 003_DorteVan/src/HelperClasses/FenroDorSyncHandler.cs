@@ -249,9 +249,9 @@ namespace DorteVan.HelperClasses
                     return dataRows;
                 }
 
-                // Rows are selected only when the table has a column whose name equals the
-                // activity string; otherwise the result is null.
-                if (dataTable.Columns.Contains(activity))
+                // Rows are selected by their "activity" column; a table without that column
+                // gives null.
+                if (dataTable.Columns.Contains("activity"))
                 {
                     dataRows = dataTable.Select("activity='" + activity + "'");
                 }
@@ -1473,7 +1473,7 @@ namespace DorteVan.HelperClasses
                             string strTotalSize = ConvertBytesToString(SyncProgress.TotalSize);
                             string[] totalSizeArray = strTotalSize.Split(' ');
 
-                            Constants.FENRODORSYNC_CURRENTFILESYNCED_TOTALFILESIZE_TYPE = SyncProgress.TotalSize.ToString();
+                            Constants.FENRODORSYNC_CURRENTFILESYNCED_TOTALFILESIZE_TYPE = totalSizeArray[1];
                             Constants.FENRODORSYNC_CURRENTFILESYNCED_TOTALFILESIZE = Convert.ToDecimal(totalSizeArray[0]);
                         }
 
