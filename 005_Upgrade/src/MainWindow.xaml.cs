@@ -83,6 +83,9 @@ namespace Upgrade
                 }
                 KillApplication();
                 CheckZipFile();
+                // The installer and zip paths end this process once they start the client, so
+                // this is reached only when nothing was installed.
+                StartClientApplication();
             }
             catch
             {
