@@ -110,9 +110,59 @@ namespace Client.Tests
             }
         }
 
+        [Fact]
+        public void Upgrade_NoInstallerOrZipInTheUpgradeFolder_RestartsTheOldClient()
+        {
+            using (var temp = new TempAppData())
+            try
+            {
+                // The newest (only) file of the upgrade folder is neither an installer nor a zip: nothing is installed.
+                string lstrInstall = MakeInstallAndUpgrade(temp.Root);
+                File.Delete(Path.Combine(temp.Root, "Office Chat", "upgrade", "OfficeChat.zip"));
+                File.WriteAllText(Path.Combine(temp.Root, "Office Chat", "upgrade", "notes.txt"), "new");
+                Assert.Equal("old", RunUpgrade(lstrInstall));
+                Assert.Equal("old", File.ReadAllText(Path.Combine(lstrInstall, "FenroDorSync", "FenroDorSync.exe")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LocalAppData", null);
+            }
+        }
+
         #endregion
 
         #region Sync summary
+
+        [Fact]
+        public void SyncSummary_EndOfRun_CollectsTheDownloadTheEngineReported_ForItsNotification()
+        {
+            DataTable ldtActivity = Constants.FENRODORSYNC_ACTIVITY;
+            using (var temp = new TempAppData())
+            try
+            {
+                object lobjFrame = FormatterServices.GetUninitializedObject(typeof(MainFrameSync).Assembly.GetType("DorteVan.MainFrame"));
+                GC.SuppressFinalize(lobjFrame);
+                var lobjHandler = (FenroDorSyncHandler)Activator.CreateInstance(typeof(FenroDorSyncHandler), lobjFrame);
+                Constants.FENRODORSYNC_ACTIVITY = new DataTable();
+                FileUtilities.FenrodorSyncedFolderList["/Docs"] = new ArrayList { "42", Path.Combine(temp.Root, "Sync", "Docs"), "0" };
+
+                // A download of Docs/a.txt as the engine reports it (NEW, Success, Down) and the push
+                // socket's dispatch hands it to the handler.
+                lobjHandler.AddListRequest("fenrodorsync={\"fenrodorsync\":\"SyncStatus\",\"Folder_ID\":\"42\",\"OriginalFileName\":\"a.txt\",\"CSYNC_INSTRUCTION\":8,\"FileStatus\":4,\"FileDirection\":2}");
+                Assert.True(SpinWait.SpinUntil(() => Constants.FENRODORSYNC_ACTIVITY.Rows.Count == 1, 10000));
+
+                // The run's downloads as StopSync collects them for the notification, which is WPF.
+                var larrDownloaded = (DataRow[])typeof(FenroDorSyncHandler).GetMethod("GetRows", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(lobjHandler, new object[] { lobjHandler.dataTable, FenroDorSyncHandler.Kind.EndDownload.ToString() });
+                Assert.NotNull(larrDownloaded);
+                Assert.Equal(new[] { "Docs/a.txt/" }, larrDownloaded.Select(r => r["name"].ToString()));
+            }
+            finally
+            {
+                FileUtilities.FenrodorSyncedFolderList.Remove("/Docs");
+                Constants.FENRODORSYNC_ACTIVITY = ldtActivity;
+            }
+        }
 
         [Fact]
         public void SyncSummary_FilledFromWhatTheEngineReports_ForTheFilesOfItsSyncedFolder()
