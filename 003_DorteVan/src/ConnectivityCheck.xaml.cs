@@ -41,24 +41,20 @@ namespace DorteVan
             gridConnectivityNo.Visibility = System.Windows.Visibility.Hidden;
             progressBar.progressColor.Stroke = new SolidColorBrush(Helper.returnBrushColor("#FF432C7E"));
 
-            // The thread only waits and then posts back. StartConnecting sets control properties,
-            // so it must run on the dispatcher thread, and both Connect calls run there too.
+            // Both Connect calls run on this thread, so a slow or unreachable server does not
+            // freeze the window; StartConnecting hands only the control updates to the dispatcher.
             Thread t = new Thread(() =>
             {
                 // The spinner stays up for at least 2000 ms before any result is shown.
                 Thread.Sleep(2000);
-                this.Dispatcher.BeginInvoke(new Action(() =>
+                try
                 {
-
-                    try
-                    {
-                        StartConnecting();
-                    }
-                    catch (Exception Ex)
-                    {
-                        Helper.WriteToLogFile("ConnectivityCheck.cs  ConnectivityCheck_Loaded Ex_" + Ex.Message, LoggingLevel.Error, null, false);
-                    }
-                }));
+                    StartConnecting();
+                }
+                catch (Exception Ex)
+                {
+                    Helper.WriteToLogFile("ConnectivityCheck.cs  ConnectivityCheck_Loaded Ex_" + Ex.Message, LoggingLevel.Error, null, false);
+                }
             });
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
@@ -99,24 +95,28 @@ namespace DorteVan
                 {
                     secondaryStatus = false;
                 }
-                // Reaching either server counts as connected.
-                if (primaryStatus || secondaryStatus)
+                // Reaching either server counts as connected. The controls are set on the
+                // dispatcher thread; Invoke hands an error there back to the catch below.
+                this.Dispatcher.Invoke(new Action(() =>
                 {
-                    tblkInfo.Text = String.Format("You are connected to {0}", "OfficeChat");
-                    gridConnectivityYes.Visibility = System.Windows.Visibility.Visible;
-                    btnDone.Visibility = System.Windows.Visibility.Visible;
-                    btnCheckNow.Visibility = System.Windows.Visibility.Hidden;
-                    gridConnectivityChange.Visibility = Visibility.Hidden;
-                    gridConnectivityNo.Visibility = System.Windows.Visibility.Hidden;
-                }
-                else
-                {
-                    gridConnectivityYes.Visibility = System.Windows.Visibility.Hidden;
-                    gridConnectivityChange.Visibility = Visibility.Hidden;
-                    gridConnectivityNo.Visibility = System.Windows.Visibility.Visible;
-                    btnCheckNow.Visibility = System.Windows.Visibility.Visible;
-                    btnDone.Visibility = System.Windows.Visibility.Hidden;
-                }
+                    if (primaryStatus || secondaryStatus)
+                    {
+                        tblkInfo.Text = String.Format("You are connected to {0}", "OfficeChat");
+                        gridConnectivityYes.Visibility = System.Windows.Visibility.Visible;
+                        btnDone.Visibility = System.Windows.Visibility.Visible;
+                        btnCheckNow.Visibility = System.Windows.Visibility.Hidden;
+                        gridConnectivityChange.Visibility = Visibility.Hidden;
+                        gridConnectivityNo.Visibility = System.Windows.Visibility.Hidden;
+                    }
+                    else
+                    {
+                        gridConnectivityYes.Visibility = System.Windows.Visibility.Hidden;
+                        gridConnectivityChange.Visibility = Visibility.Hidden;
+                        gridConnectivityNo.Visibility = System.Windows.Visibility.Visible;
+                        btnCheckNow.Visibility = System.Windows.Visibility.Visible;
+                        btnDone.Visibility = System.Windows.Visibility.Hidden;
+                    }
+                }));
             }
             catch (Exception Ex)
             {
