@@ -523,7 +523,8 @@ namespace DorteVan
         public delegate void UpdateNotificationUIDelegate();
 
         /// <summary>
-        /// The timer is stopped while this runs and restarted at the end, so ticks never overlap.
+        /// The timer is stopped while this runs and restarted at the end, also after an error, so
+        /// ticks never overlap.
         /// The heartbeat is sent on every tick, whatever the sync state.
         /// </summary>
         internal void mBroadcastTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -589,6 +590,10 @@ namespace DorteVan
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("MainFrame_Push_Socket.cs mBroadcastTimer_Elapsed= " + ex.Message, LoggingLevel.RELASE_BUILD_LOGS);
+                // A failed tick starts the timer again as a completed one does, unless logout has
+                // already taken the timer away.
+                if (MainFrame.mBroadcastTimer != null)
+                    MainFrame.mBroadcastTimer.Start();
             }
         }
 

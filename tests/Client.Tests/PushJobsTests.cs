@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Security;
 using System.Text;
 using System.Threading;
@@ -266,6 +267,42 @@ namespace Client.Tests
                     InvalidSessionHandler.restartPushEngine -= restart;
                     ReleaseReLoginLock();
                 }
+            }
+        }
+
+        [Fact]
+        public void BroadcastTick_ThatFails_StartsTheTimerAgain()
+        {
+            System.Timers.Timer lobjSaved = MainFrame.mBroadcastTimer;
+            bool lblnSync = MainFrame.isFenroDorSyncConfigured;
+            int lintState = Constants.loggedInState;
+            using (new TempAppData())
+            using (var lobjTimer = new System.Timers.Timer(60000))
+            try
+            {
+                // The frame without its window (WPF does not run here) has neither dispatcher nor
+                // site, so the tick of a logged-in user with sync configured throws after it has
+                // stopped the timer, as any error in a tick does.
+                object lobjFrame = FormatterServices.GetUninitializedObject(typeof(MainFrame));
+                GC.SuppressFinalize(lobjFrame);
+                var lobjPush = (MainFrame_Push_Socket)FormatterServices.GetUninitializedObject(typeof(MainFrame_Push_Socket));
+                typeof(MainFrame_Push_Socket).GetField("MainFrameControl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lobjPush, lobjFrame);
+                MainFrame.isFenroDorSyncConfigured = true;
+                Constants.loggedInState = 1;
+                // As MainFrame.startBroadCastTimerJob starts it.
+                MainFrame.mBroadcastTimer = lobjTimer;
+                lobjTimer.Start();
+
+                lobjPush.mBroadcastTimer_Elapsed(lobjTimer, null);
+
+                Assert.True(lobjTimer.Enabled, "the heartbeat timer stays stopped");
+            }
+            finally
+            {
+                MainFrame.mBroadcastTimer = lobjSaved;
+                MainFrame.isFenroDorSyncConfigured = lblnSync;
+                Constants.loggedInState = lintState;
+                Constants.FenroDorSync_Events.Clear();
             }
         }
     }
