@@ -261,7 +261,9 @@ namespace DorteVan
             }
             catch (Exception ex)
             {
-                CheckErrorPipeLineServer();
+                // StopServer's abort ends the listener for good; only other errors start it again.
+                if (!(ex is ThreadAbortException))
+                    CheckErrorPipeLineServer();
                 SeldaTra.Helper.WriteToLogFile("ListenForClients = " + ex.Message, SeldaTra.LoggingLevel.WARN, null, true);
             }
         }
@@ -344,9 +346,33 @@ namespace DorteVan
         /// </summary>
         public void StopServer()
         {
-            // Only the instance currently held in clientHandle is disconnected.
-            DisconnectNamedPipe(clientHandle);
-            listenThread.Abort();
+            if (listenThread != null)
+            {
+                // The listener waits inside ConnectNamedPipe, where the abort is held until the
+                // call returns and DisconnectNamedPipe on the same handle waits behind it. A
+                // connect of the server's own ends that wait, so the abort lands before another
+                // instance is created.
+                listenThread.Abort();
+                try
+                {
+                    using (NamedPipeClientStream wake = new NamedPipeClientStream(".", Path.GetFileName(this.pipeName)))
+                    {
+                        wake.Connect(1000);
+                    }
+                }
+                catch
+                {
+                    // No instance was waiting: the listener had already ended or not yet begun.
+                }
+            }
+
+            // The instance currently held in clientHandle is disconnected and closed; there is
+            // none before the listener's first CreateNamedPipe.
+            if (clientHandle != null)
+            {
+                DisconnectNamedPipe(clientHandle);
+                clientHandle.Close();
+            }
         }
 
         private void PipeLineServer_parseData(string data)

@@ -305,5 +305,26 @@ namespace Client.Tests
                 Constants.FenroDorSync_Events.Clear();
             }
         }
+
+        [Fact]
+        public void PipeServer_StoppedBeforeItsPipeIsCreated_Returns()
+        {
+            string lstrPipe = Constants.FENRODORSERVERPIPE;
+            using (new TempAppData())
+            try
+            {
+                // Named and started as MainFrame.StartPipeServer does. The listener creates its pipe
+                // through Win32, which Mono lacks, so here no pipe instance is ever created.
+                Constants.FENRODORSERVERPIPE = "\\\\.\\pipe\\fenrodor9192pipe-stop-test";
+                var lobjServer = new PipeLineServer();
+                lobjServer.createPipeServer();
+
+                Assert.Null(Record.Exception(() => lobjServer.StopServer()));
+            }
+            finally
+            {
+                Constants.FENRODORSERVERPIPE = lstrPipe;
+            }
+        }
     }
 }
