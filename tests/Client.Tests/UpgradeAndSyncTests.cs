@@ -133,6 +133,18 @@ namespace Client.Tests
 
         #region Sync summary
 
+        /// <summary>
+        /// The sync handler on the program's frame without its window (WPF does not run here): the handler and
+        /// MainFrameSync read only its fields. Its finaliser would dispose windows never built. The activity table starts empty.
+        /// </summary>
+        private static FenroDorSyncHandler NewSyncHandler(out object pobjFrame)
+        {
+            pobjFrame = FormatterServices.GetUninitializedObject(typeof(MainFrameSync).Assembly.GetType("DorteVan.MainFrame"));
+            GC.SuppressFinalize(pobjFrame);
+            Constants.FENRODORSYNC_ACTIVITY = new DataTable();
+            return (FenroDorSyncHandler)Activator.CreateInstance(typeof(FenroDorSyncHandler), pobjFrame);
+        }
+
         [Fact]
         public void SyncSummary_EndOfRun_CollectsTheDownloadTheEngineReported_ForItsNotification()
         {
@@ -140,10 +152,8 @@ namespace Client.Tests
             using (var temp = new TempAppData())
             try
             {
-                object lobjFrame = FormatterServices.GetUninitializedObject(typeof(MainFrameSync).Assembly.GetType("DorteVan.MainFrame"));
-                GC.SuppressFinalize(lobjFrame);
-                var lobjHandler = (FenroDorSyncHandler)Activator.CreateInstance(typeof(FenroDorSyncHandler), lobjFrame);
-                Constants.FENRODORSYNC_ACTIVITY = new DataTable();
+                object lobjFrame;
+                FenroDorSyncHandler lobjHandler = NewSyncHandler(out lobjFrame);
                 FileUtilities.FenrodorSyncedFolderList["/Docs"] = new ArrayList { "42", Path.Combine(temp.Root, "Sync", "Docs"), "0" };
 
                 // A download of Docs/a.txt as the engine reports it (NEW, Success, Down) and the push
@@ -173,12 +183,8 @@ namespace Client.Tests
             using (var temp = new TempAppData())
             try
             {
-                // The program's frame without its window (WPF does not run here): the handler and
-                // MainFrameSync read only its fields. Its finaliser would dispose windows never built.
-                object lobjFrame = FormatterServices.GetUninitializedObject(typeof(MainFrameSync).Assembly.GetType("DorteVan.MainFrame"));
-                GC.SuppressFinalize(lobjFrame);
-                var lobjHandler = (FenroDorSyncHandler)Activator.CreateInstance(typeof(FenroDorSyncHandler), lobjFrame);
-                Constants.FENRODORSYNC_ACTIVITY = new DataTable();
+                object lobjFrame;
+                FenroDorSyncHandler lobjHandler = NewSyncHandler(out lobjFrame);
 
                 // A synced folder as MainFrameSync.CreateSyncFolderFile sets it up: its config file for the engine, its entry for the handler.
                 Constants.FENRODORSYNC_CONFIG_FOLDER_PATH = Path.Combine(temp.Root, "FenroDorSync");
